@@ -1,0 +1,1389 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ValnoTro.Data.Entities;
+using ValnoTro.Models;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using static ValnoTro.Data.Entities.Enums;
+
+namespace ValnoTro.Utils
+{
+    public static class Utility
+    {
+        #region Identificadores de Variables
+
+        //ID Etapa
+        public const long ID_ETAPA_PRELIMINAR = 3;
+        public const long ID_ETAPA_FINAL = 4;
+
+        /// <summary>
+        /// Status labels are compared and shown as text, so changing the wording changes every
+        /// place that matches on them.
+        /// </summary>
+        public const string ESTADO_SINCRONIZADO = "SINCRONIZADAS EN EL SISTEMA";
+        public const string ESTADO_PENDIENTE_ENVIO = "PENDIENTES DE ENVIO";
+
+        //ID Formulario Contenedores Banano
+        public const long ID_FORMULARIO_CONTENEDORES_BANANO = 17;
+
+        #region ID Preguntas Contenedores Banano
+
+        /// <summary>
+        /// The ids declared static rather than const are ordinary mutable fields. Lists built from
+        /// them copy the value once at type initialisation, so a later change to a field doesn't
+        /// reach those lists.
+        /// </summary>
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_TERMOGRAFO1_PROPORCIONADO_POR = 8076;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_NUMCONTENEDOR = 8051;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_UNIDADES_INSPECCIONADAS = 8126;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_TOTAL_DEFECTOS = 8153;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_PRODUCTO = 8167;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_NETO_FRUTA = 8112;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO = 8113;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C1 = 1447;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C2 = 1448;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C3 = 1449;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C4 = 1450;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C5 = 1451;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C6 = 1452;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C7 = 1453;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C8 = 1454;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C9 = 1455;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C10 = 1456;
+        /// <summary>
+        /// Holds the same id as ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO, so a lookup by id can't
+        /// tell the two apart.
+        /// </summary>
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_PROM = 8113;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_LARGO_DEDOS_PROM = 8156;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_NRO_CLUSTER_CAJA_PROM = 8157;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_NRO_DEDOS_MANO_PROM = 8160;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PH1 = 1459;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PH2 = 1460;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PH3 = 1461;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PH4 = 1462;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PH5 = 1463;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PH_PROM = 8116;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_CALIDAD = 8298;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_CALIDAD_MANUAL = 8694;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_NRO_DEDOS_CLUSTER_PROM = 8158;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_MANOS_PROM_CAJA = 8159;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_CELULAR = 8091;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_CEDULA = 8092;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_BALANZA = 8107;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_TIPO_DE_BALANZA = 8108;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_BALANZA_REPESA = 8109;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_TIPO_DE_BALANZA_REPESA = 8110;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_TIPO_DE_BALANZA_REPESA_UBICACION = 8111;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_AUDITADAS = 8125;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_PROCESADAS_DESPACHADAS = 8095;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_4_MANOS = 8161;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_5_MANOS = 8162;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_6_MANOS = 8163;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_OBSERVACIONES = 8168;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PORCENTAJE_CAJAS_4_MANOS = 8299;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PORCENTAJE_CAJAS_5_MANOS = 8300;
+        public static long ID_PREGUNTA_CONTENEDOR_BANANO_PORCENTAJE_CAJAS_6_MANOS = 8301;
+
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_INSPECTOR = 8028;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_EXPORTADORA_SOLICITANTE = 8029;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_EXPORTADORA_PROCESADA = 8030;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_TIPO_PRESENTACION = 8031;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CODIGO_PRODUCTOR = 8035;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_FECHA = 8040;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_SEMANA = 8041;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DESTINO = 8047;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_ACOPIO_EXPORTADOR_SOLICITANTE = 8743;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_ACOPIO_EXPORTADOR_SOLICITANTE = 8752;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_ACOPIO_EXPORTADOR_PROCESADOR = 8753;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_ACOPIO_EXPORTADOR_PROCESADOR = 8744;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_BOOKING = 8045;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DAE = 8046;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_NUMERO_VIAJE = 8049;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_SELLO_TRUST_CONTROL = 8053;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_TRUST_CONTROL_STICKER = 8054;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_PLASTICO_CONTROL_STICKER = 8055;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CANDADO_SATELITAL = 8056;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_SELLO_TRUST_CONTROL_CANDADO = 8057;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_OTROS = 8058;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_NAVIERA_VENTILADOR = 8059;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_PATIO_VENTOLERA_1 = 8060;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_PATIO_VENTOLERA_2 = 8061;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_PATIO_VENTOLERA_3 = 8062;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_NUMERO_SERIE_DE_FUNDA = 8063;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CODIGO_SELLO_CABLE_PATIO_PANEL_ELECTRICO = 8064;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CODIGO_SELLO_PLASTICO_PATIO_PANEL_ELECTRICO = 8065;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_TRUST_CONTROL = 8067;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_TRUST_CONTROL_CANDADO_GPS = 8068;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_AGENCIA_NAVIERA = 8069;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CABLE_NAVIERA = 8070;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CABLE_EXPORTADORA = 8071;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_NAVIERA = 8072;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_EXPORTADORA = 8073;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_TRUST_CONTROL = 8074;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_TARJA = 8090;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_PLACA_CAMION = 8088;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_TIPO_TERMOGRAFO = 8077;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_NRO_TERMOGRAFO_1 = 8078;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_HORA_ENCENDIDO_TERMOGRAFO_1 = 8079;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_UBICACION_TERMOGRAFO_1 = 8080;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_NRO_TERMOGRAFO_2 = 8081;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_HORA_ENCENDIDO_TERMOGRAFO2 = 8082;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_UBICACION_TERMOGRAFO_2 = 8083;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_FILTRO_PROPORCIONADO_POR = 8084;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_TIPO_FILTRO = 8085;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CANT_FILTROS = 8086;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_NRO_OC = 8044;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CABLE_TRUST_CONTROL = 8646;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_EXPORTADORA_1 = 8673;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_EXPORTADORA_2 = 8674;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_SELLOS_OTROS = 8675;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SC = 8128;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_YB = 8129;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_RR = 8130;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SR = 8131;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_BR = 8132;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_NI = 8133;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_MF = 8134;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_CT = 8135;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_PS = 8136;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_TS = 8137;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_UG = 8138;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_OG = 8139;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_LS = 8140;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_BM = 8141;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_WI = 8142;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SK = 8143;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_RE = 8144;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_FL = 8145;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_DP = 8146;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SRE = 8147;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_BRE = 8148;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_NIE = 8149;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_MFE = 8150;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SRF = 8151;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_OTROS = 8152;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION1 = 1503;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION2 = 1504;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION3 = 1505;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION4 = 1506;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION5 = 1507;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION6 = 1508;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION7 = 1509;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION8 = 1510;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION9 = 1511;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION10 = 1512;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION_PROM = 8155;
+        public const long ID_PREGUNTA_CONTENEDOR_BANANO_CODIGO_OI = 1359;
+
+        #endregion
+        #region Preguntas Constancia
+        public const long ID_PREGUNTA_CONSTANCIA_FECHA = 8730;
+        public const long ID_PREGUNTA_CONSTANCIA_SEMANA = 8731;
+        public const long ID_PREGUNTA_CONSTANCIA_INSPECTOR = 8722;
+        public const long ID_PREGUNTA_CONSTANCIA_EXPORTADORA_SOLICITANTE = 8723;
+        public const long ID_PREGUNTA_CONSTANCIA_EXPORTADORA_PROCESADA = 8724;
+
+        public const long ID_PREGUNTA_BANANO_CLASE_CONTENEDOR = 8737;
+        public const long ID_PREGUNTA_PLATANO_CLASE_CONTENEDOR = 8738;
+
+        #endregion
+
+        //ID Formulario Contenedores Plátano
+        public const long ID_FORMULARIO_CONTENEDORES_PLATANO = 19;
+
+        //ID Formulario Constancia
+        public const long ID_FORMULARIO_CONSTANCIA = 26;
+
+        //Identificador Pregunta Fecha ID
+
+        public const long ID_PREGUNTA_FECHA_ACOPIO_BANANO = 8745;
+        public const long ID_PREGUNTA_FECHA_ACOPIO_PLATANO = 8754;
+
+        #region ID Preguntas Contenedores Plátano
+
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_NUMCONTENEDOR = 8193;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_UNIDADES_INSPECCIONADAS = 8268;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_TOTAL_DEFECTOS = 8295;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_PRODUCTO = 8305;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_CORTE = 8711;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_NETO_CORTE = 8256;
+        public const long ID_PREGUNTA_PESO_NETO_ORDEN_CORTE = 8710;
+        public const long ID_PREGUNTA_PESO_BRUTO_ORDEN_CORTE = 8114;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_INSPECTOR = 8170;
+        public const long ID_PREGUNTA_CONTENEDOR_ACOPIO_INSPECTOR_BANANO = 8742;
+        public const long ID_PREGUNTA_CONTENEDOR_ACOPIO_INSPECTOR_PLATANO = 8751;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_EXPORTADORA_SOLICITANTE = 8171;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_EXPORTADORA_PROCESADA = 8172;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_PRESENTACION = 8173;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CODIGO_PRODUCTOR = 8177;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_FECHA = 8182;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_SEMANA = 8183;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DESTINO = 8189;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_BOOKING = 8187;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DAE = 8188;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_NUMERO_VIAJE = 8191;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_SELLO_TRUST_CONTROL = 8195;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_TRUST_CONTROL_STICKER = 8196;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_PLASTICO_CONTROL_STICKER = 8197;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CANDADO_SATELITAL = 8198;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_SELLO_TRUST_CONTROL_CANDADO = 8199;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_OTROS = 8200;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_NAVIERA_VENTILADOR = 8201;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_PATIO_VENTOLERA_1 = 8202;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_PATIO_VENTOLERA_2 = 8203;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_PATIO_VENTOLERA_3 = 8204;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_NUMERO_SERIE_DE_FUNDA = 8205;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CODIGO_SELLO_CABLE_PATIO_PANEL_ELECTRICO = 8206;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CODIGO_SELLO_PLASTICO_PATIO_PANEL_ELECTRICO = 8207;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_TRUST_CONTROL = 8209;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_TRUST_CONTROL_CANDADO_GPS = 8210;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_AGENCIA_NAVIERA = 8211;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CABLE_NAVIERA = 8212;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CABLE_EXPORTADORA = 8213;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_NAVIERA = 8214;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_EXPORTADORA = 8215;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_TRUST_CONTROL = 8216;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_TARJA = 8232;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_TERMOGRAFO_PROPORCIONADO_POR = 8218;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_BALANZA = 8249;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_DE_BALANZA = 8250;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_BALANZA_REPESA = 8251;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_DE_BALANZA_REPESA = 8252;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_DE_BALANZA_REPESA_UBICACION = 8253;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIDAD = 8302;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIDAD_MANUAL = 8695;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_LARGO_DEDOS_PROM = 8304;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_NETO_FRUTA = 8254;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO = 8255;
+
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_TERMOGRAFO_1 = 8220;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_TERMOGRAFO_2 = 8223;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_OC = 8186;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CABLE_TRUST_CONTROL = 8647;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_EXPORTADORA_1 = 8676;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_EXPORTADORA_2 = 8677;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_SELLOS_OTROS = 8678;
+
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_TERMOGRAFO = 8219;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_HORA_ENCENDIDO_TERMOGRAFO_1 = 8221;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_UBICACION_TERMOGRAFO_1 = 8222;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_HORA_ENCENDIDO_TERMOGRAFO2 = 8224;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_UBICACION_TERMOGRAFO_2 = 8225;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_FILTRO_PROPORCIONADO_POR = 8226;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_FILTRO = 8227;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CANT_FILTROS = 8228;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SC = 8270;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_YB = 8271;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_RR = 8272;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SR = 8273;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_BR = 8274;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_NI = 8275;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_MF = 8276;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_CT = 8277;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_PS = 8278;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_TS = 8279;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_UG = 8280;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_OG = 8281;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_LS = 8282;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_BM = 8283;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_WI = 8284;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SK = 8285;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_RE = 8286;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_FL = 8287;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_DP = 8288;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SRE = 8289;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_BRE = 8290;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_NIE = 8291;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_MFE = 8292;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SRF = 8293;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_OTROS = 8294;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION1 = 1670;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION2 = 1671;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION3 = 1672;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION4 = 1673;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION5 = 1674;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION6 = 1675;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION7 = 1676;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION8 = 1677;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION9 = 1678;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION10 = 1679;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION_PROM = 8297;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C1 = 1614;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C2 = 1615;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C3 = 1616;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C4 = 1617;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C5 = 1618;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C6 = 1619;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C7 = 1620;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C8 = 1621;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C9 = 1622;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C10 = 1623;
+        /// <summary>
+        /// Holds the same id as ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO, so both names reach one
+        /// question.
+        /// </summary>
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_PROM = 8255;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PH1 = 1626;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PH2 = 1627;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PH3 = 1628;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PH4 = 1629;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PH5 = 1630;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PH_PROM = 8258;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_CELULAR = 8235;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_CEDULA = 8234;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_CAJAS_AUDITADAS = 8267;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_CAJAS_PROCESADAS_DESPACHADAS = 8237;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_MANOS_PROM_CAJA = 1682;
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_OBSERVACIONES = 8306;
+        public const long ID_PREGUNTA_CONTENEDOR_PLATANO_PLACA_CAMION = 8230;
+        /// <summary>
+        /// Same id as ID_PREGUNTA_CONTENEDOR_PLATANO_PLASTICO_CONTROL_STICKER, so it appears twice
+        /// in LISTA_PREGUNTAS_SIN_ESPACIO.
+        /// </summary>
+        public static long ID_PREGUNTA_CONTENEDOR_PLATANO_PLASTICO_PATIO_NAVIERA = 8197;
+
+        #endregion
+
+        //ID Preguntas Embarque Banano
+        public const long ID_FORMULARIO_EMBARQUE_BANANO = 20;
+
+        #region ID Preguntas Embarque Banano
+        public const long ID_PREGUNTA_EMBARQUE_NUMCONTENEDOR = 1383;
+        public const long ID_PREGUNTA_EMBARQUE_UNIDADES_INSPECCIONADAS = 8362;
+        public const long ID_PREGUNTA_EMBARQUE_TOTAL_DEFECTOS = 8389;
+        public const long ID_PREGUNTA_EMBARQUE_PRODUCTO = 8404;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_NETO_FRUTA = 8348;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO = 8349;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C1 = 1729;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C2 = 1730;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C3 = 1731;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C4 = 1732;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C5 = 1733;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C6 = 1734;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C7 = 1735;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C8 = 1736;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C9 = 1737;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C10 = 1738;
+        public static long ID_PREGUNTA_EMBARQUE_PESO_BRUTO_PROM = 8350;
+        public static long ID_PREGUNTA_EMBARQUE_LARGO_DEDOS_PROM = 8392;
+        public static long ID_PREGUNTA_EMBARQUE_NRO_CLUSTER_CAJA_PROM = 8393;
+        public static long ID_PREGUNTA_EMBARQUE_NRO_DEDOS_MANO_PROM = 8396;
+        public static long ID_PREGUNTA_EMBARQUE_PH1 = 1741;
+        public static long ID_PREGUNTA_EMBARQUE_PH2 = 1742;
+        public static long ID_PREGUNTA_EMBARQUE_PH3 = 1743;
+        public static long ID_PREGUNTA_EMBARQUE_PH4 = 1744;
+        public static long ID_PREGUNTA_EMBARQUE_PH5 = 1745;
+        public static long ID_PREGUNTA_EMBARQUE_PH_PROM = 8352;
+        public static long ID_PREGUNTA_EMBARQUE_NRO_DEDOS_CLUSTER_PROM = 8394;
+        public static long ID_PREGUNTA_EMBARQUE_MANOS_PROM_CAJA = 8395;
+        public static long ID_PREGUNTA_EMBARQUE_CELULAR = 8329;
+        public static long ID_PREGUNTA_EMBARQUE_CEDULA = 8328;
+        public static long ID_PREGUNTA_EMBARQUE_CAJAS_AUDITADAS = 8361;
+        public static long ID_PREGUNTA_EMBARQUE_CAJAS_PROCESADAS_DESPACHADAS = 8330;
+        public static long ID_PREGUNTA_EMBARQUE_CAJAS_4_MANOS = 8397;
+        public static long ID_PREGUNTA_EMBARQUE_CAJAS_5_MANOS = 8398;
+        public static long ID_PREGUNTA_EMBARQUE_CAJAS_6_MANOS = 8399;
+        public static long ID_PREGUNTA_EMBARQUE_OBSERVACIONES = 8405;
+        public static long ID_PREGUNTA_EMBARQUE_TRUST_CONTROL = 8649;
+        public static long ID_PREGUNTA_EMBARQUE_DEDOS_TOTALES_CAJAS_AUDITADAS = 8648;
+        public static long ID_PREGUNTA_EMBARQUE_CALIDAD = 8390;
+        public static long ID_PREGUNTA_EMBARQUE_CALIDAD_MANUAL = 8696;
+        public static long ID_PREGUNTA_EMBARQUE_BALANZA = 8343;
+        public static long ID_PREGUNTA_EMBARQUE_TIPO_DE_BALANZA = 8344;
+        public static long ID_PREGUNTA_EMBARQUE_BALANZA_REPESA = 8345;
+        public static long ID_PREGUNTA_EMBARQUE_TIPO_DE_BALANZA_REPESA = 8346;
+        public static long ID_PREGUNTA_EMBARQUE_TIPO_DE_BALANZA_REPESA_UBICACION = 8347;
+        public static long ID_PREGUNTA_EMBARQUE_PORCENTAJE_4_MANOS = 8401;
+        public static long ID_PREGUNTA_EMBARQUE_PORCENTAJE_5_MANOS = 8402;
+        public static long ID_PREGUNTA_EMBARQUE_PORCENTAJE_6_MANOS = 8403;
+        public static long ID_PREGUNTA_ACOPIO_OBSERVACIONES = 9032;
+        public static long ID_PREGUNTA_ACOPIO2_OBSERVACIONES = 9033;
+
+        /// <summary>
+        /// Same id as ID_PREGUNTA_CONTENEDOR_BANANO_CODIGO_OI.
+        /// </summary>
+        public const long ID_PREGUNTA_EMBARQUE_CODIGO_OI = 1359;
+        public const long ID_PREGUNTA_EMBARQUE_INSPECTOR = 8307;
+        public const long ID_PREGUNTA_EMBARQUE_EXPORTADORA_SOLICITANTE = 8308;
+        public const long ID_PREGUNTA_EMBARQUE_EXPORTADORA_PROCESADA = 8309;
+        public const long ID_PREGUNTA_EMBARQUE_TIPO_PRESENTACION = 8339;
+        public const long ID_PREGUNTA_EMBARQUE_CODIGO_PRODUCTOR = 8313;
+        public const long ID_PREGUNTA_EMBARQUE_PRODUCTOR = 8310;
+        public const long ID_PREGUNTA_EMBARQUE_FECHA = 8318;
+        public const long ID_PREGUNTA_EMBARQUE_SEMANA = 8319;
+        public const long ID_PREGUNTA_EMBARQUE_NUMERO_VIAJE = 1381;
+        public const long ID_PREGUNTA_EMBARQUE_TARJA = 8326;
+        public const long ID_PREGUNTA_EMBARQUE_PLACA_CAMION = 8324;
+        public const long ID_PREGUNTA_EMBARQUE_NRO_OC = 8322;
+        public const long ID_PREGUNTA_ACOPIO_NRO_OC = 9042;
+        public const long ID_PREGUNTA_NUMERO_DEDOS_POR_CAJA = 8670;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_SC = 8364;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_YB = 8365;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_RR = 8366;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_SR = 8367;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_BR = 8368;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_NI = 8369;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_MF = 8370;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_CT = 8371;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_PS = 8372;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_TS = 8373;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_UG = 8374;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_OG = 8375;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_LS = 8376;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_BM = 8377;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_WI = 8378;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_SK = 8379;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_RE = 8380;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_FL = 8381;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_DP = 8382;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_SRE = 8383;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_BRE = 8384;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_NIE = 8385;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_MFE = 8386;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_SRF = 8387;
+        public const long ID_PREGUNTA_EMBARQUE_DEFECTO_OTROS = 8388;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION1 = 1785;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION2 = 1786;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION3 = 1787;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION4 = 1788;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION5 = 1789;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION6 = 1790;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION7 = 1791;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION8 = 1792;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION9 = 1793;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION10 = 1794;
+        public const long ID_PREGUNTA_EMBARQUE_CALIBRACION_PROM = 8391;
+
+        #endregion
+
+        //ID Preguntas Gancho
+        public const long ID_FORMULARIO_GANCHOS = 21;
+
+        #region ID Preguntas Ganchos
+
+        public const long ID_PREGUNTA_GANCHOS_INSPECTOR = 8406;
+        public const long ID_PREGUNTA_GANCHOS_EXPORTADORA_SOLICITANTE = 8407;
+        public const long ID_PREGUNTA_GANCHOS_EXPORTADORA_PROCESADA = 8408;
+        public const long ID_PREGUNTA_GANCHOS_PRODUCTOR = 8409;
+        public const long ID_PREGUNTA_GANCHOS_CODIGO_PRODUCTOR = 8412;
+        public const long ID_PREGUNTA_GANCHOS_PRODUCTO = 8452;
+        public const long ID_PREGUNTA_GANCHOS_LAVADO_RACIMO = 8418;
+        public const long ID_PREGUNTA_GANCHOS_FECHA = 8416;
+        public const long ID_PREGUNTA_GANCHOS_SEMANA = 8417;
+        public const long ID_PREGUNTA_GANCHOS_MUTANTES = 8421;
+        public const long ID_PREGUNTA_GANCHOS_OTROS = 8441;
+        public const long ID_PREGUNTA_GANCHOS_TOTAL_DEFECTOS = 8442;
+        public const long ID_PREGUNTA_GANCHOS_OBSERVACIONES = 8451;
+        public const long ID_PREGUNTA_GANCHOS_CALIBRACION8 = 8456;
+        public const long ID_PREGUNTA_GANCHOS_CALIBRACION9 = 8460;
+        public const long ID_PREGUNTA_GANCHOS_CALIBRACION10 = 8464;
+        public const long ID_PREGUNTA_GANCHOS_CALIBRACION11 = 8468;
+        public const long ID_PREGUNTA_GANCHOS_CALIBRACION12 = 8472;
+        public const long ID_PREGUNTA_GANCHOS_CALIBRACION13 = 8476;
+        public const long ID_PREGUNTA_GANCHOS_CALIBRACION14 = 8480;
+        public const long ID_PREGUNTA_GANCHOS_RATIO = 8445;
+        public const long ID_PREGUNTA_GANCHOS_PORCENTAJE_RECHAZO = 8450;
+        public const long ID_PREGUNTA_GANCHOS_CAJAS_PROCESADAS = 8448;
+        public const long ID_PREGUNTA_GANCHOS_CORTADOS_TOTAL = 8444;
+        public const long ID_PREGUNTA_GANCHOS_PROCESADOS_TOTAL = 8447;
+        public const long ID_PREGUNTA_GANCHOS_CALIBRACION_PROM = 8449;
+
+        #endregion
+
+        //Formulario Vacios
+        public const long ID_FORMULARIO_VACIOS = 22;
+
+        #region ID Preguntas Vacios
+        public const long ID_PREGUNTA_VACIOS_NUMCONTENEDOR = 8482;
+        public const long ID_PREGUNTA_VACIOS_SEMANA = 8481;
+        public const long ID_PREGUNTA_VACIOS_FECHA_INSPECCION = 8483;
+        public const long ID_PREGUNTA_VACIOS_PLACA_CAMION = 8495;
+        public const long ID_PREGUNTA_VACIOS_CEDULA_CHOFER = 8575;
+        public const long ID_PREGUNTA_VACIONS_CELULAR_CHOFER = 8576;
+        public const long ID_PREGUNTA_VACIOS_SELLO_PATIO_PUERTA = 8549;
+        public const long ID_PREGUNTA_VACIOS_NUM_CANDADO_SATELITAL = 8671;
+        public const long ID_PREGUNTA_VACIOS_SELLO_CANDADO_SATELITAL = 8550;
+        public const long ID_PREGUNTA_VACIOS_SELLO_EVDARIA_PUERTA = 8551;
+        public const long ID_PREGUNTA_VACIOS_OTROS_SELLOS = 8552;
+        public const long ID_PREGUNTA_VACIOS_ADHESIVOS_SEGURIDAD_EVDARIA = 8553;
+        public const long ID_PREGUNTA_VACIOS_ADHESIVOS_SEGURIDAD_NAVIERA = 8555;
+        public const long ID_PREGUNTA_VACIOS_ADHESIVOS_ADHESIVO_SEGURIDAD_PATIO = 8556;
+        public const long ID_PREGUNTA_VACIOS_SELLO_PATIO_PANEL_ELECTRICO = 8557;
+        public const long ID_PREGUNTA_VACIOS_SERIE_FUNDA_SELLO_NAVIERO = 8558;
+        public const long ID_PREGUNTA_VACIOS_TRUST_CONTROL = 1983;
+        public const long ID_PREGUNTA_VACIOS_TRUST_CONTROL_CANDADO_GPS = 1984;
+        public const long ID_PREGUNTA_VACIOS_CABLE_TRUST_CONTROL = 1985;
+        public const long ID_PREGUNTA_VACIOS_AGENCIA_NAVIERA = 1986;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_PUERTA_IZQ_EXT = 8508;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_PUERTA_IZQ_EXT = 8509;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_PUERTA_IZQ_INT = 8511;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_PUERTA_IZQ_INT = 8512;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_PUERTA_DER_EXT = 8514;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_PUERTA_DER_EXT = 8515;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_PUERTA_DER_INT = 8517;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_PUERTA_DER_INT = 8518;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_LADO_IZQ_EXT = 8520;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_LADO_IZQ_EXT = 8521;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_LADO_IZQ_INT = 8523;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_LADO_IZQ_INT = 8524;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_LADO_DER_EXT = 8526;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_LADO_DER_EXT = 8527;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_LADO_DER_INT = 8529;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_LADO_DER_INT = 8530;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_FRONTAL = 8532;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_FRONTAL = 8533;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_PISO_EXT = 8535;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_PISO_EXT = 8536;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_PISO_INT = 8538;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_PISO_INT = 8539;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_TECHO_EXT = 8541;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_TECHO_EXT = 8542;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_TECHO_INT = 8544;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_TECHO_INT = 8545;
+        public const long ID_PREGUNTA_VACIOS_CANTIDAD_FONDO_INT = 8547;
+        public const long ID_PREGUNTA_VACIOS_MEDIDAS_FONDO_INT = 8548;
+        public const long ID_PREGUNTA_VACIOS_TERMOGRAFO_PROPORCIONADO_POR = 8664;
+        public const long ID_PREGUNTA_VACIOS_TIPO_TERMOGRAFO = 2101;
+        public const long ID_PREGUNTA_VACIOS_NRO_TERMOGRAFO_1 = 8665;
+        public const long ID_PREGUNTA_VACIOS_NRO_TERMOGRAFO_2 = 8666;
+        #endregion
+
+        //Formulario Checkpoint Vacios
+        public const long ID_FORMULARIO_CHECKPOINT_VACIOS = 23;
+
+        #region ID Preguntas Checkpoint Vacios
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_SEMANA = 8559;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_NRO_CONTENEDOR = 8562;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_BOOKING = 8565;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_ADHESIVO_SEGURIDAD_NAVIERA = 8569;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_ADHESIVO_SEGURIDAD_PATIO = 8570;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_ADHESIVO_SELLO_DEL_PATIO_PANEL_ELECTRICO = 8571;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_ADHESIVO_SELLO_DEL_PATIO_PUERTA = 8572;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_SELLO_EVDARIA = 8578;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_SELLO_CANDADO_SATELITAL = 8579;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_NRO_CANDADO_SATELITAL = 8580;
+        public const long ID_PREGUNTA_NUM_CANDADO_SATELITAL = 8021;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_CELULAR = 2012;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_CEDULA = 2011;
+        public const long ID_PREGUNTA_CHECKPOINT_VACIOS_PLACA_CAMION = 8577;
+        #endregion
+
+        //Formulario Checkpoint Lleno
+        public const long ID_FORMULARIO_CHECKPOINT_FULL = 24;
+
+        #region ID Preguntas Checkpoint Lleno
+
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_SEMANA = 8582;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_NRO_CONTENEDOR = 8585;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_TRUST_CONTROL = 8586;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_TRUST_CONTROL_CANDADO_GPS = 8587;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_CABLE_TRUST_CONTROL = 8588;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_AGENCIA_NAVIERA = 8589;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_ADHESIVO_SEGURIDAD_NAVIERA = 8590;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_ADHESIVO_SEGURIDAD_PATIO = 8591;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_ADHESIVO_SELLO_DEL_PATIO_PANEL_ELECTRICO = 8592;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_ADHESIVO_SELLO_DEL_PATIO_PUERTA = 8593;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_SELLO_EVDARIA = 8594;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_SELLO_CANDADO_SATELITAL = 8595;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_NRO_CANDADO_SATELITAL = 8596;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_CEDULA = 8599;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_CELULAR = 8600;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_PLACA_CAMION = 8601;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_CABLE_NAVIERA = 8679;
+        public const long ID_PREGUNTA_CHECKPOINT_FULL_STICKER_NAVIERA = 8680;
+        #endregion
+
+        //Formulario Checkpoint Campo
+        public const long ID_FORMULARIO_CHECKPOINT_CAMPO = 25;
+
+        #region ID Preguntas Checkpoint Campo
+
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_SEMANA = 8603;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_CONTENEDOR = 8606;
+        public static long ID_PREGUNTA_CHECKPOINT_CAMPO_TERMOGRAFO_PROPORCIONADO_POR = 8653;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL = 8612;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL_STICKER = 8613;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_PLASTICO_PATIO_NAVIERA = 8614;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_CANDADO_SATELITAL = 8615;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL_CANDADO_GPS = 8616;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_OTROS = 8617;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_NAVIERA_VENTILADOR = 8618;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_PATIO_VENTOLERA_EXTERNA1 = 8619;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_PATIO_VENTOLERA_EXTERNA2 = 8620;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_PATIO_VENTOLERA_EXTERNA3 = 8621;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_NUMERO_SERIE_FUNDA = 8622;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_CODIGO_SELLO_CABLE_PATIO_PANEL_ELECTRICO = 8623;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_CODIGO_SELLO_PLASTICO_PATIO_PANEL_ELECTRICO = 8624;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL_ = 8625;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL_CANDADO_GPS_ = 8626;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_CABLE_TRUST_CONTROL = 8627;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_AGENCIA_NAVIERA = 8628;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_CABLE_NAVIERA = 8629;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_CABLE_EXPORTADORA = 8630;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_NAVIERA = 8631;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_EXPORTADORA = 8632;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_TRUST_CONTROL = 8633;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_CEDULA = 8636;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_CELULAR = 8637;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_PLACA_CAMION = 8638;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_TIPO_TERMOGRAFO = 8654;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_TERMOGRAFO_1 = 8655;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_HORA_ENCENDIDO_TERMOGRAFO_1 = 8656;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_UBICACION_TERMOGRAFO_1 = 8657;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_TERMOGRAFO_2 = 8658;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_HORA_ENCENDIDO_TERMOGRAFO2 = 8659;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_UBICACION_TERMOGRAFO_2 = 8660;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_FILTRO_PROPORCIONADO_POR = 8661;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_TIPO_FILTRO = 8662;
+        public const long ID_PREGUNTA_CHECKPOINT_CAMPO_CANT_FILTROS = 8663;
+        #endregion
+
+        #region ID Preguntas Varias
+        /// <summary>
+        /// Ids of questions whose answers are checked for having no spaces. The arrays here are
+        /// public and writable, and a change made by any caller affects every form. Membership
+        /// tests compare by value, so a duplicate id does no harm.
+        /// </summary>
+        public static long[] LISTA_PREGUNTAS_SIN_ESPACIO { get; set; } = new long[]
+        {9060, 9063, 9064, 9067, 9068, 9070, 9073, 9074, 9077, 9078, 9081, 9082, 9085, 9086, 9089, 9090, 9093, 9094, 9097, 9098, 9101, 9102, 9105,
+        ID_PREGUNTA_CONTENEDOR_BANANO_BOOKING, ID_PREGUNTA_CONTENEDOR_BANANO_DAE, ID_PREGUNTA_CONTENEDOR_BANANO_NUMERO_VIAJE, ID_PREGUNTA_CONTENEDOR_BANANO_SELLO_TRUST_CONTROL, ID_PREGUNTA_CONTENEDOR_BANANO_TRUST_CONTROL_STICKER, ID_PREGUNTA_CONTENEDOR_BANANO_PLASTICO_CONTROL_STICKER, ID_PREGUNTA_CONTENEDOR_BANANO_CANDADO_SATELITAL, ID_PREGUNTA_CONTENEDOR_BANANO_SELLO_TRUST_CONTROL_CANDADO, ID_PREGUNTA_CONTENEDOR_BANANO_OTROS, ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_NAVIERA_VENTILADOR, ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_PATIO_VENTOLERA_1, ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_PATIO_VENTOLERA_2, ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_PATIO_VENTOLERA_3, ID_PREGUNTA_CONTENEDOR_BANANO_NUMERO_SERIE_DE_FUNDA, ID_PREGUNTA_CONTENEDOR_BANANO_CODIGO_SELLO_CABLE_PATIO_PANEL_ELECTRICO, ID_PREGUNTA_CONTENEDOR_BANANO_CODIGO_SELLO_PLASTICO_PATIO_PANEL_ELECTRICO, ID_PREGUNTA_CONTENEDOR_BANANO_TRUST_CONTROL, ID_PREGUNTA_CONTENEDOR_BANANO_TRUST_CONTROL_CANDADO_GPS, ID_PREGUNTA_CONTENEDOR_BANANO_AGENCIA_NAVIERA, ID_PREGUNTA_CONTENEDOR_BANANO_CABLE_NAVIERA, ID_PREGUNTA_CONTENEDOR_BANANO_CABLE_EXPORTADORA, ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_NAVIERA, ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_EXPORTADORA, ID_PREGUNTA_CONTENEDOR_BANANO_STICKER_TRUST_CONTROL, ID_PREGUNTA_CONTENEDOR_BANANO_TARJA, ID_PREGUNTA_CONTENEDOR_BANANO_PLACA_CAMION, ID_PREGUNTA_CONTENEDOR_BANANO_NRO_TERMOGRAFO_1, ID_PREGUNTA_CONTENEDOR_BANANO_NRO_TERMOGRAFO_2, ID_PREGUNTA_CONTENEDOR_BANANO_NRO_OC, ID_PREGUNTA_CONTENEDOR_BANANO_CODIGO_PRODUCTOR, ID_PREGUNTA_CONTENEDOR_BANANO_CABLE_TRUST_CONTROL, ID_PREGUNTA_CONTENEDOR_BANANO_EXPORTADORA_1, ID_PREGUNTA_CONTENEDOR_BANANO_EXPORTADORA_2, ID_PREGUNTA_CONTENEDOR_BANANO_SELLOS_OTROS, ID_PREGUNTA_CONTENEDOR_PLATANO_BOOKING, ID_PREGUNTA_CONTENEDOR_PLATANO_DAE, ID_PREGUNTA_CONTENEDOR_PLATANO_NUMERO_VIAJE, ID_PREGUNTA_CONTENEDOR_PLATANO_SELLO_TRUST_CONTROL, ID_PREGUNTA_CONTENEDOR_PLATANO_TRUST_CONTROL_STICKER, ID_PREGUNTA_CONTENEDOR_PLATANO_PLASTICO_CONTROL_STICKER, ID_PREGUNTA_CONTENEDOR_PLATANO_CANDADO_SATELITAL, ID_PREGUNTA_CONTENEDOR_PLATANO_SELLO_TRUST_CONTROL_CANDADO, ID_PREGUNTA_CONTENEDOR_PLATANO_OTROS, ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_NAVIERA_VENTILADOR, ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_PATIO_VENTOLERA_1, ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_PATIO_VENTOLERA_2, ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_PATIO_VENTOLERA_3, ID_PREGUNTA_CONTENEDOR_PLATANO_NUMERO_SERIE_DE_FUNDA, ID_PREGUNTA_CONTENEDOR_PLATANO_CODIGO_SELLO_CABLE_PATIO_PANEL_ELECTRICO, ID_PREGUNTA_CONTENEDOR_PLATANO_CODIGO_SELLO_PLASTICO_PATIO_PANEL_ELECTRICO, ID_PREGUNTA_CONTENEDOR_PLATANO_TRUST_CONTROL, ID_PREGUNTA_CONTENEDOR_PLATANO_TRUST_CONTROL_CANDADO_GPS, ID_PREGUNTA_CONTENEDOR_PLATANO_AGENCIA_NAVIERA, ID_PREGUNTA_CONTENEDOR_PLATANO_CABLE_NAVIERA, ID_PREGUNTA_CONTENEDOR_PLATANO_CABLE_EXPORTADORA, ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_NAVIERA, ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_EXPORTADORA, ID_PREGUNTA_CONTENEDOR_PLATANO_STICKER_TRUST_CONTROL, ID_PREGUNTA_CONTENEDOR_PLATANO_TARJA, ID_PREGUNTA_CONTENEDOR_PLATANO_PLACA_CAMION, ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_TERMOGRAFO_1, ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_TERMOGRAFO_2, ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_OC, ID_PREGUNTA_CONTENEDOR_PLATANO_CODIGO_PRODUCTOR, ID_PREGUNTA_CONTENEDOR_PLATANO_CABLE_TRUST_CONTROL, ID_PREGUNTA_CONTENEDOR_PLATANO_EXPORTADORA_1, ID_PREGUNTA_CONTENEDOR_PLATANO_EXPORTADORA_2, ID_PREGUNTA_CONTENEDOR_PLATANO_SELLOS_OTROS, ID_PREGUNTA_CONTENEDOR_PLATANO_PLASTICO_PATIO_NAVIERA, ID_PREGUNTA_EMBARQUE_NUMERO_VIAJE, ID_PREGUNTA_EMBARQUE_TARJA, ID_PREGUNTA_EMBARQUE_PLACA_CAMION, ID_PREGUNTA_EMBARQUE_NRO_OC, ID_PREGUNTA_EMBARQUE_CODIGO_PRODUCTOR, ID_PREGUNTA_EMBARQUE_TRUST_CONTROL, ID_PREGUNTA_VACIOS_SELLO_PATIO_PUERTA, ID_PREGUNTA_VACIOS_NUM_CANDADO_SATELITAL, ID_PREGUNTA_VACIOS_SELLO_CANDADO_SATELITAL, ID_PREGUNTA_VACIOS_SELLO_EVDARIA_PUERTA, ID_PREGUNTA_VACIOS_OTROS_SELLOS, ID_PREGUNTA_VACIOS_ADHESIVOS_SEGURIDAD_EVDARIA, ID_PREGUNTA_VACIOS_ADHESIVOS_SEGURIDAD_NAVIERA, ID_PREGUNTA_VACIOS_ADHESIVOS_ADHESIVO_SEGURIDAD_PATIO, ID_PREGUNTA_VACIOS_SELLO_PATIO_PANEL_ELECTRICO, ID_PREGUNTA_VACIOS_SERIE_FUNDA_SELLO_NAVIERO, ID_PREGUNTA_VACIOS_TRUST_CONTROL, ID_PREGUNTA_VACIOS_TRUST_CONTROL_CANDADO_GPS, ID_PREGUNTA_VACIOS_CABLE_TRUST_CONTROL, ID_PREGUNTA_VACIOS_AGENCIA_NAVIERA, ID_PREGUNTA_GANCHOS_CODIGO_PRODUCTOR, ID_PREGUNTA_NUM_CANDADO_SATELITAL, ID_PREGUNTA_CHECKPOINT_VACIOS_ADHESIVO_SEGURIDAD_NAVIERA, ID_PREGUNTA_CHECKPOINT_VACIOS_ADHESIVO_SEGURIDAD_PATIO, ID_PREGUNTA_CHECKPOINT_VACIOS_ADHESIVO_SELLO_DEL_PATIO_PANEL_ELECTRICO, ID_PREGUNTA_CHECKPOINT_VACIOS_ADHESIVO_SELLO_DEL_PATIO_PUERTA, ID_PREGUNTA_CHECKPOINT_VACIOS_SELLO_EVDARIA, ID_PREGUNTA_CHECKPOINT_VACIOS_SELLO_CANDADO_SATELITAL, ID_PREGUNTA_CHECKPOINT_VACIOS_NRO_CANDADO_SATELITAL, ID_PREGUNTA_CHECKPOINT_FULL_ADHESIVO_SEGURIDAD_NAVIERA, ID_PREGUNTA_CHECKPOINT_FULL_ADHESIVO_SEGURIDAD_PATIO, ID_PREGUNTA_CHECKPOINT_FULL_ADHESIVO_SELLO_DEL_PATIO_PANEL_ELECTRICO, ID_PREGUNTA_CHECKPOINT_FULL_ADHESIVO_SELLO_DEL_PATIO_PUERTA, ID_PREGUNTA_CHECKPOINT_FULL_TRUST_CONTROL, ID_PREGUNTA_CHECKPOINT_FULL_TRUST_CONTROL_CANDADO_GPS, ID_PREGUNTA_CHECKPOINT_FULL_CABLE_TRUST_CONTROL, ID_PREGUNTA_CHECKPOINT_FULL_AGENCIA_NAVIERA, ID_PREGUNTA_CHECKPOINT_FULL_SELLO_EVDARIA, ID_PREGUNTA_CHECKPOINT_FULL_SELLO_CANDADO_SATELITAL, ID_PREGUNTA_CHECKPOINT_FULL_NRO_CANDADO_SATELITAL, ID_PREGUNTA_VACIOS_NRO_TERMOGRAFO_1, ID_PREGUNTA_VACIOS_NRO_TERMOGRAFO_2, ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL, ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL_STICKER, ID_PREGUNTA_CHECKPOINT_CAMPO_PLASTICO_PATIO_NAVIERA, ID_PREGUNTA_CHECKPOINT_CAMPO_CANDADO_SATELITAL, ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL_CANDADO_GPS, ID_PREGUNTA_CHECKPOINT_CAMPO_OTROS, ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_NAVIERA_VENTILADOR, ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_PATIO_VENTOLERA_EXTERNA1, ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_PATIO_VENTOLERA_EXTERNA2, ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_PATIO_VENTOLERA_EXTERNA3, ID_PREGUNTA_CHECKPOINT_CAMPO_NUMERO_SERIE_FUNDA, ID_PREGUNTA_CHECKPOINT_CAMPO_CODIGO_SELLO_CABLE_PATIO_PANEL_ELECTRICO, ID_PREGUNTA_CHECKPOINT_CAMPO_CODIGO_SELLO_PLASTICO_PATIO_PANEL_ELECTRICO, ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL_, ID_PREGUNTA_CHECKPOINT_CAMPO_TRUST_CONTROL_CANDADO_GPS_, ID_PREGUNTA_CHECKPOINT_CAMPO_CABLE_TRUST_CONTROL, ID_PREGUNTA_CHECKPOINT_CAMPO_AGENCIA_NAVIERA, ID_PREGUNTA_CHECKPOINT_CAMPO_CABLE_NAVIERA, ID_PREGUNTA_CHECKPOINT_CAMPO_CABLE_EXPORTADORA, ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_NAVIERA, ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_EXPORTADORA, ID_PREGUNTA_CHECKPOINT_CAMPO_STICKER_TRUST_CONTROL, ID_PREGUNTA_VACIOS_PLACA_CAMION, ID_PREGUNTA_CHECKPOINT_VACIOS_PLACA_CAMION, ID_PREGUNTA_CHECKPOINT_FULL_PLACA_CAMION, ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_TERMOGRAFO_1, ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_TERMOGRAFO_2, ID_PREGUNTA_CHECKPOINT_VACIOS_BOOKING, ID_PREGUNTA_CHECKPOINT_FULL_CABLE_NAVIERA, ID_PREGUNTA_CHECKPOINT_FULL_STICKER_NAVIERA};
+
+        /// <summary>
+        /// Defect-count questions of the banana container, plantain container and shipment forms.
+        /// </summary>
+        public static long[] LISTA_PREGUNTAS_DEFECTOS { get; set; } = new long[]
+        {ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SC, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_YB, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_RR,
+        ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SR, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_BR, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_NI,
+        ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_MF, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_CT, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_PS,
+        ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_TS, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_UG, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_OG,
+        ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_LS, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_BM, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_WI,
+        ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SK, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_RE, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_FL,
+        ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_DP, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SRE, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_BRE,
+        ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_NIE, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_MFE, ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_SRF,
+        ID_PREGUNTA_CONTENEDOR_BANANO_DEFECTO_OTROS, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SC, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_YB,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_RR, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SR, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_BR,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_NI, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_MF, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_CT,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_PS, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_TS, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_UG,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_OG, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_LS, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_BM,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_WI, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SK, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_RE,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_FL, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_DP, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SRE,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_BRE, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_NIE, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_MFE,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_SRF, ID_PREGUNTA_CONTENEDOR_PLATANO_DEFECTO_OTROS, ID_PREGUNTA_EMBARQUE_DEFECTO_SC,
+        ID_PREGUNTA_EMBARQUE_DEFECTO_YB, ID_PREGUNTA_EMBARQUE_DEFECTO_RR, ID_PREGUNTA_EMBARQUE_DEFECTO_SR, ID_PREGUNTA_EMBARQUE_DEFECTO_BR,
+        ID_PREGUNTA_EMBARQUE_DEFECTO_NI, ID_PREGUNTA_EMBARQUE_DEFECTO_MF, ID_PREGUNTA_EMBARQUE_DEFECTO_CT, ID_PREGUNTA_EMBARQUE_DEFECTO_PS,
+        ID_PREGUNTA_EMBARQUE_DEFECTO_TS, ID_PREGUNTA_EMBARQUE_DEFECTO_UG, ID_PREGUNTA_EMBARQUE_DEFECTO_OG, ID_PREGUNTA_EMBARQUE_DEFECTO_LS,
+        ID_PREGUNTA_EMBARQUE_DEFECTO_BM, ID_PREGUNTA_EMBARQUE_DEFECTO_WI, ID_PREGUNTA_EMBARQUE_DEFECTO_SK, ID_PREGUNTA_EMBARQUE_DEFECTO_RE,
+        ID_PREGUNTA_EMBARQUE_DEFECTO_FL, ID_PREGUNTA_EMBARQUE_DEFECTO_DP, ID_PREGUNTA_EMBARQUE_DEFECTO_SRE, ID_PREGUNTA_EMBARQUE_DEFECTO_BRE,
+        ID_PREGUNTA_EMBARQUE_DEFECTO_NIE, ID_PREGUNTA_EMBARQUE_DEFECTO_MFE, ID_PREGUNTA_EMBARQUE_DEFECTO_SRF, ID_PREGUNTA_EMBARQUE_DEFECTO_OTROS};
+
+        /// <summary>
+        /// Calibration questions of every form that has them. The hook form starts at CALIBRACION8
+        /// because that is how its ids are named.
+        /// </summary>
+        public static long[] LISTA_PREGUNTAS_CALIBRACIONES = new long[] { ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION1, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION2,
+            ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION3, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION4, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION5,
+            ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION6, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION7, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION8,
+            ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION9, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION10, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION1,
+            ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION2, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION3, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION4,
+            ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION5, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION6, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION7,
+            ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION8, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION9, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION10,
+            ID_PREGUNTA_EMBARQUE_CALIBRACION1, ID_PREGUNTA_EMBARQUE_CALIBRACION2 ,ID_PREGUNTA_EMBARQUE_CALIBRACION3 ,ID_PREGUNTA_EMBARQUE_CALIBRACION4 ,
+            ID_PREGUNTA_EMBARQUE_CALIBRACION5 ,ID_PREGUNTA_EMBARQUE_CALIBRACION6 , ID_PREGUNTA_EMBARQUE_CALIBRACION7 ,ID_PREGUNTA_EMBARQUE_CALIBRACION8 ,
+            ID_PREGUNTA_EMBARQUE_CALIBRACION9 ,ID_PREGUNTA_EMBARQUE_CALIBRACION10 ,ID_PREGUNTA_GANCHOS_CALIBRACION8, ID_PREGUNTA_GANCHOS_CALIBRACION9,
+            ID_PREGUNTA_GANCHOS_CALIBRACION10, ID_PREGUNTA_GANCHOS_CALIBRACION11, ID_PREGUNTA_GANCHOS_CALIBRACION12, ID_PREGUNTA_GANCHOS_CALIBRACION13,
+            ID_PREGUNTA_GANCHOS_CALIBRACION14};
+
+        /// <summary>
+        /// Answers checked as two integer digits and two decimals, e.g. "18.50". Some ids also
+        /// appear in LISTA_PREGUNTAS_1ENTERO_2DECIMALES, so the order in which callers test these
+        /// lists decides which format applies.
+        /// </summary>
+        public static long[] LISTA_PREGUNTAS_2ENTEROS_2DECIMALES = new long[]
+        {ID_PREGUNTA_CONTENEDOR_BANANO_PESO_NETO_FRUTA, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C1, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C2,
+        ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C3, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C4, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C5, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C6,
+        ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C7, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C8, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C9, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C10,
+        ID_PREGUNTA_CONTENEDOR_BANANO_NRO_CLUSTER_CAJA_PROM, ID_PREGUNTA_CONTENEDOR_BANANO_NRO_DEDOS_MANO_PROM,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_NETO_FRUTA, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C1, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C2,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C3, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C4, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C5, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C6,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C7, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C8, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C9, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C10,
+        ID_PREGUNTA_EMBARQUE_PESO_NETO_FRUTA, ID_PREGUNTA_EMBARQUE_PESO_BRUTO, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C1, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C2, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C3, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C4, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C5, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C6,
+        ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C7, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C8, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C9, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C10, ID_PREGUNTA_EMBARQUE_NRO_CLUSTER_CAJA_PROM, ID_PREGUNTA_EMBARQUE_NRO_DEDOS_MANO_PROM,
+        ID_PREGUNTA_CONTENEDOR_BANANO_LARGO_DEDOS_PROM, ID_PREGUNTA_CONTENEDOR_PLATANO_LARGO_DEDOS_PROM, ID_PREGUNTA_EMBARQUE_LARGO_DEDOS_PROM, ID_PREGUNTA_PESO_NETO_ORDEN_CORTE, ID_PREGUNTA_PESO_BRUTO_ORDEN_CORTE, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_CORTE, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_NETO_CORTE};
+
+        /// <summary>
+        /// pH readings checked as one integer digit and one decimal, e.g. "5.8".
+        /// </summary>
+        public static long[] LISTA_PREGUNTAS_1ENTERO_1DECIMAL = new long[] { ID_PREGUNTA_CONTENEDOR_BANANO_PH1, ID_PREGUNTA_CONTENEDOR_BANANO_PH2, ID_PREGUNTA_CONTENEDOR_BANANO_PH3, ID_PREGUNTA_CONTENEDOR_BANANO_PH4, ID_PREGUNTA_CONTENEDOR_BANANO_PH5,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_PH1, ID_PREGUNTA_CONTENEDOR_PLATANO_PH2, ID_PREGUNTA_CONTENEDOR_PLATANO_PH3, ID_PREGUNTA_CONTENEDOR_PLATANO_PH4, ID_PREGUNTA_CONTENEDOR_PLATANO_PH5,
+        ID_PREGUNTA_EMBARQUE_PH1, ID_PREGUNTA_EMBARQUE_PH2, ID_PREGUNTA_EMBARQUE_PH3, ID_PREGUNTA_EMBARQUE_PH4, ID_PREGUNTA_EMBARQUE_PH5
+        };
+
+        /// <summary>
+        /// Checked as one integer digit and two decimals, e.g. "4.25".
+        /// </summary>
+        public static long[] LISTA_PREGUNTAS_1ENTERO_2DECIMALES = new long[] {ID_PREGUNTA_CONTENEDOR_BANANO_NRO_DEDOS_CLUSTER_PROM, ID_PREGUNTA_CONTENEDOR_BANANO_MANOS_PROM_CAJA,
+        ID_PREGUNTA_CONTENEDOR_BANANO_LARGO_DEDOS_PROM, ID_PREGUNTA_CONTENEDOR_PLATANO_LARGO_DEDOS_PROM, ID_PREGUNTA_CONTENEDOR_PLATANO_MANOS_PROM_CAJA, ID_PREGUNTA_EMBARQUE_LARGO_DEDOS_PROM,
+        ID_PREGUNTA_EMBARQUE_NRO_DEDOS_CLUSTER_PROM, ID_PREGUNTA_EMBARQUE_MANOS_PROM_CAJA};
+
+        /// <summary>
+        /// Phone and ID-card questions checked for exactly 10 characters.
+        /// </summary>
+        public static long[] LISTA_PREGUNTAS_10_CARACTERES = new long[]
+        {ID_PREGUNTA_CONTENEDOR_BANANO_CELULAR, ID_PREGUNTA_CONTENEDOR_BANANO_CEDULA, ID_PREGUNTA_CONTENEDOR_PLATANO_CELULAR, ID_PREGUNTA_CONTENEDOR_PLATANO_CEDULA,
+        ID_PREGUNTA_EMBARQUE_CELULAR, ID_PREGUNTA_EMBARQUE_CEDULA, ID_PREGUNTA_VACIONS_CELULAR_CHOFER, ID_PREGUNTA_VACIOS_CEDULA_CHOFER, ID_PREGUNTA_CHECKPOINT_VACIOS_CELULAR, ID_PREGUNTA_CHECKPOINT_VACIOS_CEDULA,
+        ID_PREGUNTA_CHECKPOINT_FULL_CELULAR, ID_PREGUNTA_CHECKPOINT_FULL_CEDULA, ID_PREGUNTA_CHECKPOINT_CAMPO_CELULAR, ID_PREGUNTA_CHECKPOINT_CAMPO_CEDULA
+        };
+
+        public static long[] LISTA_CAJAS_MANOS_VALIDACIONES = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_4_MANOS, ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_5_MANOS, ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_6_MANOS,
+          ID_PREGUNTA_EMBARQUE_CAJAS_4_MANOS, ID_PREGUNTA_EMBARQUE_CAJAS_5_MANOS, ID_PREGUNTA_EMBARQUE_CAJAS_6_MANOS };
+
+        /// <summary>
+        /// Questions checked with ValidarCodigoContenedor. The shipment container number isn't in
+        /// this list.
+        /// </summary>
+        public static long[] LISTA_VALIDACIONES_ALGORITMO_NRO_CONTENEDOR = new long [] {ID_PREGUNTA_CONTENEDOR_BANANO_NUMCONTENEDOR, ID_PREGUNTA_CONTENEDOR_PLATANO_NUMCONTENEDOR,
+    ID_PREGUNTA_VACIOS_NUMCONTENEDOR, ID_PREGUNTA_CHECKPOINT_VACIOS_NRO_CONTENEDOR, ID_PREGUNTA_CHECKPOINT_FULL_NRO_CONTENEDOR, ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_CONTENEDOR};
+
+        /// <summary>
+        /// Free-text questions that go through ValidateObservaciones.
+        /// </summary>
+        public static long[] LISTA_PREGUNTAS_OBSERVACIONES = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_OBSERVACIONES, ID_PREGUNTA_CONTENEDOR_PLATANO_OBSERVACIONES, ID_PREGUNTA_EMBARQUE_OBSERVACIONES, ID_PREGUNTA_ACOPIO_OBSERVACIONES, ID_PREGUNTA_ACOPIO2_OBSERVACIONES };
+
+        public static long[] LISTA_VALIDACIONES_NRO_VIAJE = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_NUMERO_VIAJE, ID_PREGUNTA_CONTENEDOR_PLATANO_NUMERO_VIAJE, ID_PREGUNTA_EMBARQUE_NUMERO_VIAJE };
+
+        /// <summary>
+        /// Truck plate questions checked with ValidarPlacaCamion. The field checkpoint plate isn't
+        /// in this list.
+        /// </summary>
+        public static long[] LISTA_VALIDACIONES_PLACA_CAMION = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_PLACA_CAMION, ID_PREGUNTA_CONTENEDOR_PLATANO_PLACA_CAMION, ID_PREGUNTA_EMBARQUE_PLACA_CAMION, ID_PREGUNTA_VACIOS_PLACA_CAMION, ID_PREGUNTA_CHECKPOINT_VACIOS_PLACA_CAMION, ID_PREGUNTA_CHECKPOINT_FULL_PLACA_CAMION };
+
+        public static long[] LISTA_NRO_OC = new long[]
+        {ID_PREGUNTA_CONTENEDOR_BANANO_NRO_OC, ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_OC, ID_PREGUNTA_EMBARQUE_NRO_OC, ID_PREGUNTA_ACOPIO_NRO_OC  };
+
+        public static long[] LISTA_VALIDACIONES_DESTINO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_DESTINO, ID_PREGUNTA_CONTENEDOR_PLATANO_DESTINO};
+
+        public static long[] LISTA_GANCHOS_VALIDACION_CALIBRACION = new long[]
+        { ID_PREGUNTA_GANCHOS_CALIBRACION8, ID_PREGUNTA_GANCHOS_CALIBRACION9, ID_PREGUNTA_GANCHOS_CALIBRACION10,
+        ID_PREGUNTA_GANCHOS_CALIBRACION11, ID_PREGUNTA_GANCHOS_CALIBRACION12, ID_PREGUNTA_GANCHOS_CALIBRACION13, ID_PREGUNTA_GANCHOS_CALIBRACION14};
+
+        public static long[] LISTA_VALIDACION_CAJAS_PROCESADAS = new long[]
+        { ID_PREGUNTA_EMBARQUE_CAJAS_PROCESADAS_DESPACHADAS, ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_PROCESADAS_DESPACHADAS, ID_PREGUNTA_CONTENEDOR_PLATANO_CAJAS_PROCESADAS_DESPACHADAS};
+
+        public static long[] LISTA_VALIDACION_CAJAS_AUDITADAS = new long[]
+        { ID_PREGUNTA_CONTENEDOR_PLATANO_CAJAS_AUDITADAS, ID_PREGUNTA_EMBARQUE_CAJAS_AUDITADAS, ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_AUDITADAS };
+
+        public static long[] LISTA_VALIDACION_UNIDADES_INSPECCIONADAS = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_UNIDADES_INSPECCIONADAS, ID_PREGUNTA_CONTENEDOR_PLATANO_UNIDADES_INSPECCIONADAS, ID_PREGUNTA_EMBARQUE_UNIDADES_INSPECCIONADAS};
+
+        public static long[] LISTA_VALIDACION_LARGO_DEDOS_PROM = new long[]
+        { ID_PREGUNTA_EMBARQUE_LARGO_DEDOS_PROM, ID_PREGUNTA_CONTENEDOR_BANANO_LARGO_DEDOS_PROM, ID_PREGUNTA_CONTENEDOR_PLATANO_LARGO_DEDOS_PROM};
+
+        public static long[] LISTA_VALIDACION_NRO_CLUSTER_CAJA_PROM = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_NRO_CLUSTER_CAJA_PROM, ID_PREGUNTA_EMBARQUE_NRO_CLUSTER_CAJA_PROM };
+
+        public static long[] LISTA_VALIDACION_DEDOS_CLUSTER_PROM = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_NRO_DEDOS_CLUSTER_PROM, ID_PREGUNTA_EMBARQUE_NRO_DEDOS_CLUSTER_PROM};
+
+        public static long[] LIST_VALIDACION_MANOS_PROM_CAJA = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_MANOS_PROM_CAJA, ID_PREGUNTA_EMBARQUE_MANOS_PROM_CAJA, ID_PREGUNTA_CONTENEDOR_PLATANO_MANOS_PROM_CAJA};
+
+        public static long[] LIST_VALIDACION_NRO_DEDOS_MANO_PROM = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_NRO_DEDOS_MANO_PROM, ID_PREGUNTA_EMBARQUE_NRO_DEDOS_MANO_PROM};
+
+        /// <summary>
+        /// The termograph questions of the banana container form, grouped so they can be handled
+        /// together. The *2 lists below hold only the second termograph's questions.
+        /// </summary>
+        public static long[] LIST_VALIDACION_BANANO_TERMOGRAFOS_BLOQUEO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_TIPO_TERMOGRAFO, ID_PREGUNTA_CONTENEDOR_BANANO_NRO_TERMOGRAFO_1, ID_PREGUNTA_CONTENEDOR_BANANO_HORA_ENCENDIDO_TERMOGRAFO_1, ID_PREGUNTA_CONTENEDOR_BANANO_UBICACION_TERMOGRAFO_1, ID_PREGUNTA_CONTENEDOR_BANANO_NRO_TERMOGRAFO_2, ID_PREGUNTA_CONTENEDOR_BANANO_HORA_ENCENDIDO_TERMOGRAFO2, ID_PREGUNTA_CONTENEDOR_BANANO_UBICACION_TERMOGRAFO_2 };
+
+        public static long[] LIST_VALIDACION_PLATANO_TERMOGRAFOS_BLOQUEO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_TERMOGRAFO, ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_TERMOGRAFO_1, ID_PREGUNTA_CONTENEDOR_PLATANO_HORA_ENCENDIDO_TERMOGRAFO_1, ID_PREGUNTA_CONTENEDOR_PLATANO_UBICACION_TERMOGRAFO_1, ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_TERMOGRAFO_2, ID_PREGUNTA_CONTENEDOR_PLATANO_HORA_ENCENDIDO_TERMOGRAFO2, ID_PREGUNTA_CONTENEDOR_PLATANO_UBICACION_TERMOGRAFO_2 };
+
+        public static long[] LIST_VALIDACION_BANANO_TERMOGRAFOS2_BLOQUEO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_HORA_ENCENDIDO_TERMOGRAFO2, ID_PREGUNTA_CONTENEDOR_BANANO_UBICACION_TERMOGRAFO_2, ID_PREGUNTA_CONTENEDOR_BANANO_NRO_TERMOGRAFO_2};
+
+        public static long[] LIST_VALIDACION_PLATANO_TERMOGRAFOS2_BLOQUEO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_PLATANO_HORA_ENCENDIDO_TERMOGRAFO2, ID_PREGUNTA_CONTENEDOR_PLATANO_UBICACION_TERMOGRAFO_2, ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_TERMOGRAFO_2};
+
+        public static long[] LIST_VALIDACION_BANANO_TERMOGRAFO2_BLOQUEO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_HORA_ENCENDIDO_TERMOGRAFO2, ID_PREGUNTA_CONTENEDOR_BANANO_UBICACION_TERMOGRAFO_2 };
+
+        public static long[] LIST_VALIDACION_PLATANO_TERMOGRAFO2_BLOQUEO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_PLATANO_HORA_ENCENDIDO_TERMOGRAFO2, ID_PREGUNTA_CONTENEDOR_PLATANO_UBICACION_TERMOGRAFO_2 };
+
+        public static long[] LIST_VALIDACION_BANANO_FILTRO_PROPORCIONADO_POR = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_TIPO_FILTRO, ID_PREGUNTA_CONTENEDOR_BANANO_CANT_FILTROS};
+
+        /// <summary>
+        /// Empty, so any check driven by this list matches no question.
+        /// </summary>
+        public static long[] LIST_VALIDACION_BANANO_BALANZA = new long[]
+        { };
+
+        public static long[] LIST_VALIDACION_PLATANO_FILTRO_PROPORCIONADO_POR = new long[]
+        { ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_FILTRO, ID_PREGUNTA_CONTENEDOR_PLATANO_CANT_FILTROS };
+
+        public static long[] LIST_VALIDACION_CHECKPOINT_CAMPO_TERMOGRAFOS_BLOQUEO = new long[]
+        { ID_PREGUNTA_CHECKPOINT_CAMPO_TIPO_TERMOGRAFO, ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_TERMOGRAFO_1,
+            ID_PREGUNTA_CHECKPOINT_CAMPO_HORA_ENCENDIDO_TERMOGRAFO_1, ID_PREGUNTA_CHECKPOINT_CAMPO_UBICACION_TERMOGRAFO_1, ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_TERMOGRAFO_2,
+        ID_PREGUNTA_CHECKPOINT_CAMPO_HORA_ENCENDIDO_TERMOGRAFO2, ID_PREGUNTA_CHECKPOINT_CAMPO_UBICACION_TERMOGRAFO_2};
+
+        public static long[] LIST_VALIDACION_CHECKPOINT_CAMPO_TERMOGRAFOS2_BLOQUEO = new long[]
+        { ID_PREGUNTA_CHECKPOINT_CAMPO_HORA_ENCENDIDO_TERMOGRAFO2, ID_PREGUNTA_CHECKPOINT_CAMPO_UBICACION_TERMOGRAFO_2, ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_TERMOGRAFO_2 };
+
+        public static long[] LIST_VALIDACION_CHECKPOINT_CAMPO_TERMOGRAFO2_BLOQUEO = new long[]
+        { ID_PREGUNTA_CHECKPOINT_CAMPO_HORA_ENCENDIDO_TERMOGRAFO2, ID_PREGUNTA_CHECKPOINT_CAMPO_UBICACION_TERMOGRAFO_2 };
+
+        public static long[] LIST_VALIDACION_CHECKPOINT_CAMPO_FILTRO_PROPORCIONADO_POR = new long[]
+        { ID_PREGUNTA_CHECKPOINT_CAMPO_TIPO_FILTRO, ID_PREGUNTA_CHECKPOINT_CAMPO_CANT_FILTROS};
+
+        public static long[] LIST_PESOS_CONTENEDOR_BANANO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_PESO_NETO_FRUTA, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C1, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C2,
+        ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C3, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C4, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C5, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C6,
+        ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C7, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C8, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C9, ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_C10};
+
+        public static long[] LIST_PESOS_CONTENEDOR_PLATANO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_NETO_FRUTA, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C1, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C2,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C3, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C4, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C5, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C6,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C7, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C8, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C9, ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_C10};
+
+        public static long[] LIST_PH_CONTENEDOR_BANANO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_PH1, ID_PREGUNTA_CONTENEDOR_BANANO_PH2, ID_PREGUNTA_CONTENEDOR_BANANO_PH3, ID_PREGUNTA_CONTENEDOR_BANANO_PH4, ID_PREGUNTA_CONTENEDOR_BANANO_PH5 };
+
+        public static long[] LIST_PH_CONTENEDOR_PLATANO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_PLATANO_PH1, ID_PREGUNTA_CONTENEDOR_PLATANO_PH2, ID_PREGUNTA_CONTENEDOR_PLATANO_PH3, ID_PREGUNTA_CONTENEDOR_PLATANO_PH4, ID_PREGUNTA_CONTENEDOR_PLATANO_PH5 };
+
+        public static long[] LIST_CALIBRACIONES_BANANO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION1, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION2, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION3, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION4,
+        ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION5, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION6, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION7, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION8,
+        ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION9, ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION10 };
+
+        public static long[] LIST_CALIBRACIONES_PLATANO = new long[]
+        { ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION1, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION2, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION3, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION4,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION5, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION6, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION7, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION8,
+        ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION9, ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION10 };
+
+        public static long[] LIST_BLOQUEO_PLATANO_EMBARQUE = new long[]
+        { ID_PREGUNTA_EMBARQUE_NRO_CLUSTER_CAJA_PROM, ID_PREGUNTA_EMBARQUE_NRO_DEDOS_CLUSTER_PROM, ID_PREGUNTA_EMBARQUE_MANOS_PROM_CAJA, ID_PREGUNTA_EMBARQUE_NRO_DEDOS_MANO_PROM,
+        ID_PREGUNTA_EMBARQUE_CAJAS_4_MANOS, ID_PREGUNTA_EMBARQUE_CAJAS_5_MANOS, ID_PREGUNTA_EMBARQUE_CAJAS_6_MANOS };
+
+        public static long[] LIST_BLOQUEO_CLUSTER_EMBARQUE = new long[]
+        { ID_PREGUNTA_EMBARQUE_MANOS_PROM_CAJA, ID_PREGUNTA_EMBARQUE_NRO_DEDOS_MANO_PROM, ID_PREGUNTA_EMBARQUE_CAJAS_4_MANOS, ID_PREGUNTA_EMBARQUE_CAJAS_5_MANOS,
+            ID_PREGUNTA_EMBARQUE_CAJAS_6_MANOS};
+
+        public static long[] LIST_BLOQUEO_MANO_EMBARQUE = new long[]
+        { ID_PREGUNTA_EMBARQUE_NRO_CLUSTER_CAJA_PROM, ID_PREGUNTA_EMBARQUE_NRO_DEDOS_CLUSTER_PROM };
+
+        public static long[] LIST_PH_EMBARQUE = new long[]
+        { ID_PREGUNTA_EMBARQUE_PH1, ID_PREGUNTA_EMBARQUE_PH2, ID_PREGUNTA_EMBARQUE_PH3, ID_PREGUNTA_EMBARQUE_PH4, ID_PREGUNTA_EMBARQUE_PH5 };
+
+        /// <summary>
+        /// Lists net and gross weight plus only boxes C1–C5 of the shipment form, unlike the
+        /// container lists, which go to C10.
+        /// </summary>
+        public static long[] LIST_PESOS_EMBARQUE = new long[]
+        { ID_PREGUNTA_EMBARQUE_PESO_NETO_FRUTA, ID_PREGUNTA_EMBARQUE_PESO_BRUTO, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C1, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C2, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C3,
+        ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C4, ID_PREGUNTA_EMBARQUE_PESO_BRUTO_C5};
+
+        /// <summary>
+        /// Holds only the first five shipment calibrations.
+        /// </summary>
+        public static long[] LIST_CALIBRACIONES_EMBARQUE = new long[]
+        { ID_PREGUNTA_EMBARQUE_CALIBRACION1, ID_PREGUNTA_EMBARQUE_CALIBRACION2 ,ID_PREGUNTA_EMBARQUE_CALIBRACION3 ,ID_PREGUNTA_EMBARQUE_CALIBRACION4 ,ID_PREGUNTA_EMBARQUE_CALIBRACION5   };
+
+        public static long[] LIST_VACIOS_BLOQUEO_CANT_MEDIDAS = new long[]
+        { ID_PREGUNTA_VACIOS_CANTIDAD_PUERTA_IZQ_EXT, ID_PREGUNTA_VACIOS_MEDIDAS_PUERTA_IZQ_EXT, ID_PREGUNTA_VACIOS_CANTIDAD_PUERTA_IZQ_INT, ID_PREGUNTA_VACIOS_MEDIDAS_PUERTA_IZQ_INT,
+        ID_PREGUNTA_VACIOS_CANTIDAD_PUERTA_DER_EXT, ID_PREGUNTA_VACIOS_MEDIDAS_PUERTA_DER_EXT, ID_PREGUNTA_VACIOS_CANTIDAD_PUERTA_DER_INT, ID_PREGUNTA_VACIOS_MEDIDAS_PUERTA_DER_INT,
+        ID_PREGUNTA_VACIOS_CANTIDAD_LADO_IZQ_EXT, ID_PREGUNTA_VACIOS_MEDIDAS_LADO_IZQ_EXT, ID_PREGUNTA_VACIOS_CANTIDAD_LADO_IZQ_INT, ID_PREGUNTA_VACIOS_MEDIDAS_LADO_IZQ_INT,
+        ID_PREGUNTA_VACIOS_CANTIDAD_LADO_DER_EXT, ID_PREGUNTA_VACIOS_MEDIDAS_LADO_DER_EXT, ID_PREGUNTA_VACIOS_CANTIDAD_LADO_DER_INT, ID_PREGUNTA_VACIOS_MEDIDAS_LADO_DER_INT,
+        ID_PREGUNTA_VACIOS_CANTIDAD_FRONTAL, ID_PREGUNTA_VACIOS_MEDIDAS_FRONTAL, ID_PREGUNTA_VACIOS_CANTIDAD_PISO_EXT, ID_PREGUNTA_VACIOS_MEDIDAS_PISO_EXT, ID_PREGUNTA_VACIOS_CANTIDAD_PISO_INT,
+        ID_PREGUNTA_VACIOS_MEDIDAS_PISO_INT, ID_PREGUNTA_VACIOS_CANTIDAD_TECHO_EXT, ID_PREGUNTA_VACIOS_MEDIDAS_TECHO_EXT, ID_PREGUNTA_VACIOS_CANTIDAD_TECHO_INT, ID_PREGUNTA_VACIOS_MEDIDAS_TECHO_INT,
+        ID_PREGUNTA_VACIOS_CANTIDAD_FONDO_INT, ID_PREGUNTA_VACIOS_MEDIDAS_FONDO_INT};
+
+        public static long[] LIST_VALIDACION_CHECKPOINT_VACIO_TERMOGRAFOS_BLOQUEO = new long[]
+        {ID_PREGUNTA_VACIOS_TIPO_TERMOGRAFO, ID_PREGUNTA_VACIOS_NRO_TERMOGRAFO_1, ID_PREGUNTA_VACIOS_NRO_TERMOGRAFO_2};
+
+        public static long[] LIST_PORCENTAJES_DISTRIBUICION_CAJA_MANOS = new long[]
+        {ID_PREGUNTA_CONTENEDOR_BANANO_PORCENTAJE_CAJAS_4_MANOS, ID_PREGUNTA_CONTENEDOR_BANANO_PORCENTAJE_CAJAS_5_MANOS, ID_PREGUNTA_CONTENEDOR_BANANO_PORCENTAJE_CAJAS_6_MANOS,
+        ID_PREGUNTA_EMBARQUE_PORCENTAJE_4_MANOS, ID_PREGUNTA_EMBARQUE_PORCENTAJE_5_MANOS, ID_PREGUNTA_EMBARQUE_PORCENTAJE_6_MANOS};
+
+        /// <summary>
+        /// Hook questions passed to ValidarValoresDiferentesDeCero to catch zero answers.
+        /// </summary>
+        public static long[] LIST_GANCHOS_PREGUNTAS_DIF_DE_CERO = new long[]
+        { ID_PREGUNTA_GANCHOS_CORTADOS_TOTAL, ID_PREGUNTA_GANCHOS_PROCESADOS_TOTAL, ID_PREGUNTA_GANCHOS_CALIBRACION_PROM };
+
+        #endregion
+
+        /// <summary>
+        /// Finds the week number by the ISO-style rule: weeks start on Monday and week 1 is the
+        /// first week with at least four days in the new year.
+        /// </summary>
+        public static int GetWeekOfYear(DateTime dateTime)
+        {
+            DayOfWeek day = CultureInfo.InvariantCulture.Calendar.GetDayOfWeek(dateTime);
+            // Monday to Wednesday are moved forward three days so they land on the Thursday of the
+            // same week. Every day of a week then falls in the year that holds that week's
+            // Thursday, so the days near New Year get the same number as the rest of their week.
+            if (day >= DayOfWeek.Monday && day <= DayOfWeek.Wednesday)
+            {
+                dateTime = dateTime.AddDays(3);
+            }
+
+            // InvariantCulture keeps the result the same on any device language. Expect 1–53.
+            return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(dateTime, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+        }
+
+        /// <summary>
+        /// The pattern uses *, so the empty string passes. Only ASCII letters and digits match. A
+        /// null argument throws.
+        /// </summary>
+        public static bool EsAlfanumerico(String Respuesta)
+        {
+            Regex regex = new Regex("^[a-zA-Z0-9]*$");
+            return regex.IsMatch(Respuesta);
+        }
+
+        /// <summary>
+        /// Accepts three letters followed by three or four digits, 6 or 7 characters in all, e.g.
+        /// "ABC123" or "ABC1234". A null argument throws. Letters aren't limited to A–Z, since
+        /// Char.IsLetter is used.
+        /// </summary>
+        public static bool ValidarPlacaCamion(String PlacaCamion)
+        {
+            var Result = true;
+
+            // Checked first so that Substring(0, 3) below never runs on a shorter string.
+            if (PlacaCamion.Length != 6 && PlacaCamion.Length != 7)
+            {
+                return false;
+            }
+
+            var Prefijo = PlacaCamion.Substring(0, 3);
+            var Sufijo = PlacaCamion.Substring(3);
+
+            if (Prefijo.Any(X => !Char.IsLetter(X)))
+            {
+                Result = false;
+            }
+
+            else if (Sufijo.Any(X => !Char.IsDigit(X)))
+            {
+                Result = false;
+            }
+
+
+            return Result;
+        }
+
+        /// <summary>
+        /// Only the minimum length of 3 is checked. Any characters are accepted and a null argument
+        /// throws.
+        /// </summary>
+        public static bool ValidarNumeroViaje(String NumeroViaje)
+        {
+            var Result = true;
+            if (NumeroViaje.Length < 3)
+            {
+                Result = false;
+            }
+            return Result;
+        }
+
+        /// <summary>
+        /// Needs exactly one '.' with exactly NumeroEntero digits before it and NumeroDecimales
+        /// after it. With the defaults "12.34" passes, while "12", "1.34", "12.3" and "1.2.3" fail.
+        /// A comma separator never passes. The parts' characters aren't checked to be digits.
+        /// </summary>
+        public static bool ValidarDecimales(String Respuesta, int NumeroEntero = 2, int NumeroDecimales = 2)
+        {
+            var Result = true;
+            var arrayDecimaleString = Respuesta.Split('.');
+
+            if (arrayDecimaleString.Length == 2)
+            {
+                var NumeroEnteroObtenido = arrayDecimaleString[0];
+                var NumeroDecimalesObtenido = arrayDecimaleString[1];
+
+                if (NumeroEnteroObtenido.Length != NumeroEntero)
+                {
+                    Result = false;
+                }
+
+                else if (NumeroDecimalesObtenido.Length != NumeroDecimales)
+                {
+                    Result = false;
+                }
+            }
+
+            else
+            {
+                Result = false;
+            }
+
+            return Result;
+        }
+
+        /// <summary>
+        /// Checks a container code with the check-digit scheme of ISO 6346: four letters, six
+        /// serial digits and one check digit, 11 characters in all. Input is trimmed and
+        /// upper-cased first, so " csqu3054383 " is judged the same as "CSQU3054383". A null
+        /// argument throws.
+        /// </summary>
+        public static bool ValidarCodigoContenedor(String codigoContenedor)
+        {
+
+            codigoContenedor = codigoContenedor.Trim().ToUpper();
+
+            if (codigoContenedor.Length != 11) return false;
+
+            var arrayLetras = codigoContenedor.Substring(0, 4);
+            var codigoContinuosNumerico = codigoContenedor.Substring(4);
+
+
+            // Char.IsLetter also accepts letters outside A–Z. Such a letter isn't in the value
+            // table, so the else branch below scores it as a digit offset from '0'.
+            if (arrayLetras.Any(x => !Char.IsLetter(x))) return false;
+
+            if (codigoContinuosNumerico.Any(x => !Char.IsDigit(x))) return false;
+
+            // The last character has already passed the digit check, so GetNumericValue yields 0–9
+            // here.
+            int checkiDigitCode = (int)char.GetNumericValue(codigoContenedor[10]);
+
+
+            var codigoNContenedorSinCodigoVerificacion = codigoContenedor.Substring(0, 10);
+
+            // Letter values start at A=10 and skip every multiple of 11. After A, K and U the
+            // offset grows by one, so B=12, K=21, L=23, U=32, V=34 and Z=38. Reordering the
+            // increment and the Add would shift every value.
+            var dictionaryISO_TYPES = new Dictionary<char, int>();
+
+            // The position weights are powers of two, 1 for the first character up to 512 for the
+            // tenth.
+            var numberArrayWEIGHT = new List<int>(11);
+            var weightType = 10;
+            for (int i = 65; i < 91; i++)
+            {
+                char letra = (char)i;
+                int valor = i - 65 + weightType;
+
+                if (letra is 'A' or 'K' or 'U') weightType++;
+
+                dictionaryISO_TYPES.Add(letra, valor);
+
+            }
+
+            for (int i = 0; i < 10; i++)
+            {
+                var valorPOW = (int)Math.Pow(2, i);
+                numberArrayWEIGHT.Add(valorPOW);
+            }
+
+
+            // Substring(0, 10) of an 11-character code always has length 10. This and the next
+            // check can only pass once the length check above has passed.
+            if (codigoNContenedorSinCodigoVerificacion.Length != 10) return false;
+
+            if (checkiDigitCode.ToString().Length != 1) return false;
+
+            var codigoContenedorFinal = codigoNContenedorSinCodigoVerificacion + checkiDigitCode.ToString();
+
+            var totalSuma = 0;
+
+            for (int i = 0; i < 10; i++)
+            {
+                if (dictionaryISO_TYPES.ContainsKey(codigoContenedorFinal[i]))
+                {
+                    totalSuma += dictionaryISO_TYPES[codigoContenedorFinal[i]] * numberArrayWEIGHT[i];
+                }
+                //Verificar si es un datos numerico
+                else
+                {
+
+                    var transformDigit = codigoContenedorFinal[i] - '0';
+                    totalSuma += transformDigit * numberArrayWEIGHT[i];
+                }
+
+            }
+
+            // For "CSQU3054383" the weighted sum is 13·1 + 30·2 + 28·4 + 32·8 + 3·16 + 0·32 + 5·64
+            // + 4·128 + 3·256 + 8·512 = 6185. 6185 % 11 = 3, which matches the last digit.
+            var resultTotal = totalSuma % 11;
+
+            // A remainder of 10 can't be written as one digit, so the scheme takes it as 0.
+            if (resultTotal == 10)
+            {
+                resultTotal = 0;
+            }
+
+            if (resultTotal == codigoContenedorFinal[10] - '0')
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Reads '|'-separated question ids, e.g. "8112|8113" → [8112, 8113]. Null or empty gives
+        /// an empty list. Any piece that isn't a long, including one left empty by "8112||8113",
+        /// throws FormatException.
+        /// </summary>
+        public static List<long> GetPreguntasOperandoFromString(String PreguntasOperandoString)
+        {
+            var result = new List<long>();
+
+            if (!string.IsNullOrEmpty(PreguntasOperandoString))
+            {
+                var preguntasStringArray = PreguntasOperandoString.Split('|');
+
+                foreach (var pregunta in preguntasStringArray)
+                {
+                    result.Add(long.Parse(pregunta));
+                }
+
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Deep copy by JSON round trip. Only members that Newtonsoft.Json serializes and can set
+        /// back are carried over; shared references become separate objects.
+        /// </summary>
+        public static T Clone<T>(this T source)
+        {
+            return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(source));
+        }
+
+        /// <summary>
+        /// The string the method is called on is ignored. It returns length characters drawn from
+        /// A–Z and 0–9.
+        /// </summary>
+        public static string RandomString(this string value, int length)
+        {
+            Random random = new Random();
+            return new string(Enumerable.Repeat("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789", length)
+                .Select(s => s[random.Next(s.Length)]).ToArray());
+        }
+
+        /// <summary>
+        /// Pads to two decimals as text: "5" → "5.00", "5.1" → "5.10". "5.123" and "1.2.3" come
+        /// back unchanged. On null the Split throws, the catch runs and null is returned.
+        /// </summary>
+        public static String NumberWith2Decimals(String Number)
+        {
+            var NewStringNumber = "";
+            try
+            {
+                var IntegerNumber = Number.Split(".");
+
+                if (IntegerNumber.Length == 1)
+                {
+                    NewStringNumber = Number + ".00";
+                }
+
+                else if (IntegerNumber.Length == 2)
+                {
+                    var DecimalNumber = IntegerNumber[1];
+                    if (DecimalNumber.Length == 1)
+                    {
+                        NewStringNumber = Number + "0";
+                    }
+
+                    else
+                    {
+                        NewStringNumber = Number;
+                    }
+                }
+                else
+                {
+                    NewStringNumber = Number;
+                }
+
+
+            }
+            catch (Exception e)
+            {
+                NewStringNumber = Number;
+            }
+
+            return NewStringNumber;
+
+        }
+
+        /// <summary>
+        /// Length equal to Max still passes. A null Texto throws.
+        /// </summary>
+        public static bool ValidateMaxNumeroCaracteres(int Max, String Texto)
+        {
+            var Result = true;
+
+            if (Texto.Length > Max)
+            {
+                Result = false;
+            }
+
+            return Result;
+        }
+
+        /// <summary>
+        /// Exact length only. "ABC" passes for N=3 and fails for 2 or 4.
+        /// </summary>
+        public static bool ValidaNCaracteres(int N, String Texto)
+        {
+            var Result = true;
+
+            if (Texto.Length != N)
+            {
+                Result = false;
+            }
+
+            return Result;
+        }
+
+        /// <summary>
+        /// Parsing failure leaves NumberConverted at 0. Empty, null or non-integer text such as
+        /// "3.5" is therefore judged as 0, and passes whenever 0 is in range.
+        /// </summary>
+        public static bool ValidaRango(int min, int max, String Valor, bool inclusiveMin = true, bool inclusiveMax = true)
+        {
+            var Result = true;
+
+            var NumberConverted = 0;
+
+            int.TryParse(Valor, out NumberConverted);
+
+            // The four branches cover each inclusive/exclusive pair. For example, min=1, max=10
+            // with inclusiveMax=false rejects "10" but accepts "1".
+            if (inclusiveMin & inclusiveMax && (NumberConverted < min || NumberConverted > max))
+            {
+                Result = false;
+            }
+            else if (!inclusiveMin && inclusiveMax && (NumberConverted <= min || NumberConverted > max))
+            {
+                Result = false;
+            }
+            else if (inclusiveMin && !inclusiveMax && (NumberConverted < min || NumberConverted >= max))
+            {
+                Result = false;
+            }
+            else if (!inclusiveMin && !inclusiveMax && (NumberConverted <= min || NumberConverted >= max))
+            {
+                Result = false;
+            }
+
+            return Result;
+        }
+
+        /// <summary>
+        /// Same bounds logic as ValidaRango, but the value is parsed with '.' as the decimal point
+        /// whatever the device culture. Text that isn't a number throws FormatException instead of
+        /// counting as 0. A null string converts to 0.
+        /// </summary>
+        public static bool ValidaRangoDecimal(decimal min, decimal max, String Valor, bool inclusiveMin = true, bool inclusiveMax = true)
+        {
+            var Result = true;
+
+            var NumberConverted = 0m;
+
+            NumberConverted = Convert.ToDecimal(Valor, System.Globalization.CultureInfo.InvariantCulture);
+
+            if (inclusiveMin & inclusiveMax && (NumberConverted < min || NumberConverted > max))
+            {
+                Result = false;
+            }
+            else if (!inclusiveMin && inclusiveMax && (NumberConverted <= min || NumberConverted > max))
+            {
+                Result = false;
+            }
+            else if (inclusiveMin && !inclusiveMax && (NumberConverted < min || NumberConverted >= max))
+            {
+                Result = false;
+            }
+            else if (!inclusiveMin && !inclusiveMax && (NumberConverted <= min || NumberConverted >= max))
+            {
+                Result = false;
+            }
+
+            return Result;
+        }
+
+        /// <summary>
+        /// Returns true when any listed question holds a zero answer in one of the forms "0",
+        /// "0.0", "0.00" or "00.00". Forms like "000" or "0.000" aren't caught. A listed question
+        /// with a null Respuesta throws.
+        /// </summary>
+        public static bool ValidarValoresDiferentesDeCero(long[] ListIDS, List<PreguntaFormulario> Preguntas)
+        {
+            var Result = Preguntas.Where(x => ListIDS.Contains(x.IdPreguntaFormulario)).ToList().Where(x => x.Respuesta.Equals("0.00") || x.Respuesta.Equals("00.00") || x.Respuesta.Equals("0") || x.Respuesta.Equals("0.0")).Any();
+
+            return Result;
+        }
+
+        /// <summary>
+        /// Only the first question whose id matches gets the new answer. The Find flag stops later
+        /// duplicates in the list from being overwritten.
+        /// </summary>
+        public static void SetPreguntaProperties(List<PreguntaFormulario> Preguntas, PreguntaFormulario SearchPregunta, String Response, bool? BloquearPregunta = null, String ColorPregunta = null)
+        {
+            bool Find = false;
+
+            Preguntas.ForEach(x =>
+            {
+                if (!Find && x.IdPreguntaFormulario == SearchPregunta.IdPreguntaFormulario)
+                {
+                    Find = true;
+
+                    x.Respuesta = Response;
+                }
+            });
+
+        }
+
+        /// <summary>
+        /// Splits on commas, drops blank items, trims the rest and removes exact repeats, keeping
+        /// first-seen order. " x , y,,x" → "x, y". Null or empty input gives "".
+        /// </summary>
+        public static string ValidateObservaciones(String Respuesta)
+        {
+            var Result = "";
+
+            if (!string.IsNullOrEmpty(Respuesta))
+            {
+                var SplitResponse = Respuesta.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList().Where(x => !String.IsNullOrWhiteSpace(x)).ToList();
+
+                var ListaWithWhiteSpaces = RemoveWhiteSpaces(SplitResponse);
+
+                // Distinct runs after trimming, so " x" and "x" count as the same entry. It is
+                // case-sensitive, so "X" and "x" both stay.
+                Result = String.Join(", ", ListaWithWhiteSpaces.Distinct());
+            }
+
+            return Result;
+        }
+
+        /// <summary>
+        /// Returns a new list of trimmed items and leaves the input list unchanged.
+        /// </summary>
+        public static List<string> RemoveWhiteSpaces(List<string> List)
+        {
+            var Result = new List<string>();
+
+            List.ForEach(c => Result.Add(c.Trim()));
+
+            return Result;
+        }
+    }
+}
+#endregion

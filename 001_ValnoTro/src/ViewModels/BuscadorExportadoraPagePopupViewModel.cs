@@ -1,0 +1,53 @@
+#pragma warning disable 1591
+
+namespace ValnoTro.ViewModels
+{
+	using ReactiveUI.Fody.Helpers;
+	using Rg.Plugins.Popup.Events;
+	using System.Collections.ObjectModel;
+	using System.Windows.Input;
+	using ValnoTro.Data.Entities;
+	using ValnoTro.Data.Services;
+	using ValnoTro.Infrastructure.ViewModels;
+	using ValnoTro.Infrastructure.Services;
+	using Prism.Navigation;
+	
+	/// <summary>
+	/// Popup view model for searching exporters in the local catalogue. The bindable properties
+	/// marked Reactive raise change notifications when set, so the view updates without manual
+	/// OnPropertyChanged calls.
+	/// </summary>
+	public class BuscadorExportadoraPagePopupViewModel : ViewModelBase
+	{
+		public readonly DBDataAccess<CatalogoGeneral> DBDataAccess;
+		public ICommand LoadExportadorasCommand { get; set; }
+		public ICommand AceptarCommand { get; set; }
+		public ICommand CancelarCommand { get; set; }
+		public ICommand SelectionChangeCommand { get; set; }
+		[Reactive] public string TitlePopup { get; set; }
+		[Reactive] public string TextSearch { get; set; }
+		[Reactive] public CatalogoGeneral AutocompleteSelection { get; set; }
+		/// <summary>
+		/// Rebinding happens when the whole collection is replaced; adding items only raises
+		/// collection events.
+		/// </summary>
+		[Reactive] public ObservableCollection<CatalogoGeneral> Exportadoras { get; set; }
+		public override void Initialize(INavigationParameters parameters)
+		{
+			base.Initialize(parameters);
+			// The load command must be assigned before Initialize runs, otherwise this call throws
+			// a NullReferenceException.
+			LoadExportadorasCommand.Execute(null);
+		}
+        public override void OnNavigatedFrom(INavigationParameters parameters)
+        {
+            base.OnNavigatedFrom(parameters);
+        }
+        public override void OnNavigatedTo(INavigationParameters parameters)
+        {
+            base.OnNavigatedTo(parameters);
+        }
+	}
+}
+
+#pragma warning restore 1591

@@ -3,7 +3,6 @@ using Prism.Ioc;
 using ValnoTro.ViewModels;
 using ValnoTro.Views;
 using ValnoTro.Services;
-using ValnoTro.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Essentials;
@@ -17,20 +16,19 @@ using ValnoTro.Data.Entities;
 using Prism.Navigation;
 using Prism.DryIoc;
 using ValnoTro.Infrastructure.Services;
-using ValnoTro.Bradenia.ViewModels;
-using ValnoTro.Bradenia.Views;
+using ValnoTro.Infrastructure.ViewModels;
+using ValnoTro.Infrastructure.Views;
+using ValnoTro.Popups;
+using Prism.Plugin.Popups;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
 using ValnoTro.Data;
-using ValnoTro.Default.ViewModels;
-using ValnoTro.Default.Views;
-using ValnoTro.ViewModels.Popup;
-using ValnoTro.Views.Pages.Popup;
 using ValnoTro.Service;
 using ValnoTro.Infrastructure.Extensions;
 using Plugin.LocalNotification;
 using Plugin.LocalNotification.AndroidOption;
-using ValnoTro.Models.Models;
+using static ValnoTro.Models.Models;
+using static ValnoTro.Data.Entities.Enums;
 using System.Linq;
 
 namespace ValnoTro
@@ -91,6 +89,28 @@ namespace ValnoTro
             // navigation goes unnoticed here.
             if (!result.Success)
                 Debugger.Break();
+        }
+
+        /// <summary>
+        /// Every page is registered under the name its callers navigate by; popup pages go on the
+        /// popup stack. LoaderService is shared, so hiding removes the loader any view model showed.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterPopupNavigationService();
+            containerRegistry.RegisterSingleton<LoaderService>();
+            containerRegistry.Register<UserService>();
+            containerRegistry.Register<ApiService>();
+
+            containerRegistry.RegisterForNavigation<NavigationPage>("Nav");
+            containerRegistry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
+            containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
+            containerRegistry.RegisterForNavigation<MisInspeccionesPage, MisInspeccionesPageViewModel>();
+            containerRegistry.RegisterForNavigation<FormularioPage, FormularioPageViewModel>();
+            containerRegistry.RegisterForNavigation<FotosInspeccionPage, FotosInspeccionPageViewModel>();
+            containerRegistry.RegisterForNavigation<RespuestaPopup, RespuestaPopupViewModel>("RespuestaModal");
+            containerRegistry.RegisterForNavigation<BuscadorExportadoraPagePopup, BuscadorExportadoraPagePopupViewModel>();
+            containerRegistry.RegisterForNavigation<LoaderPopup, LoaderPopupViewModel>();
         }
 
         protected override async void OnStart()

@@ -6,6 +6,7 @@ using Android.Graphics;
 using ValnoTro.Data;
 using ValnoTro.Service;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ValnoTro.Droid.ImageHelpers))]
 namespace ValnoTro.Droid
 {
     public class ImageHelpers : ICompressImages

@@ -6,6 +6,7 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
+using Android.Runtime;
 using Android.Widget;
 using Java.Lang;
 using Newtonsoft.Json;
@@ -14,13 +15,14 @@ using ValnoTro.Droid;
 using ValnoTro.Service;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(ValnoTro.Droid.UploadDataService))]
 namespace ValnoTro.Droid
 {
     /// <summary>
     /// Declared as data sync, matching its job of sending inspections and photos in the foreground.
     /// </summary>
     [Service(ForegroundServiceType = ForegroundService.TypeDataSync)]
-    public class UploadDataService : Service, IUploadDataService
+    public class UploadDataService : Android.App.Service, IUploadDataService
     {
         public const int SERVICE_RUNNING_NOTIFICATION_ID = 10000;
         public const string START_ENVIO_INSPECCION_SERVICE = "START_ENVIO_INSPECCION_SERVICE";

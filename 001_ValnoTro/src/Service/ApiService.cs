@@ -4,7 +4,7 @@ using System.Linq;
 using ValnoTro.Infrastructure.Services;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using ValnoTro.Models.Models;
+using static ValnoTro.Models.Models;
 using Xamarin.Essentials;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -23,7 +23,10 @@ namespace ValnoTro.Service
     public class ApiService : ApiServiceBase
     {
 
-        private const string BASE_URL = "https://api.inspecciones.example/"; 
+        /// <summary>
+        /// The setting VALNOTRO_API_URL points the app at another server.
+        /// </summary>
+        private static string BASE_URL => Environment.GetEnvironmentVariable("VALNOTRO_API_URL") ?? "https://api.inspecciones.example/";
         private const string BASE_API = "api/";
 
         //----------------------- General ----------------------

@@ -5,7 +5,7 @@ using ValnoTro.Data;
 using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
 using ValnoTro.Extensions;
-using ValnoTro.Models.Models;
+using static ValnoTro.Models.Models;
 using ValnoTro.Service;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

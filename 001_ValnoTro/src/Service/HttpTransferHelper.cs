@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
-using ValnoTro.Models.Models;
+using static ValnoTro.Models.Models;
 using ValnoTro.Service;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

@@ -1355,7 +1355,7 @@ namespace ValnoTro.Utils
         /// Splits on commas, drops blank items, trims the rest and removes exact repeats, keeping
         /// first-seen order. " x , y,,x" → "x, y". Null or empty input gives "".
         /// </summary>
-        public static string ValidateObservaciones(String Respuesta)
+        public static string ValidateObservaciones(this String Respuesta)
         {
             var Result = "";
 

@@ -11,6 +11,8 @@ namespace ValnoTro.ViewModels
 	using ValnoTro.Infrastructure.ViewModels;
 	using ValnoTro.Infrastructure.Services;
 	using Prism.Navigation;
+	using Prism.Services;
+	using ValnoTro.Service;
 	
 	/// <summary>
 	/// Popup view model for searching exporters in the local catalogue. The bindable properties
@@ -32,6 +34,13 @@ namespace ValnoTro.ViewModels
 		/// collection events.
 		/// </summary>
 		[Reactive] public ObservableCollection<CatalogoGeneral> Exportadoras { get; set; }
+
+		public BuscadorExportadoraPagePopupViewModel(INavigationService navigationService, IPageDialogService pageDialogService, ApiService apiService, LoaderService loaderService, UserService userService) :
+			base(navigationService, pageDialogService, apiService, loaderService, userService)
+		{
+			DBDataAccess = new DBDataAccess<CatalogoGeneral>();
+		}
+
 		public override void Initialize(INavigationParameters parameters)
 		{
 			base.Initialize(parameters);

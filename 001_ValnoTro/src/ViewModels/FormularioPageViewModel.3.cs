@@ -1,4 +1,3 @@
-using Essential.Clases;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Prism.AppModel;
@@ -15,15 +14,13 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using ValnoTro.CustomAppModels.CustomModels;
+using static ValnoTro.CustomAppModels.CustomModels;
 using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
 using ValnoTro.Infrastructure.ViewModels;
-using ValnoTro.Infrastructure.Views.Popups;
-using ValnoTro.Models.Models;
-using ValnoTro.Services.Interfaces;
-using ValnoTro.Views.PopupPages;
+using static ValnoTro.Models.Models;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace ValnoTro.ViewModels
 {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive.Linq;
-using ValnoTro.CustomAppModels.CustomModels;
+using static ValnoTro.CustomAppModels.CustomModels;
 using ValnoTro.Data.Entities;
 using ValnoTro.Extensions;
 using ValnoTro.Infrastructure.ViewModels;
@@ -15,7 +15,7 @@ namespace ValnoTro.ViewModels
 {
     public partial class FormularioPageViewModel : ViewModelBase, Prism.AppModel.IPageLifecycleAware
     {
-        async void OnAppearing()
+        async void LoadPreguntasForm()
         {
             try
             {
@@ -108,7 +108,7 @@ namespace ValnoTro.ViewModels
 
         }
 
-        async void OnDisappearing()
+        async void LoadInspeccionAEditar()
         {
             if (inspeccionVM.InspeccionCargada != null)
             {
@@ -189,7 +189,6 @@ namespace ValnoTro.ViewModels
                         OnPropertyChanged("GroupedForm");
                     }
                 }
-                var newobj = RetornarObjeto(Pregunta.Respuesta);
             }
             catch (Exception ex)
             {

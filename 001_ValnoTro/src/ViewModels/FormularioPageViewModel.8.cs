@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ValnoTro.CustomAppModels.CustomModels;
+using static ValnoTro.CustomAppModels.CustomModels;
 using ValnoTro.Data.Entities;
 using ValnoTro.Extensions;
 using ValnoTro.Infrastructure.ViewModels;

@@ -6,7 +6,7 @@ using ValnoTro.Utils;
 using Prism.Navigation;
 using Prism.AppModel;
 using ValnoTro.Data.Entities;
-using ValnoTro.CustomAppModels.CustomModels;
+using static ValnoTro.CustomAppModels.CustomModels;
 using ValnoTro.Infrastructure.ViewModels;
 using ReactiveUI;
 using Xamarin.Essentials;

@@ -20,16 +20,14 @@ using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using ValnoTro.CustomAppModels.CustomModels;
-using ValnoTro.CustomAppModels.Custommodels;
-using ValnoTro.CustomAppModels.Custommodels.CustomFunctions;
+using static ValnoTro.CustomAppModels.CustomModels;
 using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
 using ValnoTro.Extensions;
-using ValnoTro.Helpers.GestionErrores;
+using ValnoTro.Infrastructure.Services;
 using ValnoTro.Infrastructure.ViewModels;
 using ValnoTro.Models;
-using ValnoTro.Models.Models;
+using static ValnoTro.Models.Models;
 using ValnoTro.Service;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -44,6 +42,23 @@ namespace ValnoTro.ViewModels
         public readonly DBDataAccess<Inspeccion> DBAccessInspecciones;
         public readonly DBDataAccess<CatalogoGeneral> DBCatalogoGeneral;
         public ApiService apiService { get; set; }
+
+        // The other pieces of this class reach its own members under these names.
+        FormularioPageViewModel inspeccionVM => this;
+        FormularioPageViewModel wd => this;
+        LoaderService loaderService => Loader;
+        IPageDialogService pageDialogService => PageDialogService;
+        INavigationService navigationService => NavigationService;
+        UserService userService => UserService;
+
+        public FormularioPageViewModel(INavigationService navigationService, IPageDialogService pageDialogService, ApiService apiService, LoaderService loaderService, UserService userService) :
+            base(navigationService, pageDialogService, apiService, loaderService, userService)
+        {
+            DBAccessFormulario = new DBDataAccess<Formulario>();
+            DBAccessInspecciones = new DBDataAccess<Inspeccion>();
+            DBCatalogoGeneral = new DBDataAccess<CatalogoGeneral>();
+            this.apiService = apiService;
+        }
 
         #endregion
 

@@ -27,6 +27,12 @@ namespace ValnoTro.ViewModels
 
         public Foto FotoSelectedToSend { get; set; }
 
+        public FotosInspeccionPageViewModel(INavigationService navigationService, IPageDialogService pageDialogService, ApiService apiService, LoaderService loaderService, UserService userService) :
+            base(navigationService, pageDialogService, apiService, loaderService, userService)
+        {
+            DBServiceFotos = new DBDataAccess<Foto>();
+        }
+
         public override void Initialize(INavigationParameters parameters)
         {
             base.Initialize(parameters);

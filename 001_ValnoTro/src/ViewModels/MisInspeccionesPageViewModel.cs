@@ -1,17 +1,17 @@
 using Prism.Navigation;
 using Prism.Services;
 using Prism.Services.Dialogs;
+using ValnoTro.Infrastructure.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ValnoTro.CustomAppModels.CustomModels;
+using static ValnoTro.CustomAppModels.CustomModels;
 using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
-using ValnoTro.ExtendedPopupPages;
 using ValnoTro.Infrastructure.ViewModels;
 using ValnoTro.Infrastructure.Views;
-using ValnoTro.Models.Models;
+using static ValnoTro.Models.Models;
 using ValnoTro.Service;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -19,7 +19,6 @@ using ReactiveUI.Fody.Helpers;
 using System.Collections.ObjectModel;
 using System.Reactive;
 using System.Windows.Input;
-using ValnoTro.Models.Interface;
 using Syncfusion.SfAutoComplete.XForms;
 
 
@@ -63,6 +62,14 @@ namespace ValnoTro.ViewModels
         public readonly DBDataAccess<Foto> DBServiceFotos; 
 
         #endregion
+
+        public MisInspeccionesPageViewModel(INavigationService navigationService, IPageDialogService pageDialogService, ApiService apiService, LoaderService loaderService, UserService userService) :
+            base(navigationService, pageDialogService, apiService, loaderService, userService)
+        {
+            DBServiceInspecciones = new DBDataAccess<Inspeccion>();
+            DBAccessFormularios = new DBDataAccess<Formulario>();
+            DBServiceFotos = new DBDataAccess<Foto>();
+        }
         #region metodos
 
         private async Task PopulateFormsAsync()

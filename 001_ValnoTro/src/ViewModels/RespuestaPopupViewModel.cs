@@ -10,12 +10,14 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
-using ValnoTro.CustomAppModels.CustomModels;
+using static ValnoTro.CustomAppModels.CustomModels;
 using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
+using ValnoTro.Infrastructure.Services;
 using ValnoTro.Infrastructure.ViewModels;
+using ValnoTro.Service;
 using ValnoTro.Utils;
-using ValnoTro.Models.Models;
+using static ValnoTro.Models.Models;
 
 #endregion
 
@@ -140,6 +142,11 @@ namespace ValnoTro.ViewModels
 
         public IPageDialogService Page;
         #endregion
+
+        public RespuestaPopupViewModel(INavigationService navigationService, IPageDialogService pageDialogService, ApiService apiService, LoaderService loaderService, UserService userService) :
+            base(navigationService, pageDialogService, apiService, loaderService, userService)
+        {
+        }
 
 
 

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using ValnoTro.PageModels;
 using Xamarin.Essentials;
 
 namespace ValnoTro.Data.Entities

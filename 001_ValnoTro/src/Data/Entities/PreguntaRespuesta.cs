@@ -25,7 +25,7 @@ namespace ValnoTro.Data.Entities
 
         public virtual Inspeccion Inspeccion { get; set; }
 
-        [ForeignKey("InspeccionForeignKey")]
+        [ForeignKey("Inspeccion")]
         public long InspeccionId { get; set; }
     }
 }

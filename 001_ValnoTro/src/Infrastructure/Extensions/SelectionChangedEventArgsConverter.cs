@@ -11,7 +11,7 @@ namespace ValnoTro.Infrastructure.Extensions
         {
             // Anything other than these event args, null included, yields null instead of
             // throwing.
-            var data = value as SelectionChangedEventArgs;
+            var data = value as Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs;
             if (data == null) return null;
             // Passes on the selected Value, so the binding receives the item, not the event args.
             return data.Value;

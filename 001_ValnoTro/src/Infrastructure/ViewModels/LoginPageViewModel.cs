@@ -12,7 +12,7 @@ using Plugin.Media.Abstractions;
 using Plugin.Media;
 using ValnoTro.Services;
 using ValnoTro.ViewModels;
-using ValnoTro.Entities;
+using ValnoTro.Views;
 using ValnoTro.Infrastructure.ViewModels;
 using Xamarin.Forms;
 

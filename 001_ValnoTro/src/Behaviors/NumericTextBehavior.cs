@@ -1,0 +1,29 @@
+using System.Linq;
+using Xamarin.Forms;
+
+namespace ValnoTro.Behaviors
+{
+    /// <summary>
+    /// Keeps only digits: a change that adds anything else is undone.
+    /// </summary>
+    public class NumericTextBehavior : Behavior<Entry>
+    {
+        protected override void OnAttachedTo(Entry entry)
+        {
+            entry.TextChanged += OnTextChanged;
+            base.OnAttachedTo(entry);
+        }
+
+        protected override void OnDetachingFrom(Entry entry)
+        {
+            entry.TextChanged -= OnTextChanged;
+            base.OnDetachingFrom(entry);
+        }
+
+        static void OnTextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (!string.IsNullOrEmpty(e.NewTextValue) && !e.NewTextValue.All(char.IsDigit))
+                ((Entry)sender).Text = e.OldTextValue;
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+using Emulador;
+using InspeccionesApi;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Rg.Plugins.Popup.Services;
+using ValnoTro.Droid;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ValnoTro.Tests
+{
+    /// <summary>
+    /// Each test gets a phone as it is switched on, its own app data folder and its own inspections
+    /// server; it starts the app as Android does and acts as the user.
+    /// </summary>
+    public abstract class PruebaApp : IAsyncLifetime
+    {
+        protected WebApplication Servidor;
+        protected Almacen Almacen => Servidor.Services.GetRequiredService<Almacen>();
+        protected string Carpeta;
+
+        public async Task InitializeAsync()
+        {
+            Telefono.Reiniciar();
+            Carpeta = Directory.CreateTempSubdirectory("valnotro").FullName;
+            Directory.CreateDirectory(Path.Combine(Carpeta, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Carpeta);
+            Servidor = InspeccionesApi.Servidor.Crear(new[] { "--urls", "http://127.0.0.1:0" });
+            await Servidor.StartAsync();
+            Environment.SetEnvironmentVariable("VALNOTRO_API_URL", Servidor.Urls.First() + "/");
+        }
+
+        public async Task DisposeAsync()
+        {
+            await Servidor.StopAsync();
+            await Servidor.DisposeAsync();
+        }
+
+        /// <summary>
+        /// The phone's part of a start: the application is created, then the launcher activity.
+        /// </summary>
+        protected App Iniciar()
+        {
+            // As on the phone, the app's async void handlers run on their own; the test waits for
+            // what they show instead.
+            SynchronizationContext.SetSynchronizationContext(null);
+            var aplicacion = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+            aplicacion.OnCreate();
+            var lanzador = typeof(MainApplication).Assembly.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            aplicacion.StartActivity(new Intent(aplicacion, lanzador));
+            return (App)Xamarin.Forms.Application.Current;
+        }
+
+        /// <summary>The page on screen: the top popup, else the visible page of the stack.</summary>
+        protected static Page Pantalla =>
+            PopupNavigation.Instance.PopupStack.LastOrDefault() ??
+            ((Xamarin.Forms.Application.Current.MainPage as NavigationPage)?.CurrentPage ?? Xamarin.Forms.Application.Current.MainPage);
+
+        protected static T Esperar<T>(Func<T> valor, int segundos = 20) where T : class
+        {
+            T resultado = null;
+            Esperar(() => (resultado = valor()) != null, segundos);
+            return resultado;
+        }
+
+        protected static void Esperar(Func<bool> condicion, int segundos = 20)
+        {
+            var limite = DateTime.UtcNow.AddSeconds(segundos);
+            while (!condicion())
+            {
+                if (DateTime.UtcNow > limite) throw new TimeoutException("La condicion no se cumplio a tiempo.");
+                Thread.Sleep(20);
+            }
+        }
+
+        protected static T PaginaConVM<T>() where T : class => Esperar(() => Pantalla?.BindingContext as T);
+    }
+}

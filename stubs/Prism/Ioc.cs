@@ -91,9 +91,13 @@ namespace Prism.DryIoc
             return Create(type, parameters);
         }
 
+        /// <summary>
+        /// The largest constructor whose parameters are all registered (or handed in) is used.
+        /// </summary>
         object Create(Type type, (Type Type, object Instance)[] parameters)
         {
-            var constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
+            var constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length)
+                .First(c => c.GetParameters().All(p => IsRegistered(p.ParameterType) || parameters.Any(x => x.Type == p.ParameterType)));
             var arguments = constructor.GetParameters().Select(p => Resolve(p.ParameterType, parameters)).ToArray();
             return constructor.Invoke(arguments);
         }

@@ -9,10 +9,13 @@ using Android.Content;
 using Android.Runtime;
 using Emulador;
 using InspeccionesApi;
+using Microsoft.AppCenter.Crashes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Rg.Plugins.Popup.Services;
 using ValnoTro.Droid;
+using ValnoTro.Infrastructure.ViewModels;
+using ValnoTro.ViewModels;
 using Xamarin.Forms;
 using Xunit;
 
@@ -33,6 +36,7 @@ namespace ValnoTro.Tests
         public async Task InitializeAsync()
         {
             Telefono.Reiniciar();
+            Crashes.TrackedErrors.Clear();
             Carpeta = Directory.CreateTempSubdirectory("valnotro").FullName;
             Directory.CreateDirectory(Path.Combine(Carpeta, "Documents"));
             Environment.SetEnvironmentVariable("HOME", Carpeta);
@@ -85,5 +89,31 @@ namespace ValnoTro.Tests
         }
 
         protected static T PaginaConVM<T>() where T : class => Esperar(() => Pantalla?.BindingContext as T);
+
+        /// <summary>The dialog with this title, once the app shows it.</summary>
+        protected static Dialogo Dialogo(string titulo) =>
+            Esperar(() => { lock (Telefono.Dialogos) return Telefono.Dialogos.FirstOrDefault(d => d.Titulo == titulo); });
+
+        protected static bool SeMostro(string titulo)
+        {
+            lock (Telefono.Dialogos) return Telefono.Dialogos.Any(d => d.Titulo == titulo);
+        }
+
+        /// <summary>
+        /// Starts the app and logs in as the user does; MainPage then syncs the catalogues, and
+        /// this returns once that sync has ended.
+        /// </summary>
+        protected MainPageViewModel IniciarSesion(string usuario = "inspector", string clave = "Clave2026")
+        {
+            Iniciar();
+            var login = PaginaConVM<LoginPageViewModel>();
+            login.Username = usuario;
+            login.Password = clave;
+            login.LoginCommand.Execute(null);
+            var vm = PaginaConVM<MainPageViewModel>();
+            Dialogo("Sincronización Catálogos");
+            Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            return vm;
+        }
     }
 }

@@ -33,6 +33,7 @@ namespace Rg.Plugins.Popup.Services
         {
             lock (_stack) _stack.Add(page);
             page.Parent = Application.Current;
+            page.IsPlatformEnabled = true;
             page.SendAppearing();
             return Task.CompletedTask;
         }

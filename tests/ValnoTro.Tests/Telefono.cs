@@ -106,6 +106,11 @@ namespace ValnoTro.Tests
         protected MainPageViewModel IniciarSesion(string usuario = "inspector", string clave = "Clave2026")
         {
             Iniciar();
+            return Ingresar(usuario, clave);
+        }
+
+        protected MainPageViewModel Ingresar(string usuario = "inspector", string clave = "Clave2026")
+        {
             var login = PaginaConVM<LoginPageViewModel>();
             login.Username = usuario;
             login.Password = clave;

@@ -252,14 +252,15 @@ namespace ValnoTro.ViewModels
 
         /// <summary>
         /// On each appearance, UpdateCatalogsCommand may start a sync while
-        /// GetAvalaibleFormsCommand reads forms from the database. These commands are not awaited,
-        /// so they overlap.
+        /// GetAvalaibleFormsCommand reads forms from the database, and the inspection orders are
+        /// downloaded again. These commands are not awaited, so they overlap.
         /// </summary>
         public void OnAppearing()
         {
             UpdateCatalogsCommand.Execute(null);
             GetUserNameCommand.Execute(null);
             GetAvalaibleFormsCommand.Execute(null);
+            GetOrdenesInspeccionCommand.Execute(null);
         }
 
         public void OnDisappearing()

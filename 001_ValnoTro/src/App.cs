@@ -108,6 +108,7 @@ namespace ValnoTro
             containerRegistry.RegisterForNavigation<MisInspeccionesPage, MisInspeccionesPageViewModel>();
             containerRegistry.RegisterForNavigation<FormularioPage, FormularioPageViewModel>();
             containerRegistry.RegisterForNavigation<FotosInspeccionPage, FotosInspeccionPageViewModel>();
+            containerRegistry.RegisterForNavigation<BuscadorOrdenInspeccionPage, BuscarOrdenInspeccionPageViewModel>("BuscadorOI");
             containerRegistry.RegisterForNavigation<RespuestaPopup, RespuestaPopupViewModel>("RespuestaModal");
             containerRegistry.RegisterForNavigation<BuscadorExportadoraPagePopup, BuscadorExportadoraPagePopupViewModel>();
             containerRegistry.RegisterForNavigation<LoaderPopup, LoaderPopupViewModel>();

@@ -8,11 +8,13 @@ using Android.App;
 using Android.Content;
 using Android.Runtime;
 using Emulador;
-using InspeccionesApi;
+using Almacen = InspeccionesApi.Almacen;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Rg.Plugins.Popup.Services;
+using ValnoTro.Data.Entities;
+using ValnoTro.Data.Services;
 using ValnoTro.Droid;
 using ValnoTro.Infrastructure.ViewModels;
 using ValnoTro.ViewModels;
@@ -91,8 +93,8 @@ namespace ValnoTro.Tests
         protected static T PaginaConVM<T>() where T : class => Esperar(() => Pantalla?.BindingContext as T);
 
         /// <summary>The dialog with this title, once the app shows it.</summary>
-        protected static Dialogo Dialogo(string titulo) =>
-            Esperar(() => { lock (Telefono.Dialogos) return Telefono.Dialogos.FirstOrDefault(d => d.Titulo == titulo); });
+        protected static Dialogo Dialogo(string titulo, bool alerta = false) =>
+            Esperar(() => { lock (Telefono.Dialogos) return Telefono.Dialogos.FirstOrDefault(d => d.Titulo == titulo && (!alerta || d.Mensaje != null)); });
 
         protected static bool SeMostro(string titulo)
         {
@@ -119,6 +121,35 @@ namespace ValnoTro.Tests
             Dialogo("Sincronización Catálogos");
             Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
             return vm;
+        }
+
+        /// <summary>
+        /// The tile of the form, "TODOS", once the home page has stored the orders.
+        /// </summary>
+        protected BuscarOrdenInspeccionPageViewModel BuscarOrden(MainPageViewModel inicio, long tipo, string opcion = "TODOS")
+        {
+            Esperar(() => new DBDataAccess<OrdenInspeccion>().Count().Result > 0);
+            Telefono.Respuestas.Enqueue(opcion);
+            inicio.GoToFormCommand.Execute(inicio.Forms.Single(f => f.TipoFormularioID == tipo));
+            var buscador = PaginaConVM<BuscarOrdenInspeccionPageViewModel>();
+            Esperar(() => buscador.OrdenesInspecciones != null);
+            return buscador;
+        }
+
+        /// <summary>
+        /// Logs in, picks the form, the order and the exporter as the user does, and returns once
+        /// the form has loaded its questions.
+        /// </summary>
+        protected FormularioPageViewModel AbrirFormulario(long tipo = 24, string codigo = "OI-2026-0502", string exportadora = "AGRICOLA DEL PACIFICO S.A.")
+        {
+            var buscador = BuscarOrden(IniciarSesion(), tipo);
+            buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.Single(o => o.Codigo == codigo));
+            var exportadoras = PaginaConVM<BuscadorExportadoraPagePopupViewModel>();
+            Esperar(() => exportadoras.Exportadoras?.Count > 0);
+            exportadoras.SelectionChangeCommand.Execute(exportadoras.Exportadoras.Single(e => e.OpcionDescripcion == exportadora));
+            var formulario = PaginaConVM<FormularioPageViewModel>();
+            Esperar(() => formulario.GroupedForm != null && PopupNavigation.Instance.PopupStack.Count == 0);
+            return formulario;
         }
     }
 }

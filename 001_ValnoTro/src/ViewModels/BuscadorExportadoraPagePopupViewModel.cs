@@ -13,6 +13,7 @@ namespace ValnoTro.ViewModels
 	using Prism.Navigation;
 	using Prism.Services;
 	using ValnoTro.Service;
+	using Xamarin.Forms;
 	
 	/// <summary>
 	/// Popup view model for searching exporters in the local catalogue. The bindable properties
@@ -39,6 +40,18 @@ namespace ValnoTro.ViewModels
 			base(navigationService, pageDialogService, apiService, loaderService, userService)
 		{
 			DBDataAccess = new DBDataAccess<CatalogoGeneral>();
+			LoadExportadorasCommand = new Command(async () =>
+			{
+				Exportadoras = new ObservableCollection<CatalogoGeneral>(await DBDataAccess.GetCatalogosByTipoPregunta("EXPORTADORA"));
+			});
+			// The chosen exporter goes back to the order search, which opens the form with it.
+			SelectionChangeCommand = new Command<CatalogoGeneral>(async (CatalogoGeneral Exportadora) =>
+			{
+				AutocompleteSelection = Exportadora;
+				if (Exportadora != null)
+					await NavigationService.GoBackAsync(new NavigationParameters { { "ExportadoraProcesada", Exportadora.OpcionDescripcion } });
+			});
+			CancelarCommand = new Command(async () => { await NavigationService.GoBackAsync(); });
 		}
 
 		public override void Initialize(INavigationParameters parameters)

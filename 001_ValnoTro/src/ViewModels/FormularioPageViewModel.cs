@@ -58,6 +58,22 @@ namespace ValnoTro.ViewModels
             DBAccessInspecciones = new DBDataAccess<Inspeccion>();
             DBCatalogoGeneral = new DBDataAccess<CatalogoGeneral>();
             this.apiService = apiService;
+            Photos = new ObservableCollection<Foto>();
+            OpenGroup = new List<bool>();
+
+            LoadNombresInspector = new Command(UpdateCapacitacion);
+            GetPreguntasFormCommand = new Command(LoadPreguntasForm);
+            LoadInspeccionAEditarCommand = new Command(LoadInspeccionAEditar);
+            PreguntaFormularioSelectedCommand = new Command<PreguntaFormulario>(ItemTapped);
+
+            // A group's flag sits at its place in GetGroupedForm's order, which a group moved to the
+            // end of GroupedForm does not change.
+            GroupFormSelectedCommand = new Command<Grouping<Grupo, PreguntaFormulario>>((Grupo) =>
+            {
+                var Indice = GetGroupedForm(RawPreguntas).FindIndex(x => x.Key.Name == Grupo.Key.Name);
+                OpenGroup[Indice] = !OpenGroup[Indice];
+                GroupedForm = new ObservableCollection<Grouping<Grupo, PreguntaFormulario>>(GetGroupedForm(RawPreguntas));
+            });
         }
 
         #endregion

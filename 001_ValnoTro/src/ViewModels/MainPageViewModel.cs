@@ -75,7 +75,7 @@ namespace ValnoTro.ViewModels
 
             GoToFormCommand = new Command<Formulario>(async (Formulario FormSelected) =>
             {
-                var Action = await pageDialogService.DisplayActionSheetAsync(FormSelected.NombreFormulario, "Cancelar", null, null, "TODOS", "PROGRAMADOS");
+                var Action = await pageDialogService.DisplayActionSheetAsync(FormSelected.NombreFormulario, "Cancelar", null, "TODOS", "PROGRAMADOS");
                 if (Action != null && !Action.Equals("") && !Action.Equals("Cancelar"))
                 {
                     List<PreguntaFormulario> PreguntasNavigate = await DBDataAccessFormulario.GetByIDFormulario(FormSelected.TipoFormularioID);

@@ -18,6 +18,7 @@ using ValnoTro.Infrastructure.ViewModels;
 using ValnoTro.Service;
 using ValnoTro.Utils;
 using static ValnoTro.Models.Models;
+using Xamarin.Forms;
 
 #endregion
 
@@ -146,6 +147,75 @@ namespace ValnoTro.ViewModels
         public RespuestaPopupViewModel(INavigationService navigationService, IPageDialogService pageDialogService, ApiService apiService, LoaderService loaderService, UserService userService) :
             base(navigationService, pageDialogService, apiService, loaderService, userService)
         {
+            Page = pageDialogService;
+
+            // Shows the one input the question's type needs, tested in the order GetRespuesta
+            // reads them, filled with the question's current answer.
+            SetConfigSelectedQuestionCommand = new Command(async () =>
+            {
+                var Tipo = PreguntaSelected.TipoPregunta.ToLower();
+                if (Utility.LISTA_PREGUNTAS_DEFECTOS.ToList().Contains(PreguntaSelected.IdPreguntaFormulario))
+                {
+                    PickerCatalogoOptions = new PickerData(PopulateListaRangoValores(0, 100));
+                    ShowPickerDialog = true;
+                }
+                else if (Tipo.Contains("texto"))
+                {
+                    ResponseText = PreguntaSelected.Respuesta;
+                    ShowInputText = true;
+                }
+                else if (Tipo.Contains("fecha"))
+                {
+                    ResponseDate = DateTime.TryParse(PreguntaSelected.Respuesta, out var Fecha) ? Fecha : DateTime.Today;
+                    ShowInputDatePicker = true;
+                }
+                else if (Tipo.Contains("hora"))
+                {
+                    TimeValue = TimeSpan.TryParse(PreguntaSelected.Respuesta, out var Hora) ? Hora : DateTime.Now.TimeOfDay;
+                    ShowInputTimePicker = true;
+                }
+                else if (Tipo.Contains("numero"))
+                {
+                    ResponseNumeric = PreguntaSelected.Respuesta;
+                    ShowInputNumeric = true;
+                }
+                else if (Tipo.Contains("decimal"))
+                {
+                    ResponseDecimal = PreguntaSelected.Respuesta;
+                    ShowInputDecimal = true;
+                }
+                else if (Tipo.Contains("picker"))
+                {
+                    PickerCatalogoOptions = new PickerData(PopulateCatalogo(await DBAccessCatalogo.GetCatalogosByTipoPregunta(PreguntaSelected.TipoSeleccion)));
+                    ShowPickerDialog = true;
+                }
+                else if (Tipo.Contains("abreviaturas") || 8418L == PreguntaSelected.IdPreguntaFormulario || PreguntaSelected.Pregunta.Equals("Tipo Filtro"))
+                {
+                    // The washing products come as ListOpciones; other lists from the catalogue.
+                    if (ListOpciones != null)
+                        PopulateOpcionesLavado();
+                    else
+                        PopulateAbreviaturas(await DBAccessCatalogo.GetCatalogosByTipoPregunta(PreguntaSelected.TipoSeleccion));
+                    ShowListAbreviaturasDanios = true;
+                }
+                else
+                {
+                    AutocompleteCatalogOptions = new ObservableCollection<CatalogoGeneral>(await DBAccessCatalogo.GetCatalogosByTipoPregunta(PreguntaSelected.TipoSeleccion));
+                    ShowAutocomplete = true;
+                }
+                HeightRequest = ShowListAbreviaturasDanios ? 450 : 280;
+                ShowAceptarButton = true;
+            });
+
+            ContestarPreguntaCommand = new Command(async () =>
+            {
+                PreguntaSelected.Respuesta = GetRespuesta();
+                await NavigationService.GoBackAsync(new NavigationParameters { { "PreguntaContestada", PreguntaSelected } });
+            });
+
+            CancelarPreguntaCommand = new Command(async () => { await NavigationService.GoBackAsync(); });
+
+            SelectionChangeCommand = new Command<CatalogoGeneral>((CatalogoGeneral Seleccion) => { AutocompleteSelection = Seleccion; });
         }
 
 

@@ -140,9 +140,9 @@ namespace ValnoTro.Tests
         /// Logs in, picks the form, the order and the exporter as the user does, and returns once
         /// the form has loaded its questions.
         /// </summary>
-        protected FormularioPageViewModel AbrirFormulario(long tipo = 24, string codigo = "OI-2026-0502", string exportadora = "AGRICOLA DEL PACIFICO S.A.")
+        protected FormularioPageViewModel AbrirFormulario(long tipo = 24, string codigo = "OI-2026-0502", string exportadora = "AGRICOLA DEL PACIFICO S.A.", MainPageViewModel inicio = null)
         {
-            var buscador = BuscarOrden(IniciarSesion(), tipo);
+            var buscador = BuscarOrden(inicio ?? IniciarSesion(), tipo);
             buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.Single(o => o.Codigo == codigo));
             var exportadoras = PaginaConVM<BuscadorExportadoraPagePopupViewModel>();
             Esperar(() => exportadoras.Exportadoras?.Count > 0);

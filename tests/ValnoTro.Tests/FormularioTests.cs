@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Emulador;
+using Rg.Plugins.Popup.Services;
+using ValnoTro.Data.Entities;
+using ValnoTro.Infrastructure.Views;
+using ValnoTro.Popups;
+using ValnoTro.ViewModels;
+using ValnoTro.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ValnoTro.Tests
+{
+    public class FormularioTests : PruebaApp
+    {
+        static PreguntaFormulario Pregunta(FormularioPageViewModel formulario, string texto) => formulario.RawPreguntas.Single(x => x.Pregunta == texto);
+
+        /// <summary>Opens the question's group when it is closed, then taps the question.</summary>
+        protected static void Tocar(FormularioPageViewModel formulario, string texto)
+        {
+            var pregunta = Pregunta(formulario, texto);
+            var grupo = formulario.GroupedForm.Single(g => g.Key.Name == pregunta.NombreGrupo);
+            if (!grupo.Key.GroupExpanded)
+                formulario.GroupFormSelectedCommand.Execute(grupo);
+            formulario.PreguntaFormularioSelectedCommand.Execute(pregunta);
+        }
+
+        protected static RespuestaPopupViewModel Responder(FormularioPageViewModel formulario, string texto)
+        {
+            Tocar(formulario, texto);
+            var respuesta = PaginaConVM<RespuestaPopupViewModel>();
+            Esperar(() => respuesta.ShowAceptarButton);
+            return respuesta;
+        }
+
+        protected static string Aceptar(FormularioPageViewModel formulario, RespuestaPopupViewModel respuesta)
+        {
+            var pregunta = Pregunta(formulario, respuesta.PreguntaSelected.Pregunta);
+            var anterior = pregunta.Respuesta;
+            respuesta.ContestarPreguntaCommand.Execute(null);
+            Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Esperar(() => pregunta.Respuesta != anterior || respuesta.PreguntaSelected.Respuesta == anterior);
+            return pregunta.Respuesta;
+        }
+
+        [Fact]
+        public void CargarElFormularioMuestraSusGruposCerradosYPrecargaLosDatosDeLaOrden()
+        {
+            Iniciar();
+            var paginas = new List<Page>();
+            Application.Current.PageAppearing += (s, p) => { lock (paginas) paginas.Add(p); };
+            var formulario = AbrirFormulario(inicio: Ingresar());
+
+            Assert.Equal(new[] { "DATOS GENERALES", "CONTROL DE PESO", "DEFECTOS", "FOTOS", "OBSERVACIONES" }, formulario.GroupedForm.Select(g => g.Key.Name));
+            Assert.All(formulario.GroupedForm, g => Assert.Empty(g));
+            Assert.Equal(new[] { false, false, false, false, false }, formulario.OpenGroup);
+            Assert.Empty(formulario.Photos);
+            lock (paginas) Assert.Contains(paginas, p => p is LoaderPopup);
+            Assert.Equal("JUAN CARLOS PEREZ LOPEZ", Pregunta(formulario, "Inspector").Respuesta);
+            Assert.Equal("FRUTERA DEL LITORAL CIA. LTDA.", Pregunta(formulario, "Exportadora Solicitante").Respuesta);
+            Assert.Equal("AGRICOLA DEL PACIFICO S.A.", Pregunta(formulario, "Exportadora Procesada").Respuesta);
+            Assert.True(Pregunta(formulario, "Exportadora Procesada").PreguntaBloqueada);
+            Assert.True(Pregunta(formulario, "Total Cajas").PreguntaBloqueada);
+            Assert.False(Pregunta(formulario, "Placa Camion").PreguntaBloqueada);
+            Assert.False(string.IsNullOrEmpty(formulario.ReferencialRemoto));
+        }
+
+        [Fact]
+        public void UnaPreguntaIlegibleAvisaYOcultaElCargador()
+        {
+            Almacen.Datos.Preguntas.First(p => p.FormularioGkey == 24).Operacion = null;
+            var buscador = BuscarOrden(IniciarSesion(), 24);
+            buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.First());
+            var exportadoras = PaginaConVM<BuscadorExportadoraPagePopupViewModel>();
+            Esperar(() => exportadoras.Exportadoras?.Count > 0);
+            exportadoras.SelectionChangeCommand.Execute(exportadoras.Exportadoras.First());
+
+            Assert.Contains("Ocurrio un error al obtener preguntas", Dialogo("CHECKPOINT LLENO", alerta: true).Mensaje);
+            Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Assert.IsType<FormularioPage>(Pantalla);
+        }
+
+        [Fact]
+        public void TocarUnGrupoLoAbreYLoCierra()
+        {
+            var formulario = AbrirFormulario();
+
+            formulario.GroupFormSelectedCommand.Execute(formulario.GroupedForm[1]);
+            Assert.Equal(new[] { false, true, false, false, false }, formulario.OpenGroup);
+            Assert.Equal(11, formulario.GroupedForm.Single(g => g.Key.Name == "CONTROL DE PESO").Count);
+            Assert.Empty(formulario.GroupedForm[0]);
+
+            formulario.GroupFormSelectedCommand.Execute(formulario.GroupedForm[1]);
+            Assert.All(formulario.OpenGroup, Assert.False);
+            Assert.All(formulario.GroupedForm, g => Assert.Empty(g));
+        }
+
+        [Fact]
+        public void UnaPreguntaBloqueadaAvisa()
+        {
+            var formulario = AbrirFormulario();
+            Tocar(formulario, "Inspector");
+
+            Assert.Equal("Pregunta se encuentra bloqueada ", Dialogo("Inspector").Mensaje);
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+        }
+
+        [Fact]
+        public void UnaPreguntaSiNoCambiaAlTocarla()
+        {
+            var formulario = AbrirFormulario();
+            Tocar(formulario, "Contenedor Sellado");
+
+            Esperar(() => Pregunta(formulario, "Contenedor Sellado").Respuesta == "SI");
+            Assert.Equal("Green", Pregunta(formulario, "Contenedor Sellado").BorderColorState);
+        }
+
+        [Fact]
+        public void TextoSeGuardaEnMayusculas()
+        {
+            var formulario = AbrirFormulario();
+            var respuesta = Responder(formulario, "Nro. Contenedor");
+
+            Assert.True(respuesta.ShowInputText);
+            Assert.False(respuesta.ShowInputNumeric || respuesta.ShowPickerDialog || respuesta.ShowAutocomplete);
+            respuesta.ResponseText = " csqu3054383 ";
+            Assert.Equal("CSQU3054383", Aceptar(formulario, respuesta));
+        }
+
+        [Fact]
+        public void UnValorRechazadoMuestraSuMotivoYNoSeGuarda()
+        {
+            var formulario = AbrirFormulario();
+            var respuesta = Responder(formulario, "Nro. Contenedor");
+            respuesta.ResponseText = "CSQU3054384";
+            respuesta.ContestarPreguntaCommand.Execute(null);
+
+            Assert.Equal("Ingrese un codigo de Contenedor, valido.", Dialogo("Nro. Contenedor").Mensaje);
+            Assert.Equal("", Pregunta(formulario, "Nro. Contenedor").Respuesta);
+        }
+
+        [Fact]
+        public void LaHoraSeGuardaConSuFormato()
+        {
+            var formulario = AbrirFormulario();
+            var respuesta = Responder(formulario, "Hora de Llegada");
+
+            Assert.True(respuesta.ShowInputTimePicker);
+            respuesta.TimeValue = new TimeSpan(7, 45, 0);
+            Assert.Equal("07:45:00", Aceptar(formulario, respuesta));
+        }
+
+        [Fact]
+        public void LaFechaSeGuardaComoFechaCorta()
+        {
+            var formulario = AbrirFormulario(22);
+            var respuesta = Responder(formulario, "Fecha de Inspeccion");
+
+            Assert.True(respuesta.ShowInputDatePicker);
+            respuesta.ResponseDate = new DateTime(2026, 12, 1);
+            Assert.Equal(new DateTime(2026, 12, 1).ToShortDateString(), Aceptar(formulario, respuesta));
+        }
+
+        [Fact]
+        public void NumerosYDecimalesRecalculanLasPreguntasDerivadas()
+        {
+            var formulario = AbrirFormulario();
+            var revisadas = Responder(formulario, "Cajas Revisadas");
+            Assert.True(revisadas.ShowInputNumeric);
+            revisadas.ResponseNumeric = "10";
+            Aceptar(formulario, revisadas);
+            var rechazadas = Responder(formulario, "Cajas Rechazadas");
+            rechazadas.ResponseNumeric = "2";
+            Aceptar(formulario, rechazadas);
+            var neto = Responder(formulario, "Peso Neto");
+            Assert.True(neto.ShowInputDecimal);
+            neto.ResponseDecimal = "19,5";
+            Assert.Equal("19.5", Aceptar(formulario, neto));
+
+            Esperar(() => Pregunta(formulario, "Peso Promedio").Respuesta == "19.50");
+            Assert.Equal("8", Pregunta(formulario, "Cajas Aprobadas").Respuesta);
+            Assert.Equal("10", Pregunta(formulario, "Total Cajas").Respuesta);
+            Assert.Equal("400.00", Pregunta(formulario, "% Rechazo").Respuesta);
+        }
+
+        [Fact]
+        public void UnPickerOfreceElCatalogoDeLaPregunta()
+        {
+            var formulario = AbrirFormulario();
+            var respuesta = Responder(formulario, "Tipo de Caja");
+
+            Assert.True(respuesta.ShowPickerDialog);
+            Assert.Equal(new[] { "208", "22XU", "2502" }, respuesta.PickerCatalogoOptions.Items.Select(i => i.TextoLargo));
+            respuesta.PickerSelection = respuesta.PickerCatalogoOptions.Items.Single(i => i.TextoLargo == "22XU");
+            Assert.Equal("22XU", Aceptar(formulario, respuesta));
+        }
+
+        [Fact]
+        public void UnDefectoOfreceUnaCantidad()
+        {
+            var formulario = AbrirFormulario();
+            var respuesta = Responder(formulario, "Defecto SC");
+
+            Assert.True(respuesta.ShowPickerDialog);
+            respuesta.PickerSelection = respuesta.PickerCatalogoOptions.Items.Single(i => i.TextoLargo == "5");
+            Assert.Equal("5", Aceptar(formulario, respuesta));
+        }
+
+        [Fact]
+        public void LasAbreviaturasSeUnenConGuion()
+        {
+            var formulario = AbrirFormulario();
+            var respuesta = Responder(formulario, "Daños");
+
+            Assert.True(respuesta.ShowListAbreviaturasDanios);
+            foreach (var item in respuesta.ListMultipleSelect.Where(i => i.OpcionCodigo == "AB" || i.OpcionCodigo == "OX"))
+                item.IsSelected = true;
+            Assert.Equal("AB-OX", Aceptar(formulario, respuesta));
+        }
+
+        [Fact]
+        public void TipoFiltroAdmiteUnTuboYUnaOpcion()
+        {
+            var formulario = AbrirFormulario();
+            var respuesta = Responder(formulario, "Tipo Filtro");
+            foreach (var item in respuesta.ListMultipleSelect.Where(i => i.OpcionCodigo == "TUBO 1" || i.OpcionCodigo == "BOLSA"))
+                item.IsSelected = true;
+            Assert.Equal("BOLSA - TUBO 1", Aceptar(formulario, respuesta));
+
+            respuesta = Responder(formulario, "Tipo Filtro");
+            foreach (var item in respuesta.ListMultipleSelect.Where(i => i.OpcionCodigo.StartsWith("TUBO")))
+                item.IsSelected = true;
+            respuesta.ContestarPreguntaCommand.Execute(null);
+            Assert.Equal("No se puede escoger mas de un TUBO ", Dialogo("Alerta").Mensaje);
+        }
+
+        [Fact]
+        public void ElAutocompletadoTomaLaOpcionElegida()
+        {
+            var formulario = AbrirFormulario();
+            var respuesta = Responder(formulario, "Naviera");
+
+            Assert.True(respuesta.ShowAutocomplete);
+            respuesta.SelectionChangeCommand.Execute(respuesta.AutocompleteCatalogOptions.Single(c => c.OpcionCodigo == "NV02"));
+            Assert.Equal("LINEA MARITIMA DEL SUR", Aceptar(formulario, respuesta));
+        }
+
+        [Fact]
+        public void LasOpcionesDeLavadoSeEligenEnSuHojaYEnLaLista()
+        {
+            var formulario = AbrirFormulario(21);
+            Telefono.Respuestas.Enqueue("SI");
+            Tocar(formulario, "Lavado de Racimo");
+            var respuesta = PaginaConVM<RespuestaPopupViewModel>();
+            Esperar(() => respuesta.ShowAceptarButton);
+
+            Assert.Equal(new[] { "Cancelar", null, "SI", "NO" }, Dialogo("Lavado de Racimo").Botones);
+            foreach (var item in respuesta.ListMultipleSelect.Where(i => i.OpcionCodigo == "CLORO" || i.OpcionCodigo == "BANASPAR"))
+                item.IsSelected = true;
+            Assert.Equal("CLORO-BANASPAR", Aceptar(formulario, respuesta));
+        }
+
+        [Fact]
+        public void CancelarElPopupNoCambiaLaRespuesta()
+        {
+            var formulario = AbrirFormulario();
+            var respuesta = Responder(formulario, "Placa Camion");
+            respuesta.ResponseText = "ABC1234";
+            respuesta.CancelarPreguntaCommand.Execute(null);
+
+            Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Assert.Equal("", Pregunta(formulario, "Placa Camion").Respuesta);
+            Assert.IsType<FormularioPage>(Pantalla);
+        }
+    }
+}

@@ -90,6 +90,8 @@ namespace Android.App
         /// </summary>
         internal static void Launch(Intent intent)
         {
+            // Activities run on the main thread, where UI code resumes after an await.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(Looper.MainLooper.SynchronizationContext);
             lock (_pending)
             {
                 _pending.Enqueue(intent);

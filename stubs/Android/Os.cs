@@ -1,5 +1,8 @@
 // Stand-in for Android.OS (Mono.Android).
+using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Android.OS
 {
@@ -26,4 +29,53 @@ namespace Android.OS
     }
 
     public interface IBinder { }
+
+    /// <summary>
+    /// The main thread's message queue: what is posted to it runs in order, one at a time, as the
+    /// UI code's await continuations do on the phone.
+    /// </summary>
+    public sealed class Looper
+    {
+        readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+
+        public static Looper MainLooper { get; } = new Looper();
+
+        public Thread Thread { get; }
+
+        public SynchronizationContext SynchronizationContext { get; }
+
+        Looper()
+        {
+            SynchronizationContext = new LooperSynchronizationContext(this);
+            Thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(SynchronizationContext);
+                foreach (var action in _queue.GetConsumingEnumerable()) action();
+            }) { IsBackground = true, Name = "main" };
+            Thread.Start();
+        }
+
+        internal void Post(Action action) => _queue.Add(action);
+
+        sealed class LooperSynchronizationContext : SynchronizationContext
+        {
+            readonly Looper _looper;
+
+            public LooperSynchronizationContext(Looper looper) { _looper = looper; }
+
+            public override void Post(SendOrPostCallback d, object state) => _looper.Post(() => d(state));
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Thread.CurrentThread == _looper.Thread) { d(state); return; }
+                using (var done = new ManualResetEventSlim())
+                {
+                    _looper.Post(() => { try { d(state); } finally { done.Set(); } });
+                    done.Wait();
+                }
+            }
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
+    }
 }

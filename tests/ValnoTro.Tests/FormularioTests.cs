@@ -15,36 +15,6 @@ namespace ValnoTro.Tests
 {
     public class FormularioTests : PruebaApp
     {
-        static PreguntaFormulario Pregunta(FormularioPageViewModel formulario, string texto) => formulario.RawPreguntas.Single(x => x.Pregunta == texto);
-
-        /// <summary>Opens the question's group when it is closed, then taps the question.</summary>
-        protected static void Tocar(FormularioPageViewModel formulario, string texto)
-        {
-            var pregunta = Pregunta(formulario, texto);
-            var grupo = formulario.GroupedForm.Single(g => g.Key.Name == pregunta.NombreGrupo);
-            if (!grupo.Key.GroupExpanded)
-                formulario.GroupFormSelectedCommand.Execute(grupo);
-            formulario.PreguntaFormularioSelectedCommand.Execute(pregunta);
-        }
-
-        protected static RespuestaPopupViewModel Responder(FormularioPageViewModel formulario, string texto)
-        {
-            Tocar(formulario, texto);
-            var respuesta = PaginaConVM<RespuestaPopupViewModel>();
-            Esperar(() => respuesta.ShowAceptarButton);
-            return respuesta;
-        }
-
-        protected static string Aceptar(FormularioPageViewModel formulario, RespuestaPopupViewModel respuesta)
-        {
-            var pregunta = Pregunta(formulario, respuesta.PreguntaSelected.Pregunta);
-            var anterior = pregunta.Respuesta;
-            respuesta.ContestarPreguntaCommand.Execute(null);
-            Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
-            Esperar(() => pregunta.Respuesta != anterior || respuesta.PreguntaSelected.Respuesta == anterior);
-            return pregunta.Respuesta;
-        }
-
         [Fact]
         public void CargarElFormularioMuestraSusGruposCerradosYPrecargaLosDatosDeLaOrden()
         {

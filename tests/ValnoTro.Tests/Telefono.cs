@@ -58,9 +58,6 @@ namespace ValnoTro.Tests
         /// </summary>
         protected App Iniciar()
         {
-            // As on the phone, the app's async void handlers run on their own; the test waits for
-            // what they show instead.
-            SynchronizationContext.SetSynchronizationContext(null);
             var aplicacion = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             aplicacion.OnCreate();
             var lanzador = typeof(MainApplication).Assembly.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
@@ -88,6 +85,48 @@ namespace ValnoTro.Tests
                 if (DateTime.UtcNow > limite) throw new TimeoutException("La condicion no se cumplio a tiempo.");
                 Thread.Sleep(20);
             }
+        }
+
+        protected static PreguntaFormulario Pregunta(FormularioPageViewModel formulario, string texto) => formulario.RawPreguntas.Single(x => x.Pregunta == texto);
+
+        /// <summary>Opens the question's group when it is closed, then taps the question.</summary>
+        protected static void Tocar(FormularioPageViewModel formulario, string texto)
+        {
+            var pregunta = Pregunta(formulario, texto);
+            var grupo = formulario.GroupedForm.Single(g => g.Key.Name == pregunta.NombreGrupo);
+            if (!grupo.Key.GroupExpanded)
+                formulario.GroupFormSelectedCommand.Execute(grupo);
+            formulario.PreguntaFormularioSelectedCommand.Execute(pregunta);
+        }
+
+        protected static RespuestaPopupViewModel Responder(FormularioPageViewModel formulario, string texto)
+        {
+            Tocar(formulario, texto);
+            var respuesta = PaginaConVM<RespuestaPopupViewModel>();
+            Esperar(() => respuesta.ShowAceptarButton);
+            return respuesta;
+        }
+
+        protected static string Aceptar(FormularioPageViewModel formulario, RespuestaPopupViewModel respuesta)
+        {
+            var pregunta = Pregunta(formulario, respuesta.PreguntaSelected.Pregunta);
+            var anterior = pregunta.Respuesta;
+            respuesta.ContestarPreguntaCommand.Execute(null);
+            Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Esperar(() => pregunta.Respuesta != anterior || respuesta.PreguntaSelected.Respuesta == anterior);
+            return pregunta.Respuesta;
+        }
+
+        /// <summary>A JPEG photo of the given size in the test's folder.</summary>
+        protected string Imagen(string nombre, int ancho = 800, int alto = 600)
+        {
+            var ruta = Path.Combine(Carpeta, nombre);
+            using (var bitmap = new SkiaSharp.SKBitmap(ancho, alto))
+            using (var imagen = SkiaSharp.SKImage.FromBitmap(bitmap))
+            using (var datos = imagen.Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 90))
+            using (var archivo = File.Create(ruta))
+                datos.SaveTo(archivo);
+            return ruta;
         }
 
         protected static T PaginaConVM<T>() where T : class => Esperar(() => Pantalla?.BindingContext as T);

@@ -65,6 +65,8 @@ namespace ValnoTro.ViewModels
             GetPreguntasFormCommand = new Command(LoadPreguntasForm);
             LoadInspeccionAEditarCommand = new Command(LoadInspeccionAEditar);
             PreguntaFormularioSelectedCommand = new Command<PreguntaFormulario>(ItemTapped);
+            TomarFotosGaleriaCommad = new Command<PreguntaFormulario>(SelectFromPopUpVideo);
+            GoToPhotosPageCommand = new Command(() => FormView_Opened(this, EventArgs.Empty));
 
             // A group's flag sits at its place in GetGroupedForm's order, which a group moved to the
             // end of GroupedForm does not change.

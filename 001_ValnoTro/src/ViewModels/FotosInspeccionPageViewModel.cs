@@ -31,6 +31,14 @@ namespace ValnoTro.ViewModels
             base(navigationService, pageDialogService, apiService, loaderService, userService)
         {
             DBServiceFotos = new DBDataAccess<Foto>();
+
+            EliminarFotoInspeccionCommand = new Command<Foto>((Foto FotoEliminar) => { Fotos.Remove(FotoEliminar); });
+
+            // The form takes the edited list back as "Fotos".
+            BackInspeccionCommand = new Command(async () =>
+            {
+                await NavigationService.GoBackAsync(new NavigationParameters { { "Fotos", Fotos.ToList() } });
+            });
         }
 
         public override void Initialize(INavigationParameters parameters)

@@ -153,8 +153,7 @@ namespace ValnoTro.Droid
                     .SetProgress(100, 50, true)
                     .Build();
 
-            // Foreground id 100, not the SERVICE_RUNNING_NOTIFICATION_ID constant.
-            StartForeground(100, notification);
+            StartForeground(SERVICE_RUNNING_NOTIFICATION_ID, notification);
         }
     }
 }

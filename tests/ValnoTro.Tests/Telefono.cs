@@ -117,6 +117,48 @@ namespace ValnoTro.Tests
             return pregunta.Respuesta;
         }
 
+        /// <summary>Answers the question through its popup, with the input its type shows.</summary>
+        protected static void Contestar(FormularioPageViewModel formulario, string texto, string valor)
+        {
+            var respuesta = Responder(formulario, texto);
+            if (respuesta.ShowInputText) respuesta.ResponseText = valor;
+            else if (respuesta.ShowInputNumeric) respuesta.ResponseNumeric = valor;
+            else if (respuesta.ShowInputDecimal) respuesta.ResponseDecimal = valor;
+            else if (respuesta.ShowInputTimePicker) respuesta.TimeValue = TimeSpan.Parse(valor);
+            else if (respuesta.ShowPickerDialog) respuesta.PickerSelection = respuesta.PickerCatalogoOptions.Items.Single(i => i.TextoLargo == valor);
+            Aceptar(formulario, respuesta);
+        }
+
+        /// <summary>The required answers of DATOS GENERALES that the form does not prefill.</summary>
+        protected static void LlenarDatosGenerales(FormularioPageViewModel formulario)
+        {
+            Contestar(formulario, "Nro. Contenedor", "CSQU3054383");
+            Contestar(formulario, "Placa Camion", "ABC1234");
+            Contestar(formulario, "Tipo de Caja", "22XU");
+            Contestar(formulario, "Hora de Llegada", "08:30:00");
+        }
+
+        protected static void Pesar(FormularioPageViewModel formulario, string peso)
+        {
+            foreach (var pregunta in new[] { "Peso Neto", "Peso Bruto", "Peso Neto Orden de Corte", "Peso Bruto Orden de Corte" })
+                Contestar(formulario, pregunta, peso);
+        }
+
+        protected void AgregarFotosDeGaleria(FormularioPageViewModel formulario, params string[] nombres)
+        {
+            Telefono.Galeria.Enqueue(nombres.Select(n => Imagen(n)).ToList());
+            Telefono.Respuestas.Enqueue("Galeria");
+            var antes = formulario.Photos.Count;
+            Tocar(formulario, "Agregar fotos desde la Galeria Contenedor");
+            Esperar(() => formulario.Photos.Count == antes + nombres.Length);
+        }
+
+        protected static void Enviar(FormularioPageViewModel formulario, string opcion)
+        {
+            Telefono.Respuestas.Enqueue(opcion);
+            formulario.SendFormCommandV2.Execute(null);
+        }
+
         /// <summary>A JPEG photo of the given size in the test's folder.</summary>
         protected string Imagen(string nombre, int ancho = 800, int alto = 600)
         {

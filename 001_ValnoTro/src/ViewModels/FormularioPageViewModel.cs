@@ -67,6 +67,7 @@ namespace ValnoTro.ViewModels
             PreguntaFormularioSelectedCommand = new Command<PreguntaFormulario>(ItemTapped);
             TomarFotosGaleriaCommad = new Command<PreguntaFormulario>(SelectFromPopUpVideo);
             GoToPhotosPageCommand = new Command(() => FormView_Opened(this, EventArgs.Empty));
+            SendFormCommandV2 = new Command(IniciarEnvioEnSegundoPlano);
 
             // A group's flag sits at its place in GetGroupedForm's order, which a group moved to the
             // end of GroupedForm does not change.

@@ -34,6 +34,20 @@ namespace ValnoTro.ViewModels
 
             EliminarFotoInspeccionCommand = new Command<Foto>((Foto FotoEliminar) => { Fotos.Remove(FotoEliminar); });
 
+            // The upload service sends the photo again; FinishIndividualFoto brings back its result.
+            EnviarIndividualFotoCommand = new Command<Foto>((Foto FotoAEnviar) =>
+            {
+                FotoSelectedToSend = FotoAEnviar;
+                FotoAEnviar.IsBusyUploading = true;
+                DependencyService.Get<IUploadDataService>().SincronizarFotoIndividual(FotoAEnviar);
+            });
+            MessagingCenter.Subscribe<HttpTransferHelper, Foto>(this, "FinishIndividualFoto", (Sender, FotoEnviada) =>
+            {
+                var Indice = Fotos.ToList().FindIndex(x => x.FotoId == FotoEnviada.FotoId);
+                if (Indice >= 0)
+                    Fotos[Indice] = FotoEnviada;
+            });
+
             // The form takes the edited list back as "Fotos".
             BackInspeccionCommand = new Command(async () =>
             {

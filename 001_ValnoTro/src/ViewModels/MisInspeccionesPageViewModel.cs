@@ -1,3 +1,4 @@
+using Prism.AppModel;
 using Prism.Navigation;
 using Prism.Services;
 using Prism.Services.Dialogs;
@@ -28,7 +29,7 @@ using Syncfusion.SfAutoComplete.XForms;
 #nullable enable
 namespace ValnoTro.ViewModels
 {
-    public class MisInspeccionesPageViewModel : ViewModelBase
+    public class MisInspeccionesPageViewModel : ViewModelBase, IPageLifecycleAware
     {
         #region coleccions
         [ReactiveAttribute] public ObservableCollection<Inspeccion> MisInspecciones { get; set; }
@@ -69,6 +70,53 @@ namespace ValnoTro.ViewModels
             DBServiceInspecciones = new DBDataAccess<Inspeccion>();
             DBAccessFormularios = new DBDataAccess<Formulario>();
             DBServiceFotos = new DBDataAccess<Foto>();
+
+            LoadInspeccionesCommand = new Command(async () => { await LoadInspeccionesAsync(); });
+
+            LoadFilterPickersCommand = new Command(async () =>
+            {
+                await PopulateFormsAsync();
+                PopulateEstadoEnvios();
+                PopulateProductores();
+            });
+
+            CleanFiltersCommand = new Command(() =>
+            {
+                TipoFormularioSelected = null;
+                TipoEstadoEnvioSelected = null;
+                LoadInspeccionesCommand.Execute(null);
+            });
+
+            EliminarInspeccionCommand = new Command<Inspeccion>(async (Inspeccion InspeccionEliminar) =>
+            {
+                if (await PageDialogService.DisplayAlertAsync("Confirmación", "Desea eliminar la inspeccion?", "SI", "NO"))
+                {
+                    await DBServiceInspecciones.EliminarInspeccion(InspeccionEliminar);
+                    LoadInspeccionesCommand.Execute(null);
+                }
+            });
+
+            // The form needs the inspection with its answers and photos, and saving it replaces it.
+            VerDetalleInspeccionCommand = new Command<Inspeccion>(async (Inspeccion InspeccionVer) =>
+            {
+                await NavigationService.NavigateAsync("FormularioPage", new NavigationParameters
+                {
+                    { "InspeccionCargada", await DBServiceInspecciones.GetInspeccion(InspeccionVer) },
+                    { "NuevoFormulario", false }
+                });
+            });
+
+            VerFotosSincronizadasCommand = new Command<Inspeccion>(async (Inspeccion InspeccionVer) =>
+            {
+                await NavigationService.NavigateAsync("FotosInspeccionPage", new NavigationParameters
+                {
+                    { "Fotos", DBServiceFotos.GetFotosByInspeccion(InspeccionVer.Id) },
+                    { "ShowBotonEnvioIndividual", true }
+                });
+            });
+
+            MessagingCenter.Subscribe<ApiService, InspeccionFotoActualizado>(this, "SuccessUploadPhoto", (Sender, Item) => LoadInspeccionesCommand.Execute(null));
+            MessagingCenter.Subscribe<HttpTransferHelper, Inspeccion>(this, "SuccessUploadInspeccion", (Sender, Item) => LoadInspeccionesCommand.Execute(null));
         }
         #region metodos
 
@@ -138,7 +186,7 @@ namespace ValnoTro.ViewModels
             // The first load happens on initialize; OnAppearing and OnNavigatedTo load again
             // later.
             LoadInspeccionesCommand.Execute(null);
-
+            LoadFilterPickersCommand.Execute(null);
         }
 
         #region metodos de life cycle page
@@ -154,6 +202,10 @@ namespace ValnoTro.ViewModels
                 LoadInspeccionesCommand.Execute(null);
                
             });
+        }
+
+        public void OnDisappearing()
+        {
         }
 
 
@@ -177,7 +229,7 @@ namespace ValnoTro.ViewModels
         {
             // Both subscriptions are removed on destroy so MessagingCenter no longer calls back
             // into this view model.
-            MessagingCenter.Unsubscribe<ApiService, Inspeccion>(this, "SuccessUploadPhoto");
+            MessagingCenter.Unsubscribe<ApiService, InspeccionFotoActualizado>(this, "SuccessUploadPhoto");
             MessagingCenter.Unsubscribe<HttpTransferHelper, Inspeccion>(this, "SuccessUploadInspeccion");
         }
 
@@ -190,8 +242,12 @@ namespace ValnoTro.ViewModels
             try
             {
                 // Sorted newest first by Fecha, and the query is deferred: it runs again when the
-                // ObservableCollection copies it, so ordering happens at that point.
-                var InspeccionesSE = (await DBServiceInspecciones.GetAll()).OrderByDescending(x => x.Fecha); 
+                // ObservableCollection copies it, so ordering happens at that point. The chosen form
+                // type and send state (1 pending, 2 synchronized) filter the list.
+                var InspeccionesSE = (await DBServiceInspecciones.GetAll())
+                    .Where(x => TipoFormularioSelected == null || x.IdFormulario == TipoFormularioSelected.Id)
+                    .Where(x => TipoEstadoEnvioSelected == null || x.InspeccionSincronizada == (TipoEstadoEnvioSelected.Id == 2))
+                    .OrderByDescending(x => x.Fecha); 
                 var CurrentDate = DateTime.Now;
                 // Any inspection whose ColorState is not "#ffff61" is treated as synchronized and
                 // loses its send button; items with that exact color keep their stored isNotSync

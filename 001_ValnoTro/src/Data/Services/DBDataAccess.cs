@@ -26,7 +26,10 @@ namespace ValnoTro.Data.Services
 
         public virtual async Task<int> Count() => await _context.Set<T>().CountAsync();
 
-        public virtual async Task<List<T>> GetAll() => await _context.Set<T>().ToListAsync();
+        /// <summary>
+        /// Rows as stored now: other contexts may have changed rows this one read before.
+        /// </summary>
+        public virtual async Task<List<T>> GetAll() => await _context.Set<T>().AsNoTracking().ToListAsync();
 
         /// <summary>
         /// Looks up by primary key; returns null when no row matches.
@@ -63,7 +66,7 @@ namespace ValnoTro.Data.Services
 
         public virtual async Task<bool> DeleteAll()
         {
-            var items = await GetAll();
+            var items = await _context.Set<T>().ToListAsync();
             _context.Set<T>().RemoveRange(items);
 
             await _context.SaveChangesAsync();

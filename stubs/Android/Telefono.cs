@@ -64,6 +64,10 @@ namespace Emulador
                 : $"{Android.Provider.MediaStore.Images.Media.ExternalContentUri}/{id}");
         }
 
+        /// <summary>What an activity started for a result hands back, delivered as Android does.</summary>
+        public static void EntregarResultado(Activity actividad, int codigo, Result resultado, Android.Content.Intent datos) =>
+            actividad.DeliverResult(codigo, resultado, datos);
+
         /// <summary>
         /// The phone as it is switched on: no activity, dialog, notification, answer, file or
         /// stored value of an earlier run, every permission granted.

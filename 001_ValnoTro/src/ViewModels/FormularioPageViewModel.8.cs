@@ -260,8 +260,14 @@ namespace ValnoTro.ViewModels
 
         public bool PopUpIsVisible;
 
+        /// <summary>
+        /// The photo question being answered; the gallery's result adds its photos to it.
+        /// </summary>
+        PreguntaFormulario PreguntaFotos;
+
         public async void SelectFromPopUpVideo(PreguntaFormulario PregSelected)
         {
+            PreguntaFotos = PregSelected;
             // The popup flag is cleared before the photo flow starts, so the popup is not left
             // open during permission prompts and the camera.
             PopUpIsVisible = false;

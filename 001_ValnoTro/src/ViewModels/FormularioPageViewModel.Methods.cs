@@ -243,8 +243,6 @@ namespace ValnoTro.ViewModels
                 // Photos is null when the picker is cancelled, and nothing is added in that case.
                 if (photos != null)
                 {
-                    string textoFotoBorrar = "Agregar fotos desde la Galeria";
-                    string textoFotoBorrar2 = "Agregar fotos";
                     photos.ForEach(async photo =>
                     {
                         double Kilobytes = await GetImageSize(photo);
@@ -256,15 +254,7 @@ namespace ValnoTro.ViewModels
                             await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Imagen", $"El peso de la imagen debe ser menor a 6mb para subirla\n Peso actual de la imagen: {Kilobytes}mb", "Ok");
                             return;
                         }
-                        var fotoEntity = new Foto
-                        {
-                            NombreGrupo = Pregunta.TipoPregunta,
-                            NombreImagen = photo.FullPath,                            
-                            PreguntaDescripcion = (Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrar.ToUpper())) ? Pregunta.Pregunta.Replace(textoFotoBorrar,"") : (Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrar2.ToUpper())) ? Pregunta.Pregunta.Replace(textoFotoBorrar2, "") : Pregunta.Pregunta,
-                            ReferencialRemoto = ReferencialRemoto,                            
-                            OrdenGrupo = Pregunta.OrdenGrupo,
-                            OrdenPregunta = Pregunta.Orden
-                        };
+                        var fotoEntity = NuevaFoto(Pregunta, photo.FullPath);
 
                         // A photo is added only after passing the size limit. Its question row is
                         // then reset to the white, unanswered style.
@@ -301,6 +291,24 @@ namespace ValnoTro.ViewModels
             // This is reached only after an exception has been logged and shown, so callers get
             // null both on failure and on a cancelled pick.
             return null;
+        }
+
+        /// <summary>
+        /// A photo of the question, from a file the gallery handed back.
+        /// </summary>
+        Foto NuevaFoto(PreguntaFormulario Pregunta, string Ruta)
+        {
+            string textoFotoBorrar = "Agregar fotos desde la Galeria";
+            string textoFotoBorrar2 = "Agregar fotos";
+            return new Foto
+            {
+                NombreGrupo = Pregunta.TipoPregunta,
+                NombreImagen = Ruta,                            
+                PreguntaDescripcion = (Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrar.ToUpper())) ? Pregunta.Pregunta.Replace(textoFotoBorrar,"") : (Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrar2.ToUpper())) ? Pregunta.Pregunta.Replace(textoFotoBorrar2, "") : Pregunta.Pregunta,
+                ReferencialRemoto = ReferencialRemoto,                            
+                OrdenGrupo = Pregunta.OrdenGrupo,
+                OrdenPregunta = Pregunta.Orden
+            };
         }
 
         public void ActualizaEstadoPregunta(PreguntaFormulario PreguntaSelected)

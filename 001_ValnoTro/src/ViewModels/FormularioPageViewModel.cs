@@ -51,6 +51,11 @@ namespace ValnoTro.ViewModels
         INavigationService navigationService => NavigationService;
         UserService userService => UserService;
 
+        public override void Destroy()
+        {
+            MessagingCenter.Unsubscribe<App, List<string>>(this, "ImagesSelectedAndroid");
+        }
+
         public FormularioPageViewModel(INavigationService navigationService, IPageDialogService pageDialogService, ApiService apiService, LoaderService loaderService, UserService userService) :
             base(navigationService, pageDialogService, apiService, loaderService, userService)
         {
@@ -68,6 +73,13 @@ namespace ValnoTro.ViewModels
             TomarFotosGaleriaCommad = new Command<PreguntaFormulario>(SelectFromPopUpVideo);
             GoToPhotosPageCommand = new Command(() => FormView_Opened(this, EventArgs.Empty));
             SendFormCommandV2 = new Command(IniciarEnvioEnSegundoPlano);
+
+            // The Android gallery's result: each picked file becomes a photo of the question.
+            MessagingCenter.Subscribe<App, List<string>>(this, "ImagesSelectedAndroid", (Sender, Rutas) =>
+            {
+                if (PreguntaFotos != null)
+                    Rutas.ForEach(Ruta => Photos.Add(NuevaFoto(PreguntaFotos, Ruta)));
+            });
 
             // A group's flag sits at its place in GetGroupedForm's order, which a group moved to the
             // end of GroupedForm does not change.

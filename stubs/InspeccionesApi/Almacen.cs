@@ -39,9 +39,6 @@ namespace InspeccionesApi
         /// <summary>path → tipoPregunta de la imagen.</summary>
         public ConcurrentDictionary<string, string> TiposImagen { get; } = new ConcurrentDictionary<string, string>();
 
-        /// <summary>path → nombre de archivo enviado en el Content-Disposition de la parte (decodificado de URL).</summary>
-        public ConcurrentDictionary<string, string> ArchivosImagen { get; } = new ConcurrentDictionary<string, string>();
-
         /// <summary>Busca un usuario por nombre (sin distinguir mayúsculas) y clave (exacta).</summary>
         public Usuario BuscarUsuario(string nombreUsuario, string clave)
         {

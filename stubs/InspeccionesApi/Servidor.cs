@@ -34,12 +34,6 @@ namespace InspeccionesApi
         /// </summary>
         public static WebApplication Crear(string[] args)
         {
-            return Crear(args, null);
-        }
-
-        /// <summary>Igual que <see cref="Crear(string[])"/>, pero con datos dados en memoria (si no son null se ignora --datos).</summary>
-        public static WebApplication Crear(string[] args, Datos datos)
-        {
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions
             {
                 Args = args ?? Array.Empty<string>(),
@@ -57,17 +51,13 @@ namespace InspeccionesApi
 
             builder.WebHost.ConfigureKestrel(k => k.Limits.MaxRequestBodySize = null);
 
-            if (datos == null)
-            {
-                var ruta = builder.Configuration["datos"];
-                if (string.IsNullOrWhiteSpace(ruta))
-                    ruta = Path.Combine(AppContext.BaseDirectory, "datos.json");
-                else
-                    ruta = Path.GetFullPath(ruta, Directory.GetCurrentDirectory());
-                datos = Datos.Cargar(ruta);
-            }
+            var ruta = builder.Configuration["datos"];
+            if (string.IsNullOrWhiteSpace(ruta))
+                ruta = Path.Combine(AppContext.BaseDirectory, "datos.json");
+            else
+                ruta = Path.GetFullPath(ruta, Directory.GetCurrentDirectory());
 
-            builder.Services.AddSingleton(new Almacen(datos));
+            builder.Services.AddSingleton(new Almacen(Datos.Cargar(ruta)));
 
             var app = builder.Build();
 
@@ -290,7 +280,6 @@ namespace InspeccionesApi
             var almacen = AlmacenDe(ctx);
             almacen.Imagenes[path] = archivo.Value.Bytes;
             almacen.TiposImagen[path] = tipoPregunta ?? "";
-            almacen.ArchivosImagen[path] = archivo.Value.Nombre ?? "";
             return Json(true);
         }
 

@@ -28,8 +28,6 @@ namespace Syncfusion.XForms.Buttons
             GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(SendClicked) });
         }
 
-        public event EventHandler Clicked;
-
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
@@ -46,7 +44,6 @@ namespace Syncfusion.XForms.Buttons
             var parameter = CommandParameter;
             if (!IsEnabled || (Command != null && !Command.CanExecute(parameter)))
                 return;
-            Clicked?.Invoke(this, EventArgs.Empty);
             Command?.Execute(parameter);
         }
     }

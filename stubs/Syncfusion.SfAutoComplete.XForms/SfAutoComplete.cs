@@ -1,8 +1,6 @@
-// Stand-in for Syncfusion's SfAutoComplete (Syncfusion.SfAutoComplete.XForms): an Entry-backed view with the members the app's XAML sets and a simple suggestion filter.
+// Stand-in for Syncfusion's SfAutoComplete (Syncfusion.SfAutoComplete.XForms): an Entry-backed view with the members the app's XAML sets.
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Linq;
 using Xamarin.Forms;
 
 namespace Syncfusion.SfAutoComplete.XForms
@@ -10,7 +8,7 @@ namespace Syncfusion.SfAutoComplete.XForms
     public class SfAutoComplete : ContentView
     {
         public static readonly BindableProperty MaximumDropDownHeightProperty = BindableProperty.Create(nameof(MaximumDropDownHeight), typeof(double), typeof(SfAutoComplete), 400d);
-        public static readonly BindableProperty SuggestionModeProperty = BindableProperty.Create(nameof(SuggestionMode), typeof(SuggestionMode), typeof(SfAutoComplete), SuggestionMode.StartsWith, propertyChanged: Refilter);
+        public static readonly BindableProperty SuggestionModeProperty = BindableProperty.Create(nameof(SuggestionMode), typeof(SuggestionMode), typeof(SfAutoComplete), SuggestionMode.StartsWith);
         public static readonly BindableProperty DropDownCornerRadiusProperty = BindableProperty.Create(nameof(DropDownCornerRadius), typeof(double), typeof(SfAutoComplete), 0d);
         public static readonly BindableProperty NoResultsFoundTextProperty = BindableProperty.Create(nameof(NoResultsFoundText), typeof(string), typeof(SfAutoComplete), "No Results Found");
         public static readonly BindableProperty NoResultsFoundFontSizeProperty = BindableProperty.Create(nameof(NoResultsFoundFontSize), typeof(double), typeof(SfAutoComplete), 14d);
@@ -18,10 +16,10 @@ namespace Syncfusion.SfAutoComplete.XForms
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(SfAutoComplete), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((SfAutoComplete)b).SelectionChanged?.Invoke(b, new SelectionChangedEventArgs(n)));
         public static readonly BindableProperty DropDownTextSizeProperty = BindableProperty.Create(nameof(DropDownTextSize), typeof(double), typeof(SfAutoComplete), 14d);
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(SfAutoComplete), null, BindingMode.TwoWay, propertyChanged: Refilter);
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(SfAutoComplete), null, BindingMode.TwoWay);
         public static readonly BindableProperty MultiSelectModeProperty = BindableProperty.Create(nameof(MultiSelectMode), typeof(MultiSelectMode), typeof(SfAutoComplete), MultiSelectMode.None);
-        public static readonly BindableProperty DataSourceProperty = BindableProperty.Create(nameof(DataSource), typeof(IEnumerable), typeof(SfAutoComplete), null, propertyChanged: Refilter);
-        public static readonly BindableProperty DisplayMemberPathProperty = BindableProperty.Create(nameof(DisplayMemberPath), typeof(string), typeof(SfAutoComplete), null, propertyChanged: Refilter);
+        public static readonly BindableProperty DataSourceProperty = BindableProperty.Create(nameof(DataSource), typeof(IEnumerable), typeof(SfAutoComplete), null);
+        public static readonly BindableProperty DisplayMemberPathProperty = BindableProperty.Create(nameof(DisplayMemberPath), typeof(string), typeof(SfAutoComplete), null);
         public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(SfAutoComplete), Color.Default);
         public static readonly BindableProperty WatermarkProperty = BindableProperty.Create(nameof(Watermark), typeof(string), typeof(SfAutoComplete), null);
         public static readonly BindableProperty ItemPaddingProperty = BindableProperty.Create(nameof(ItemPadding), typeof(Thickness), typeof(SfAutoComplete), default(Thickness));
@@ -59,17 +57,5 @@ namespace Syncfusion.SfAutoComplete.XForms
         public double DropDownItemHeight { get => (double)GetValue(DropDownItemHeightProperty); set => SetValue(DropDownItemHeightProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public double TextSize { get => (double)GetValue(TextSizeProperty); set => SetValue(TextSizeProperty, value); }
-
-        // Items of DataSource whose DisplayMemberPath text starts with (or, in Contains mode, contains) Text, ignoring case.
-        public IEnumerable<object> Suggestions =>
-            DataSource?.Cast<object>().Where(item => SuggestionMode == SuggestionMode.Contains
-                ? DisplayText(item).IndexOf(Text ?? "", StringComparison.OrdinalIgnoreCase) >= 0
-                : DisplayText(item).StartsWith(Text ?? "", StringComparison.OrdinalIgnoreCase)).ToList()
-            ?? new List<object>();
-
-        string DisplayText(object item) =>
-            (string.IsNullOrEmpty(DisplayMemberPath) ? item : item?.GetType().GetProperty(DisplayMemberPath)?.GetValue(item))?.ToString() ?? "";
-
-        static void Refilter(BindableObject bindable, object oldValue, object newValue) => ((SfAutoComplete)bindable).OnPropertyChanged(nameof(Suggestions));
     }
 }

@@ -156,6 +156,26 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
+        public void LasEntradasNumericasDeshacenLoQueNoEsNumero()
+        {
+            var formulario = AbrirFormulario();
+            Responder(formulario, "Cajas Revisadas");
+            var entradas = Descendientes(Pantalla).OfType<Entry>().ToList();
+            var numero = entradas.Single(e => e.Keyboard == Keyboard.Numeric);
+            var numeroDecimal = entradas.Single(e => e.Keyboard == Keyboard.Telephone);
+
+            numero.Text = "12";
+            numero.Text = "12a";
+            numeroDecimal.Text = "3,5";
+            numeroDecimal.Text = "3,5.1";
+
+            Assert.Equal(("12", "3,5"), (numero.Text, numeroDecimal.Text));
+        }
+
+        static IEnumerable<Element> Descendientes(Element elemento) =>
+            ((IElementController)elemento).LogicalChildren.SelectMany(h => new[] { h }.Concat(Descendientes(h)));
+
+        [Fact]
         public void UnPickerOfreceElCatalogoDeLaPregunta()
         {
             var formulario = AbrirFormulario();

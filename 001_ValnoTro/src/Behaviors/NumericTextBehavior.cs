@@ -1,4 +1,4 @@
-using System.Linq;
+using System.Text.RegularExpressions;
 using Xamarin.Forms;
 
 namespace ValnoTro.Behaviors
@@ -8,6 +8,8 @@ namespace ValnoTro.Behaviors
     /// </summary>
     public class NumericTextBehavior : Behavior<Entry>
     {
+        protected virtual string Patron => @"^\d*$";
+
         protected override void OnAttachedTo(Entry entry)
         {
             entry.TextChanged += OnTextChanged;
@@ -20,9 +22,9 @@ namespace ValnoTro.Behaviors
             base.OnDetachingFrom(entry);
         }
 
-        static void OnTextChanged(object sender, TextChangedEventArgs e)
+        void OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            if (!string.IsNullOrEmpty(e.NewTextValue) && !e.NewTextValue.All(char.IsDigit))
+            if (!string.IsNullOrEmpty(e.NewTextValue) && !Regex.IsMatch(e.NewTextValue, Patron))
                 ((Entry)sender).Text = e.OldTextValue;
         }
     }

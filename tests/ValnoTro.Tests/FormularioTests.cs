@@ -18,9 +18,7 @@ namespace ValnoTro.Tests
         [Fact]
         public void CargarElFormularioMuestraSusGruposCerradosYPrecargaLosDatosDeLaOrden()
         {
-            Iniciar();
-            var paginas = new List<Page>();
-            Application.Current.PageAppearing += (s, p) => { lock (paginas) paginas.Add(p); };
+            var paginas = IniciarMirandoPaginas();
             var formulario = AbrirFormulario(inicio: Ingresar());
 
             Assert.Equal(new[] { "DATOS GENERALES", "CONTROL DE PESO", "DEFECTOS", "FOTOS", "OBSERVACIONES" }, formulario.GroupedForm.Select(g => g.Key.Name));
@@ -194,6 +192,7 @@ namespace ValnoTro.Tests
             var respuesta = Responder(formulario, "Defecto SC");
 
             Assert.True(respuesta.ShowPickerDialog);
+            Assert.Equal(Enumerable.Range(0, 101).Select(i => i.ToString()), respuesta.PickerCatalogoOptions.Items.Select(i => i.TextoLargo));
             respuesta.PickerSelection = respuesta.PickerCatalogoOptions.Items.Single(i => i.TextoLargo == "5");
             Assert.Equal("5", Aceptar(formulario, respuesta));
         }

@@ -17,9 +17,7 @@ namespace ValnoTro.Tests
         [Fact]
         public void AlAparecerConTablasVaciasSincronizaLosCatalogos()
         {
-            Iniciar();
-            var paginas = new List<Page>();
-            Application.Current.PageAppearing += (s, p) => { lock (paginas) paginas.Add(p); };
+            var paginas = IniciarMirandoPaginas();
             Ingresar();
 
             Assert.Equal("Catálogos sincronizados correctamente.", Dialogo("Sincronización Catálogos").Mensaje);

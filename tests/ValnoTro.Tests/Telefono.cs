@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -63,6 +64,15 @@ namespace ValnoTro.Tests
             var lanzador = typeof(MainApplication).Assembly.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             aplicacion.StartActivity(new Intent(aplicacion, lanzador));
             return (App)Xamarin.Forms.Application.Current;
+        }
+
+        /// <summary>Starts the app and keeps each page it shows from then on.</summary>
+        protected List<Page> IniciarMirandoPaginas()
+        {
+            Iniciar();
+            var paginas = new List<Page>();
+            Xamarin.Forms.Application.Current.PageAppearing += (s, p) => { lock (paginas) paginas.Add(p); };
+            return paginas;
         }
 
         /// <summary>The page on screen: the top popup, else the visible page of the stack.</summary>

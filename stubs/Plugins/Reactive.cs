@@ -1,5 +1,5 @@
-// Stand-in for ReactiveUI.Fody.Helpers: the [Reactive] attribute alone; its weaver is not available, so
-// marked properties raise no change notification of their own.
+// Stand-in for ReactiveUI.Fody.Helpers: the [Reactive] attribute. The weaver in stubs/ReactiveUI.Fody
+// gives each marked auto-property its change notification.
 using System;
 
 namespace ReactiveUI.Fody.Helpers

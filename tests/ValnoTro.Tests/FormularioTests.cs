@@ -43,7 +43,7 @@ namespace ValnoTro.Tests
             buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.First());
             var exportadoras = PaginaConVM<BuscadorExportadoraPagePopupViewModel>();
             Esperar(() => exportadoras.Exportadoras?.Count > 0);
-            exportadoras.SelectionChangeCommand.Execute(exportadoras.Exportadoras.First());
+            ElegirEnAutocompletado(exportadoras.Exportadoras.First());
 
             Assert.Contains("Ocurrio un error al obtener preguntas", Dialogo("CHECKPOINT LLENO", alerta: true).Mensaje);
             Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
@@ -169,9 +169,6 @@ namespace ValnoTro.Tests
 
             Assert.Equal(("12", "3,5"), (numero.Text, numeroDecimal.Text));
         }
-
-        static IEnumerable<Element> Descendientes(Element elemento) =>
-            ((IElementController)elemento).LogicalChildren.SelectMany(h => new[] { h }.Concat(Descendientes(h)));
 
         [Fact]
         public void UnPickerOfreceElCatalogoDeLaPregunta()

@@ -7,6 +7,7 @@ using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
 using ValnoTro.Infrastructure.Views;
 using ValnoTro.ViewModels;
+using ValnoTro.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -31,6 +32,18 @@ namespace ValnoTro.Tests
             Assert.Equal("truck_icon.png", formularios.Single(f => f.TipoFormularioID == 20).Imagen);
             Assert.Equal("icon_evdaria.png", formularios.Single(f => f.TipoFormularioID == 25).Imagen);
             Assert.NotNull(Telefono.AlmacenSeguro["fecha_sincronizacion"]);
+        }
+
+        [Fact]
+        public void LaPaginaMuestraAlUsuarioYLosFormulariosDelViewModel()
+        {
+            IniciarSesion();
+            var pagina = Esperar(() => Pantalla as MainPage);
+
+            var hola = Descendientes(pagina).OfType<Label>().Single(l => l.FormattedText?.Spans[0].Text == "Hola, ");
+            Assert.Equal("inspector", Esperar(() => hola.FormattedText.Spans[1].Text));
+            var formularios = Descendientes(pagina).OfType<CollectionView>().Single();
+            Esperar(() => (formularios.ItemsSource as ICollection<Formulario>)?.Count == 7);
         }
 
         [Fact]

@@ -181,6 +181,13 @@ namespace ValnoTro.Tests
             return ruta;
         }
 
+        protected static IEnumerable<Element> Descendientes(Element elemento) =>
+            ((IElementController)elemento).LogicalChildren.SelectMany(h => new[] { h }.Concat(Descendientes(h)));
+
+        /// <summary>Picks the option in the autocomplete on screen, as the user does.</summary>
+        protected static void ElegirEnAutocompletado(object opcion) =>
+            Descendientes(Pantalla).OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Single().SelectedItem = opcion;
+
         protected static T PaginaConVM<T>() where T : class => Esperar(() => Pantalla?.BindingContext as T);
 
         /// <summary>The dialog with this title, once the app shows it.</summary>
@@ -237,7 +244,7 @@ namespace ValnoTro.Tests
             buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.Single(o => o.Codigo == codigo));
             var exportadoras = PaginaConVM<BuscadorExportadoraPagePopupViewModel>();
             Esperar(() => exportadoras.Exportadoras?.Count > 0);
-            exportadoras.SelectionChangeCommand.Execute(exportadoras.Exportadoras.Single(e => e.OpcionDescripcion == exportadora));
+            ElegirEnAutocompletado(exportadoras.Exportadoras.Single(e => e.OpcionDescripcion == exportadora));
             var formulario = PaginaConVM<FormularioPageViewModel>();
             Esperar(() => formulario.GroupedForm != null && PopupNavigation.Instance.PopupStack.Count == 0);
             return formulario;

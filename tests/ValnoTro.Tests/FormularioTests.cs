@@ -36,6 +36,43 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
+        public void ContenedoresBananoPrecargaYBloqueaLaPresentacionYElProductoElegidos()
+        {
+            var formulario = AbrirFormulario(17, "OI-2026-0502", "AGRICOLA DEL PACIFICO S.A.", null, "MANOS", "BANANO");
+
+            Assert.Equal("CONTENEDORES BANANO", formulario.Title);
+            Assert.Equal(("MANOS", true), (Pregunta(formulario, "Presentacion").Respuesta, Pregunta(formulario, "Presentacion").PreguntaBloqueada));
+            Assert.Equal(("BANANO", true), (Pregunta(formulario, "Producto").Respuesta, Pregunta(formulario, "Producto").PreguntaBloqueada));
+            var respuesta = Responder(formulario, "Unidades Inspeccionadas");
+            respuesta.ResponseNumeric = "5";
+            respuesta.ContestarPreguntaCommand.Execute(null);
+            Assert.Equal("Rango de valores permitidos: 8-2000", Dialogo("Unidades Inspeccionadas").Mensaje);
+        }
+
+        [Fact]
+        public void GanchosPrecargaElProductoElegido()
+        {
+            var formulario = AbrirFormulario(21, "OI-2026-0502", "AGRICOLA DEL PACIFICO S.A.", null, "PLATANO");
+
+            Assert.Equal("PLATANO", Pregunta(formulario, "Producto").Respuesta);
+            Assert.Equal("PLATANO", formulario.ProductoSelected);
+        }
+
+        [Fact]
+        public void CancelarLaPresentacionSeQuedaEnLaBusquedaDeOrdenes()
+        {
+            var buscador = BuscarOrden(IniciarSesion(), 20);
+            buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.First());
+            var exportadoras = PaginaConVM<BuscadorExportadoraPagePopupViewModel>();
+            Esperar(() => exportadoras.Exportadoras?.Count > 0);
+            ElegirEnAutocompletado(exportadoras.Exportadoras.First());
+
+            Dialogo("Tipo de Presentación");
+            Esperar(() => Pantalla is BuscadorOrdenInspeccionPage);
+            Assert.False(SeMostro("Producto"));
+        }
+
+        [Fact]
         public void UnaPreguntaIlegibleAvisaYOcultaElCargador()
         {
             Almacen.Datos.Preguntas.First(p => p.FormularioGkey == 24).Operacion = null;
@@ -236,7 +273,7 @@ namespace ValnoTro.Tests
         [Fact]
         public void LasOpcionesDeLavadoSeEligenEnSuHojaYEnLaLista()
         {
-            var formulario = AbrirFormulario(21);
+            var formulario = AbrirFormulario(21, "OI-2026-0502", "AGRICOLA DEL PACIFICO S.A.", null, "BANANO");
             Telefono.Respuestas.Enqueue("SI");
             Tocar(formulario, "Lavado de Racimo");
             var respuesta = PaginaConVM<RespuestaPopupViewModel>();

@@ -235,15 +235,18 @@ namespace ValnoTro.Tests
         }
 
         /// <summary>
-        /// Logs in, picks the form, the order and the exporter as the user does, and returns once
+        /// Logs in, picks the form, the order, the exporter and then the choices the form asks for
+        /// (presentation, product) as the user does, and returns once
         /// the form has loaded its questions.
         /// </summary>
-        protected FormularioPageViewModel AbrirFormulario(long tipo = 24, string codigo = "OI-2026-0502", string exportadora = "AGRICOLA DEL PACIFICO S.A.", MainPageViewModel inicio = null)
+        protected FormularioPageViewModel AbrirFormulario(long tipo = 24, string codigo = "OI-2026-0502", string exportadora = "AGRICOLA DEL PACIFICO S.A.", MainPageViewModel inicio = null, params string[] elecciones)
         {
             var buscador = BuscarOrden(inicio ?? IniciarSesion(), tipo);
             buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.Single(o => o.Codigo == codigo));
             var exportadoras = PaginaConVM<BuscadorExportadoraPagePopupViewModel>();
             Esperar(() => exportadoras.Exportadoras?.Count > 0);
+            foreach (var eleccion in elecciones)
+                Telefono.Respuestas.Enqueue(eleccion);
             ElegirEnAutocompletado(exportadoras.Exportadoras.Single(e => e.OpcionDescripcion == exportadora));
             var formulario = PaginaConVM<FormularioPageViewModel>();
             Esperar(() => formulario.GroupedForm != null && PopupNavigation.Instance.PopupStack.Count == 0);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Prism.Navigation;
 using Prism.Services;
@@ -77,7 +78,8 @@ namespace ValnoTro.ViewModels
 
         /// <summary>
         /// The exporter search comes back with the chosen exporter; the form then opens in place of
-        /// this search, for the chosen order.
+        /// this search, for the chosen order. Forms 17, 19 and 20 first ask the presentation, and
+        /// forms 17, 20 and 21 the product, which the form prefills; a cancelled choice stays here.
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
@@ -85,14 +87,37 @@ namespace ValnoTro.ViewModels
             var Exportadora = parameters.GetValue<string>("ExportadoraProcesada");
             if (Exportadora != null)
             {
-                await NavigationService.NavigateAsync("../FormularioPage", new NavigationParameters
+                var Parametros = new NavigationParameters
                 {
                     { "FormSelected", FormSelected },
                     { "OISelected", OISelected },
                     { "ExportadoraProcesada", Exportadora },
                     { "NuevoFormulario", true }
-                });
+                };
+                var Tipo = FormSelected.TipoFormularioID;
+                if (Tipo == 17 || Tipo == 19 || Tipo == 20)
+                {
+                    var Presentacion = await Elegir("Tipo de Presentación", "MANOS", "CLUSTERS", "DEDOS");
+                    if (Presentacion == null)
+                        return;
+                    Parametros.Add("TipoPresentacion", Presentacion);
+                }
+                if (Tipo == 17 || Tipo == 20 || Tipo == 21)
+                {
+                    var Producto = await Elegir("Producto", "BANANO", "PLATANO");
+                    if (Producto == null)
+                        return;
+                    Parametros.Add(Tipo == 17 ? "ProductoContenedorBanano" : Tipo == 20 ? "ProductoEmbarque" : "ProductoGanchos", Producto);
+                }
+                await NavigationService.NavigateAsync("../FormularioPage", Parametros);
             }
+        }
+
+        /// <summary>The option chosen in the action sheet, or null when it was cancelled.</summary>
+        async Task<string> Elegir(string Titulo, params string[] Opciones)
+        {
+            var Action = await PageDialogService.DisplayActionSheetAsync(Titulo, "Cancelar", null, Opciones);
+            return string.IsNullOrEmpty(Action) || Action.Equals("Cancelar") ? null : Action;
         }
 
         void FiltrarOrdenes()

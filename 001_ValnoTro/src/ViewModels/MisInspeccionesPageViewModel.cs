@@ -97,12 +97,17 @@ namespace ValnoTro.ViewModels
             });
 
             // The form needs the inspection with its answers and photos, and saving it replaces it.
+            // Its saved product goes under the keys the form reads the product from.
             VerDetalleInspeccionCommand = new Command<Inspeccion>(async (Inspeccion InspeccionVer) =>
             {
+                var InspeccionCargada = await DBServiceInspecciones.GetInspeccion(InspeccionVer);
                 await NavigationService.NavigateAsync("FormularioPage", new NavigationParameters
                 {
-                    { "InspeccionCargada", await DBServiceInspecciones.GetInspeccion(InspeccionVer) },
-                    { "NuevoFormulario", false }
+                    { "InspeccionCargada", InspeccionCargada },
+                    { "NuevoFormulario", false },
+                    { "ProductoContenedorBanano", InspeccionCargada.Producto },
+                    { "ProductoEmbarque", InspeccionCargada.Producto },
+                    { "ProductoGanchos", InspeccionCargada.Producto }
                 });
             });
 

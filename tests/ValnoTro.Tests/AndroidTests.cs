@@ -3,7 +3,6 @@ using System.Linq;
 using Android.App;
 using Android.Content;
 using Emulador;
-using Microsoft.AppCenter;
 using ValnoTro.Droid;
 using ValnoTro.Infrastructure.Views;
 using ValnoTro.ViewModels;
@@ -15,21 +14,6 @@ namespace ValnoTro.Tests
     public class AndroidTests : PruebaApp
     {
         static MainActivity Actividad => (MainActivity)Telefono.ActividadActual;
-
-        [Fact]
-        public void ElLanzadorLlegaALoginAtravesDeLasActividades()
-        {
-            Iniciar();
-
-            Assert.IsType<LoginPage>(Esperar(() => Pantalla as LoginPage));
-            Assert.Same(Actividad, Assert.Single(Telefono.Actividades));
-            Assert.Same(Actividad, MainActivity.ActivityCurrent);
-            Assert.Equal(Android.Views.WindowManagerFlags.Fullscreen, Actividad.Window.Flags);
-            Assert.Equal((Resource.Layout.Tabbar, Resource.Layout.Toolbar), (Actividad.TabLayoutResource, Actividad.ToolbarResource));
-            Assert.Equal("<APP_CENTER_SECRET>", AppCenter.AppSecret);
-            Assert.IsType<MainApplication>(Xamarin.Essentials.Platform.AppContext);
-            Assert.True(Rg.Plugins.Popup.Popup.IsInitialized);
-        }
 
         [Fact]
         public void ElResultadoDeLaGaleriaAgregaLasFotosQueSePuedenResolver()

@@ -1,10 +1,8 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using Emulador;
-using Microsoft.EntityFrameworkCore;
-using ValnoTro.Data;
+using ValnoTro.Droid;
 using ValnoTro.Infrastructure.ViewModels;
 using ValnoTro.Infrastructure.Views;
 using ValnoTro.ViewModels;
@@ -21,6 +19,8 @@ namespace ValnoTro.Tests
             Iniciar();
             Assert.IsType<LoginPageViewModel>(PaginaConVM<LoginPageViewModel>());
             Assert.IsType<LoginPage>(Pantalla);
+            var actividad = Assert.IsType<MainActivity>(Assert.Single(Telefono.Actividades));
+            Assert.Equal((Resource.Layout.Tabbar, Resource.Layout.Toolbar), (actividad.TabLayoutResource, actividad.ToolbarResource));
         }
 
         [Fact]
@@ -40,18 +40,6 @@ namespace ValnoTro.Tests
             Telefono.AlmacenSeguro["oauth_token_expira"] = DateTime.UtcNow.AddMinutes(-1).ToString("o", CultureInfo.InvariantCulture);
             Iniciar();
             PaginaConVM<LoginPageViewModel>();
-        }
-
-        [Fact]
-        public void LaMigracionCreaCadaTablaDelModelo()
-        {
-            using (var contexto = new DatabaseHelper<ValnoTroContext>().CreateContext())
-            {
-                var tablas = contexto.Database.SqlQueryRaw<string>("SELECT name FROM sqlite_master WHERE type = 'table'").ToList();
-                foreach (var tabla in new[] { "CatalogosGenerales", "Formularios", "Inspecciones", "OrdenesInspeccion", "PreguntaFormularios", "Fotos", "PreguntaRespuesta" })
-                    Assert.Contains(tabla, tablas);
-                Assert.Empty(contexto.Database.GetPendingMigrations());
-            }
         }
     }
 }

@@ -4,7 +4,6 @@ using Android.App;
 using Android.Content;
 using Emulador;
 using ValnoTro.Droid;
-using ValnoTro.Infrastructure.Views;
 using ValnoTro.ViewModels;
 using ValnoTro.Views;
 using Xunit;

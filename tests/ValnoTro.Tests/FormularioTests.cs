@@ -38,7 +38,7 @@ namespace ValnoTro.Tests
         [Fact]
         public void ContenedoresBananoPrecargaYBloqueaLaPresentacionYElProductoElegidos()
         {
-            var formulario = AbrirFormulario(17, "OI-2026-0502", "AGRICOLA DEL PACIFICO S.A.", null, "MANOS", "BANANO");
+            var formulario = AbrirFormulario(17, elecciones: new[] { "MANOS", "BANANO" });
 
             Assert.Equal("CONTENEDORES BANANO", formulario.Title);
             Assert.Equal(("MANOS", true), (Pregunta(formulario, "Presentacion").Respuesta, Pregunta(formulario, "Presentacion").PreguntaBloqueada));
@@ -52,7 +52,7 @@ namespace ValnoTro.Tests
         [Fact]
         public void GanchosPrecargaElProductoElegido()
         {
-            var formulario = AbrirFormulario(21, "OI-2026-0502", "AGRICOLA DEL PACIFICO S.A.", null, "PLATANO");
+            var formulario = AbrirFormulario(21, elecciones: new[] { "PLATANO" });
 
             Assert.Equal("PLATANO", Pregunta(formulario, "Producto").Respuesta);
             Assert.Equal("PLATANO", formulario.ProductoSelected);
@@ -61,11 +61,7 @@ namespace ValnoTro.Tests
         [Fact]
         public void CancelarLaPresentacionSeQuedaEnLaBusquedaDeOrdenes()
         {
-            var buscador = BuscarOrden(IniciarSesion(), 20);
-            buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.First());
-            var exportadoras = PaginaConVM<BuscadorExportadoraPagePopupViewModel>();
-            Esperar(() => exportadoras.Exportadoras?.Count > 0);
-            ElegirEnAutocompletado(exportadoras.Exportadoras.First());
+            ElegirOrden(20);
 
             Dialogo("Tipo de Presentación");
             Esperar(() => Pantalla is BuscadorOrdenInspeccionPage);
@@ -76,11 +72,7 @@ namespace ValnoTro.Tests
         public void UnaPreguntaIlegibleAvisaYOcultaElCargador()
         {
             Almacen.Datos.Preguntas.First(p => p.FormularioGkey == 24).Operacion = null;
-            var buscador = BuscarOrden(IniciarSesion(), 24);
-            buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.First());
-            var exportadoras = PaginaConVM<BuscadorExportadoraPagePopupViewModel>();
-            Esperar(() => exportadoras.Exportadoras?.Count > 0);
-            ElegirEnAutocompletado(exportadoras.Exportadoras.First());
+            ElegirOrden();
 
             Assert.Contains("Ocurrio un error al obtener preguntas", Dialogo("CHECKPOINT LLENO", alerta: true).Mensaje);
             Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
@@ -273,7 +265,7 @@ namespace ValnoTro.Tests
         [Fact]
         public void LasOpcionesDeLavadoSeEligenEnSuHojaYEnLaLista()
         {
-            var formulario = AbrirFormulario(21, "OI-2026-0502", "AGRICOLA DEL PACIFICO S.A.", null, "BANANO");
+            var formulario = AbrirFormulario(21, elecciones: new[] { "BANANO" });
             Telefono.Respuestas.Enqueue("SI");
             Tocar(formulario, "Lavado de Racimo");
             var respuesta = PaginaConVM<RespuestaPopupViewModel>();

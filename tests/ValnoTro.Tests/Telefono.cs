@@ -184,10 +184,6 @@ namespace ValnoTro.Tests
         protected static IEnumerable<Element> Descendientes(Element elemento) =>
             ((IElementController)elemento).LogicalChildren.SelectMany(h => new[] { h }.Concat(Descendientes(h)));
 
-        /// <summary>Picks the option in the autocomplete on screen, as the user does.</summary>
-        protected static void ElegirEnAutocompletado(object opcion) =>
-            Descendientes(Pantalla).OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Single().SelectedItem = opcion;
-
         protected static T PaginaConVM<T>() where T : class => Esperar(() => Pantalla?.BindingContext as T);
 
         /// <summary>The dialog with this title, once the app shows it.</summary>
@@ -235,11 +231,10 @@ namespace ValnoTro.Tests
         }
 
         /// <summary>
-        /// Logs in, picks the form, the order, the exporter and then the choices the form asks for
-        /// (presentation, product) as the user does, and returns once
-        /// the form has loaded its questions.
+        /// Logs in unless given the home page, picks the form, the order and the exporter as the user
+        /// does, and answers in turn the choices the form then asks for (presentation, product).
         /// </summary>
-        protected FormularioPageViewModel AbrirFormulario(long tipo = 24, string codigo = "OI-2026-0502", string exportadora = "AGRICOLA DEL PACIFICO S.A.", MainPageViewModel inicio = null, params string[] elecciones)
+        protected void ElegirOrden(long tipo = 24, string codigo = "OI-2026-0502", string exportadora = "AGRICOLA DEL PACIFICO S.A.", MainPageViewModel inicio = null, params string[] elecciones)
         {
             var buscador = BuscarOrden(inicio ?? IniciarSesion(), tipo);
             buscador.SelectOICommand.Execute(buscador.OrdenesInspecciones.Single(o => o.Codigo == codigo));
@@ -247,7 +242,14 @@ namespace ValnoTro.Tests
             Esperar(() => exportadoras.Exportadoras?.Count > 0);
             foreach (var eleccion in elecciones)
                 Telefono.Respuestas.Enqueue(eleccion);
-            ElegirEnAutocompletado(exportadoras.Exportadoras.Single(e => e.OpcionDescripcion == exportadora));
+            Descendientes(Pantalla).OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Single().SelectedItem =
+                exportadoras.Exportadoras.Single(e => e.OpcionDescripcion == exportadora);
+        }
+
+        /// <summary>ElegirOrden, then returns once the form has loaded its questions.</summary>
+        protected FormularioPageViewModel AbrirFormulario(long tipo = 24, string codigo = "OI-2026-0502", string exportadora = "AGRICOLA DEL PACIFICO S.A.", MainPageViewModel inicio = null, params string[] elecciones)
+        {
+            ElegirOrden(tipo, codigo, exportadora, inicio, elecciones);
             var formulario = PaginaConVM<FormularioPageViewModel>();
             Esperar(() => formulario.GroupedForm != null && PopupNavigation.Instance.PopupStack.Count == 0);
             return formulario;

@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
 using ValnoTro.Droid;
+using ValnoTro.ViewModels;
 using ValnoTro.Views;
 using Xunit;
 
@@ -82,6 +83,94 @@ namespace ValnoTro.Tests
             Assert.Empty(new DBDataAccess<Inspeccion>().GetAll().Result);
             Assert.Empty(Almacen.Inspecciones);
             Assert.False(formulario.IsBusy);
+        }
+
+        [Fact]
+        public void FinalConUnPesoSinRespuestaLoValidaEnCero()
+        {
+            PreguntaDelServidor("Peso Bruto Orden de Corte").RespuestaDesc = null;
+            PreguntaDelServidor("Peso Bruto Orden de Corte").Requerido = false;
+            var formulario = AbrirFormulario();
+            LlenarDatosGenerales(formulario);
+            foreach (var pregunta in new[] { "Peso Neto", "Peso Bruto", "Peso Neto Orden de Corte" })
+                Contestar(formulario, pregunta, "19.00");
+            Enviar(formulario, "ENVIAR - FINAL");
+
+            Assert.Contains("El peso 0 no esta dentro del rango permitido", Dialogo("Error inesperado").Mensaje);
+        }
+
+        [Fact]
+        public void FinalConUnaFotoRequeridaLaPideHastaQueEste()
+        {
+            const string preguntaFotos = "Agregar fotos desde la Galeria Contenedor";
+            PreguntaDelServidor(preguntaFotos).Requerido = true;
+            var formulario = AbrirFormulario();
+            AgregarFotosDeGaleria(formulario, "uno.jpg");
+            Enviar(formulario, "ENVIAR - FINAL");
+            Assert.Equal("Complete todos los campos obligatorios, para proceder al guardado .", Dialogo("Error - CHECKPOINT LLENO").Mensaje);
+
+            LlenarDatosGenerales(formulario);
+            Pesar(formulario, "19.00");
+            formulario.GoToPhotosPageCommand.Execute(null);
+            var fotos = PaginaConVM<FotosInspeccionPageViewModel>();
+            fotos.EliminarFotoInspeccionCommand.Execute(fotos.Fotos.Single());
+            fotos.BackInspeccionCommand.Execute(null);
+            Esperar(() => Pantalla is FormularioPage && formulario.Photos.Count == 0);
+            Enviar(formulario, "ENVIAR - FINAL");
+            Esperar(() => { lock (Telefono.Dialogos) return Telefono.Dialogos.Count(d => d.Titulo == "Error - CHECKPOINT LLENO") == 2; });
+            lock (Telefono.Dialogos) Assert.Equal("Debe agregar almenos una foto en la sección FOTOS", Telefono.Dialogos.Last(d => d.Titulo == "Error - CHECKPOINT LLENO").Mensaje);
+            Assert.Equal("Red", Pregunta(formulario, preguntaFotos).BorderColorState);
+
+            AgregarFotosDeGaleria(formulario, "dos.jpg");
+            Enviar(formulario, "ENVIAR - FINAL");
+            Assert.Equal("FINAL", Guardada().Etapa);
+        }
+
+        [Fact]
+        public void FinalConUnaSemanaIncompletaLaPideAunqueTengaRechazados()
+        {
+            AgregarPregunta(22, 220101, "Cortados", "SEMANA 0", 3);
+            AgregarPregunta(22, 220102, "Rechazados", "SEMANA 0", 3);
+            var formulario = AbrirFormulario(22);
+            Contestar(formulario, "Nro. Contenedor", "CSQU3054383");
+            Contestar(formulario, "Placa Camion", "ABC1234");
+            Contestar(formulario, "Rechazados", "2");
+            Enviar(formulario, "ENVIAR - FINAL");
+
+            Assert.Equal("Debe llenar los campos de la SEMANA 0", Dialogo("Error - VACIOS").Mensaje);
+            Assert.Equal("Red", Pregunta(formulario, "Cortados").BorderColorState);
+            Assert.Empty(new DBDataAccess<Inspeccion>().GetAll().Result);
+        }
+
+        [Fact]
+        public void FinalDeGanchosConUnaSemanaSinUsarSeEnvia()
+        {
+            AgregarPregunta(21, 8442, "Total Defectos", "RESUMEN", 4, respuesta: "3");
+            AgregarPregunta(21, 8448, "Cajas Procesadas", "RESUMEN", 4, respuesta: "10");
+            AgregarPregunta(21, 210001, "Procesados", "SEMANA 0", 5);
+            var formulario = AbrirFormulario(21, elecciones: new[] { "BANANO" });
+            Contestar(formulario, "Productor", "FINCA LA ESPERANZA");
+            Enviar(formulario, "ENVIAR - FINAL");
+
+            Assert.Equal("FINAL", Guardada().Etapa);
+        }
+
+        [Fact]
+        public void FinalDeEmbarquePlatanoConLoQueNoAplicaVacioSeEnvia()
+        {
+            PreguntaDelServidor("Unidades Inspeccionadas", 20).RespuestaDesc = "";
+            PreguntaDelServidor("Unidades Inspeccionadas", 20).Requerido = false;
+            foreach (var (id, texto, respuesta) in new[] { (8389L, "Total Defectos", "4"), (8361L, "Cajas Auditadas", "20"), (8330L, "Cajas Procesadas Despachadas", "100"),
+                (8348L, "Peso Neto Fruta", "19.50"), (8349L, "Peso Bruto Caja", "20.50"), (8350L, "Peso Bruto Promedio", "20.50"), (8352L, "PH Promedio", "5.50"),
+                (8391L, "Calibracion", "40.00"), (8648L, "Dedos Totales de Cajas Auditadas", "30"), (8390L, "Calidad %", "5.00"), (8696L, "Calidad % (Manual)", "5.00") })
+                AgregarPregunta(20, id, texto, "RESUMEN", 3, respuesta: respuesta);
+            AgregarPregunta(20, 200001, "Dedos Cortos", "DATOS DE CALIDAD", 4);
+            AgregarPregunta(20, 200002, "Cajas de 4 Manos", "DISTRIBUCIÓN CAJAS EN MANOS", 5);
+            var formulario = AbrirFormulario(20, elecciones: new[] { "MANOS", "PLATANO" });
+            Contestar(formulario, "Nro. Contenedor", "CSQU3054383");
+            Enviar(formulario, "ENVIAR - FINAL");
+
+            Assert.Equal("FINAL", Guardada().Etapa);
         }
 
         [Fact]

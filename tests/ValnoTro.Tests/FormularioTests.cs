@@ -104,13 +104,16 @@ namespace ValnoTro.Tests
             Assert.Empty(PopupNavigation.Instance.PopupStack);
         }
 
-        [Fact]
-        public void UnaPreguntaSiNoCambiaAlTocarla()
+        [Theory]
+        [InlineData("NO", "SI")]
+        [InlineData(null, "NO")]
+        public void UnaPreguntaSiNoCambiaAlTocarla(string inicial, string esperada)
         {
+            PreguntaDelServidor("Contenedor Sellado").RespuestaDesc = inicial;
             var formulario = AbrirFormulario();
             Tocar(formulario, "Contenedor Sellado");
 
-            Esperar(() => Pregunta(formulario, "Contenedor Sellado").Respuesta == "SI");
+            Esperar(() => Pregunta(formulario, "Contenedor Sellado").Respuesta == esperada);
             Assert.Equal("Green", Pregunta(formulario, "Contenedor Sellado").BorderColorState);
         }
 
@@ -180,6 +183,56 @@ namespace ValnoTro.Tests
             Assert.Equal("8", Pregunta(formulario, "Cajas Aprobadas").Respuesta);
             Assert.Equal("10", Pregunta(formulario, "Total Cajas").Respuesta);
             Assert.Equal("400.00", Pregunta(formulario, "% Rechazo").Respuesta);
+        }
+
+        [Fact]
+        public void ElPromedioDejaFueraUnOperandoSinRespuesta()
+        {
+            PreguntaDelServidor("Peso Bruto").RespuestaDesc = null;
+            var formulario = AbrirFormulario();
+            Contestar(formulario, "Peso Neto", "19,5");
+
+            Esperar(() => Pregunta(formulario, "Peso Promedio").Respuesta == "19.50");
+        }
+
+        [Fact]
+        public void UnPesoOCajasFueraDeLoDespachadoSeRechazanSinCambiarLaRespuesta()
+        {
+            AgregarPregunta(17, 170001, "Peso Bruto", "CONTROL DE PESO", 2, "decimal");
+            AgregarPregunta(17, 170002, "Peso Bruto Orden de Corte", "CONTROL DE PESO", 2, "decimal");
+            AgregarPregunta(17, 170003, "Total de Pesos", "CONTROL DE PESO", 2, "decimal", operandos: "170001", operacion: "SUMA");
+            AgregarPregunta(17, 170004, "Cajas Procesadas Despachadas", "CONTROL DE PESO", 2, respuesta: "100");
+            AgregarPregunta(17, 170005, "Cajas en Planta", "CONTROL DE PESO", 2);
+            var formulario = AbrirFormulario(17, elecciones: new[] { "MANOS", "BANANO" });
+            Contestar(formulario, "Peso Bruto", "22");
+            Contestar(formulario, "Peso Bruto Orden de Corte", "21");
+            Esperar(() => Pregunta(formulario, "Total de Pesos").Respuesta == "22.00");
+
+            var peso = Responder(formulario, "Peso Bruto");
+            peso.ResponseDecimal = "20";
+            peso.ContestarPreguntaCommand.Execute(null);
+            Assert.Equal("El Peso Bruto No puede ser menor al Peso Bruto Orden de Corte", Dialogo("Peso Bruto").Mensaje);
+            var cajas = Responder(formulario, "Cajas en Planta");
+            cajas.ResponseNumeric = "150";
+            cajas.ContestarPreguntaCommand.Execute(null);
+            Assert.Equal("Cajas en planta debe ser menor a Cajas procesadas despachadas", Dialogo("Cajas en Planta").Mensaje);
+
+            Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Assert.Equal(("22", "22.00", "0"), (Pregunta(formulario, "Peso Bruto").Respuesta, Pregunta(formulario, "Total de Pesos").Respuesta, Pregunta(formulario, "Cajas en Planta").Respuesta));
+        }
+
+        [Fact]
+        public void UnaNovedadSinUBloqueaSoloLasPreguntasDeSuGrupo()
+        {
+            AgregarPregunta(22, 220001, "Tipo de Novedad", "NOVEDADES", 3, "texto");
+            AgregarPregunta(22, 220002, "Medida", "NOVEDADES", 3, respuesta: "5");
+            var formulario = AbrirFormulario(22);
+            Contestar(formulario, "Placa Camion", "ABC1234");
+            Contestar(formulario, "Tipo de Novedad", "A");
+
+            Assert.Equal(("", true), (Pregunta(formulario, "Medida").Respuesta, Pregunta(formulario, "Medida").PreguntaBloqueada));
+            Assert.Equal(("ABC1234", false), (Pregunta(formulario, "Placa Camion").Respuesta, Pregunta(formulario, "Placa Camion").PreguntaBloqueada));
+            Assert.Equal("A", Pregunta(formulario, "Tipo de Novedad").Respuesta);
         }
 
         [Fact]

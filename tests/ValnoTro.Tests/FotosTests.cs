@@ -74,6 +74,18 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
+        public void UnaImagenQueNoSePuedeLeerAvisaElError()
+        {
+            var formulario = AbrirFormulario();
+            Telefono.Galeria.Enqueue(new List<string> { Imagen("uno.jpg"), Path.Combine(Carpeta, "borrada.jpg") });
+            Telefono.Respuestas.Enqueue("Galeria");
+            Tocar(formulario, PreguntaFotos);
+
+            Assert.Contains("borrada.jpg", Dialogo("Error - Abrir Galeria").Mensaje);
+            Assert.Single(formulario.Photos);
+        }
+
+        [Fact]
         public void LaPaginaDeFotosBorraUnaYElFormularioRecibeLaLista()
         {
             var formulario = AbrirFormulario();

@@ -157,6 +157,30 @@ namespace ValnoTro.Tests
             Assert.Equal(anterior.ReferencialRemoto, nueva.ReferencialRemoto);
         }
 
+        [Theory]
+        [InlineData("ACOPIO", "1", "DATOS ACOPIO,PRODUCTOR 1")]
+        [InlineData("ACOPIO", null, "DATOS ACOPIO")]
+        [InlineData(null, null, "")]
+        public void AbrirDeNuevoUnAcopioDejaSusProductores(string clase, string productores, string gruposAcopio)
+        {
+            AgregarPregunta(24, 240001, "CLASE DE CONTENEDOR", "DATOS ACOPIO", 6, "texto", respuesta: null);
+            AgregarPregunta(24, 240002, "Numero de Productores", "DATOS ACOPIO", 6);
+            AgregarPregunta(24, 240003, "Finca del Productor 1", "PRODUCTOR 1", 7, "texto");
+            AgregarPregunta(24, 240004, "Finca del Productor 2", "PRODUCTOR 2", 8, "texto");
+            var formulario = AbrirFormulario();
+            if (clase != null) Contestar(formulario, "CLASE DE CONTENEDOR", clase);
+            if (productores != null) Contestar(formulario, "Numero de Productores", productores);
+            Enviar(formulario, "GUARDAR OFFLINE");
+            var inicio = PaginaConVM<MainPageViewModel>();
+            var mis = Abrir(inicio);
+            mis.VerDetalleInspeccionCommand.Execute(mis.MisInspecciones.Single());
+
+            var abierto = PaginaConVM<FormularioPageViewModel>();
+            var esperados = new[] { "DATOS GENERALES", "CONTROL DE PESO", "DEFECTOS", "FOTOS", "OBSERVACIONES" }.Concat(gruposAcopio.Split(',', System.StringSplitOptions.RemoveEmptyEntries));
+            Esperar(() => abierto.GroupedForm?.Select(g => g.Key.Name).SequenceEqual(esperados) == true && PopupNavigation.Instance.PopupStack.Count == 0);
+            lock (Telefono.Dialogos) Assert.DoesNotContain(Telefono.Dialogos, d => d.Mensaje?.StartsWith("Ocurrio un error") == true);
+        }
+
         [Fact]
         public void VerLasFotosDeUnaInspeccionYEnviarUnaDeNuevo()
         {

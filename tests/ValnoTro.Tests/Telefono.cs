@@ -97,6 +97,18 @@ namespace ValnoTro.Tests
             }
         }
 
+        /// <summary>A question the server adds to a form; the app gets it at the next catalogue sync.</summary>
+        protected void AgregarPregunta(long formulario, long id, string texto, string grupo, int ordenGrupo, string tipo = "numero", string respuesta = "", string operandos = null, string operacion = "NO APLICA") =>
+            Almacen.Datos.Preguntas.Add(new InspeccionesApi.Pregunta
+            {
+                FormularioGkey = formulario, FormularioPreguntaGkey = id, PreguntaDesc = texto, Grupo = grupo, OrdenGrupo = ordenGrupo, TipoPregunta = tipo,
+                RespuestaDesc = respuesta, Orden = Almacen.Datos.Preguntas.Count, PreguntasOperandoString = operandos, Operacion = operacion
+            });
+
+        /// <summary>The server's question of the form, to change before the app syncs.</summary>
+        protected InspeccionesApi.Pregunta PreguntaDelServidor(string texto, long formulario = 24) =>
+            Almacen.Datos.Preguntas.Single(p => p.FormularioGkey == formulario && p.PreguntaDesc == texto);
+
         protected static PreguntaFormulario Pregunta(FormularioPageViewModel formulario, string texto) => formulario.RawPreguntas.Single(x => x.Pregunta == texto);
 
         /// <summary>Opens the question's group when it is closed, then taps the question.</summary>

@@ -85,7 +85,7 @@ namespace ValnoTro.ViewModels
 							continue;
 						}
 					}
-					if (item.Requerido && string.IsNullOrEmpty(item.Respuesta))
+					if (item.Requerido && string.IsNullOrEmpty(item.Respuesta) && !item.Pregunta.ToUpper().Contains("AGREGAR FOTOS") && !item.Pregunta.ToUpper().Contains("AGREGAR FOTOGRAFIAS"))
 					{
 						// aux counts only required answers that are empty. Photo rows are counted
 						// separately below and do not add to aux.
@@ -119,10 +119,6 @@ namespace ValnoTro.ViewModels
 							} else {
 								item.BackgroundColorState = "White";
 								item.BorderColorState = "LightGray";
-								// Once a photo is found, Requerido is cleared on the item itself.
-								// Later passes of this method then skip the photo check for that
-								// question.
-								item.Requerido = false;
 							}
 						}
 					} else if (!item.Requerido && string.IsNullOrEmpty(item.Respuesta) && !item.PreguntaBloqueada) {
@@ -241,14 +237,11 @@ namespace ValnoTro.ViewModels
 							else {
 								foreach (var x in prguntasSemanas)
 								{
-									// A non-empty "RECHAZADOS" answer sets b back to false and
-									// PuedeGuardar back to true. The result therefore depends on
-									// where that row sits among the week's questions.
+									// A non-empty "RECHAZADOS" answer is shown green, even when it
+									// starts with "0"; it clears no failure of another row.
 									if (x.Pregunta.ToUpper().Contains("RECHAZADOS") && !string.IsNullOrEmpty(x.Respuesta)){
 										x.BackgroundColorState = "#f6fef6";
 										x.BorderColorState = "Green";
-										b = false;
-										PuedeGuardar = true;
 									} else if(string.IsNullOrEmpty(x.Respuesta) || (x.Respuesta.StartsWith("0") && !x.PreguntaBloqueada)) {
 										x.BackgroundColorState = "#ffe2e1";
 										x.BorderColorState = "Red";
@@ -270,7 +263,7 @@ namespace ValnoTro.ViewModels
 				// If any "acopio" group answers the container class with "acopio", all per-type
 				// numeric checks are skipped. Only PuedeGuardar then decides the result.
 				var findQuestions2 = RawPreguntas.Any(x => x.NombreGrupo.ToLower().Contains("acopio") 
-				&& x.Pregunta.ToLower().Contains("clase de contenedor") && x.Respuesta.ToLower().Contains("acopio")
+				&& x.Pregunta.ToLower().Contains("clase de contenedor") && x.Respuesta?.ToLower().Contains("acopio") == true
 				);
 				if(!findQuestions2)
 				{
@@ -502,10 +495,9 @@ namespace ValnoTro.ViewModels
 							{
 								bool Find = false;
 								RawPreguntas.ForEach(x => {
-									// Find keeps only the first negative "Procesados" row.
-									// int.Parse throws on an empty answer in any matching week
-									// row.
-									if(!Find && x.NombreGrupo.Contains("SEMANA") && x.Pregunta.Contains("Procesados") && int.Parse(x.Respuesta) < 0)
+									// Find keeps only the first negative "Procesados" row. An
+									// empty answer, as in an unused week, is not negative.
+									if(!Find && x.NombreGrupo.Contains("SEMANA") && x.Pregunta.Contains("Procesados") && int.TryParse(x.Respuesta, out var Procesados) && Procesados < 0)
 									{
 										Find = true;
 										Response.Clear();
@@ -559,12 +551,12 @@ namespace ValnoTro.ViewModels
 								Response.Clear();
 								Response.Add(false, "Cajas auditadas, debe ser distinto de 0.");
 							}
-							else if(int.Parse(Unids_Inspecc_Embarque.Respuesta) == 0 && ProductoSelected.Contains("BANANO"))
+							else if(ProductoSelected.Contains("BANANO") && int.Parse(Unids_Inspecc_Embarque.Respuesta) == 0)
 							{
 								Response.Clear();
 								Response.Add(false, "Unids. Inspecc., debe ser distinto de 0.");
 							}
-							else if(int.Parse(Dedos_Totales_Cajas_Auditadas.Respuesta) == 0 && ProductoSelected.Contains("PLATANO"))
+							else if(ProductoSelected.Contains("PLATANO") && int.Parse(Dedos_Totales_Cajas_Auditadas.Respuesta) == 0)
 							{
 								Response.Clear();
 								Response.Add(false, "Dedos Totales de Cajas Auditadas, debe ser distinto de 0.");

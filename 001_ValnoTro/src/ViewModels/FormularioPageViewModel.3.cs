@@ -296,19 +296,20 @@ namespace ValnoTro.ViewModels
                 else
                 {
                     var productores = RawPreguntas.FirstOrDefault(x => x.Pregunta.ToLower().Contains("productores"));
-                    bool flagacopio = RawPreguntas.FirstOrDefault(x => x.NombreGrupo.ToLower().Contains("acopio") && x.Pregunta.ToLower().Contains("clase de contenedor"))?.Respuesta.ToLower().Contains("acopio") ?? false;
+                    bool flagacopio = RawPreguntas.FirstOrDefault(x => x.NombreGrupo.ToLower().Contains("acopio") && x.Pregunta.ToLower().Contains("clase de contenedor"))?.Respuesta?.ToLower().Contains("acopio") ?? false;
 
                     if (flagacopio == true)
                     {
                         RawPreguntas.RemoveAll(x =>
                         {
                             var val = x.NombreGrupo.ToLower();
-                            // Keeps acopio groups and producer groups whose name holds a number no
-                            // higher than the "productores" answer. Every other group is dropped.
-                            // With an answer of 3, "PRODUCTOR 2" stays and "PRODUCTOR 4" goes. A
-                            // producer group with no number in its name is also dropped.
+                            // Drops the producer groups whose name holds a number higher than the
+                            // "productores" answer. Every other group stays. With an answer of 3,
+                            // "PRODUCTOR 2" stays and "PRODUCTOR 4" goes. A producer group with no
+                            // number in its name is also dropped, and so is every producer group
+                            // while the count is missing or not a number.
                             return !val.Contains("acopio")
-                            && (!val.Contains("productor") || !TryExtractNumber(val, out int n) || n > int.Parse(productores.Respuesta));
+                            && val.Contains("productor") && (!TryExtractNumber(val, out int n) || !int.TryParse(productores?.Respuesta, out int total) || n > total);
                         });
                     }
                     else

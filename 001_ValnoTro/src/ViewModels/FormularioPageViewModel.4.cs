@@ -62,8 +62,9 @@ namespace ValnoTro.ViewModels
                         // The async lambda makes this an async void delegate, and ForEach does not
                         // await it. Code up to the first await runs at once. After an await, such
                         // as an alert in a weight check, the rest runs later, and
-                        // SetValorPreguntaAutocalculada below may already have run. A return
-                        // inside the lambda only leaves that lambda.
+                        // SetValorPreguntaAutocalculada below may already have run, so a check
+                        // puts the previous answer back before its alert. A return inside the
+                        // lambda only leaves that lambda.
                         x.ToList().ForEach(async y =>
                         {
                             // Encontrada stops a second match in the same group from being
@@ -80,6 +81,7 @@ namespace ValnoTro.ViewModels
                                 {
                                     PreguntaGrupoBuscada = y;
                                     var indexPregunta = x.IndexOf(PreguntaGrupoBuscada);
+                                    var RespuestaAnterior = PreguntaGrupoBuscada.Respuesta;
 
 
                                     // Observations build up as a comma-joined list. The special
@@ -94,8 +96,8 @@ namespace ValnoTro.ViewModels
                                     {
                                         // The stored answer is replaced here, before the weight
                                         // and box checks below. If one of those checks rejects the
-                                        // value, the new answer has already been written to the
-                                        // group item.
+                                        // value, it writes the previous answer back to the group
+                                        // item.
                                         PreguntaGrupoBuscada.Respuesta = PreguntaEscogida.Respuesta;
                                     }
 
@@ -110,18 +112,16 @@ namespace ValnoTro.ViewModels
                                             var preguntaPesoBrutoOC = GetPreguntasByNameV3("Peso Bruto Orden de Corte");
                                             if (preguntaPesoBrutoOC != null)
                                             {
-                                                if (preguntaPesoBrutoOC.Respuesta != null && PreguntaEscogida.Respuesta != null)
+                                                // Both values are read in the current culture. An
+                                                // empty or non-numeric one skips the check.
+                                                if (double.TryParse(preguntaPesoBrutoOC.Respuesta, out var valPesoBrutoOC) && double.TryParse(PreguntaEscogida.Respuesta, out var valPesoBruto))
                                                 {
-                                                    // double.Parse uses the current culture and throws
-                                                    // on text that is not numeric. Both values are
-                                                    // checked for null first, but not for empty strings.
-                                                    var valPesoBrutoOC = double.Parse(preguntaPesoBrutoOC.Respuesta);
-                                                    var valPesoBruto = double.Parse(PreguntaEscogida.Respuesta);
                                                     // Example: an order-of-cut gross weight of 20.5 and
                                                     // an entered 20.0 shows the alert and stops. An
                                                     // entered 20.5 is accepted.
                                                     if (valPesoBruto < valPesoBrutoOC)
                                                     {
+                                                        PreguntaGrupoBuscada.Respuesta = RespuestaAnterior;
                                                         await PageDialogService.DisplayAlertAsync(PreguntaEscogida.Pregunta, "El Peso Bruto No puede ser menor al Peso Bruto Orden de Corte", "OK");
                                                         return;
                                                     }
@@ -134,12 +134,11 @@ namespace ValnoTro.ViewModels
                                             var preguntaPesoNetoOC = GetPreguntasByNameV3("Peso Neto Orden de Corte");
                                             if (preguntaPesoNetoOC != null)
                                             {
-                                                if (preguntaPesoNetoOC.Respuesta != null && PreguntaEscogida.Respuesta != null)
+                                                if (double.TryParse(preguntaPesoNetoOC.Respuesta, out var valPesoNetoOC) && double.TryParse(PreguntaEscogida.Respuesta, out var valPesoNeto))
                                                 {
-                                                    var valPesoNetoOC = double.Parse(preguntaPesoNetoOC.Respuesta);
-                                                    var valPesoNeto = double.Parse(PreguntaEscogida.Respuesta);
                                                     if (valPesoNeto < valPesoNetoOC)
                                                     {
+                                                        PreguntaGrupoBuscada.Respuesta = RespuestaAnterior;
                                                         await PageDialogService.DisplayAlertAsync(PreguntaEscogida.Pregunta, "El Peso Neto No puede ser menor al Peso Neto Orden de Corte", "OK");
                                                         return;
                                                     }
@@ -150,19 +149,18 @@ namespace ValnoTro.ViewModels
                                         {
                                             var preguntaCajasDespachadas = GetPreguntasByNameV3("Cajas Procesadas Despachadas");
                                             // This assumes the "Cajas Procesadas Despachadas"
-                                            // question exists. Convert.ToInt32 of a null answer
-                                            // gives 0.
-                                            var valCajasDespachadas = Convert.ToInt32(preguntaCajasDespachadas.Respuesta);
+                                            // question exists. An empty or non-numeric answer
+                                            // counts as 0.
+                                            int.TryParse(preguntaCajasDespachadas.Respuesta, out var valCajasDespachadas);
 
                                             // Zero is always allowed. Otherwise the value must be
                                             // strictly below the dispatched count. Example: with
                                             // 100 dispatched, 99 passes and 100 fails. With 0
                                             // dispatched, any non-zero value fails.
-                                            if (Convert.ToInt32(PreguntaEscogida.Respuesta) != 0 && Convert.ToInt32(PreguntaEscogida.Respuesta) > (valCajasDespachadas) - 1)
+                                            if (int.TryParse(PreguntaEscogida.Respuesta, out var valCajasPlanta) && valCajasPlanta != 0 && valCajasPlanta > (valCajasDespachadas) - 1)
                                             {
-                                                // This resets only the clone. The group item keeps
-                                                // the answer that was stored above.
-                                                PreguntaEscogida.Respuesta = "0";
+                                                // Both the clone and the group item are reset.
+                                                PreguntaGrupoBuscada.Respuesta = PreguntaEscogida.Respuesta = "0";
                                                 await PageDialogService.DisplayAlertAsync(PreguntaEscogida.Pregunta, "Cajas en planta debe ser menor a Cajas procesadas despachadas", "OK");
                                                 return;
                                             }
@@ -222,21 +220,22 @@ namespace ValnoTro.ViewModels
                     }
                 });
 
-            // A validation failure only shows its message. The group item was not updated, but the
-            // autocalculation below still runs with the clone.
+            // A validation failure only shows its message. The group item was not updated, and the
+            // autocalculation runs only for a valid answer.
             if (!IsValid)
             {
                 await PageDialogService.DisplayAlertAsync(PreguntaEscogida.Pregunta, Message, "OK");
             }
-
-            SetValorPreguntaAutocalculada(PreguntaEscogida, EsTerceraVez);
+            else
+                SetValorPreguntaAutocalculada(PreguntaEscogida, EsTerceraVez);
         }
 
 
         /// <summary>
-        /// Applies only when the answered question is "TIPO DE NOVEDAD". Every raw question becomes
-        /// required and unlocked if the answer has a "U" segment when split by "-", and otherwise
-        /// becomes optional, locked and cleared. Example: "A-U" unlocks them, while "AU" does not.
+        /// Applies only when the answered question is "TIPO DE NOVEDAD". Every other question of its
+        /// group becomes required and unlocked if the answer has a "U" segment when split by "-",
+        /// and otherwise becomes optional, locked and cleared. Example: "A-U" unlocks them, while
+        /// "AU" does not.
         /// </summary>
         public void SetRequeridaPreguntaMedidasCantidad(PreguntaFormulario PreguntaContestada)
         {
@@ -251,7 +250,7 @@ namespace ValnoTro.ViewModels
                 // answered question itself is excluded.
                 var esMismaGrupo = x.NombreGrupo.Equals(PreguntaContestada.NombreGrupo.ToUpper())
                     && x.IdPreguntaFormulario != PreguntaContestada.IdPreguntaFormulario;
-                if (preguntaUpper.Equals("TIPO DE NOVEDAD"))
+                if (preguntaUpper.Equals("TIPO DE NOVEDAD") && esMismaGrupo)
                 {
                     x.Requerido = respuestaContieneU;
                     x.PreguntaBloqueada = !respuestaContieneU;

@@ -586,9 +586,9 @@ namespace ValnoTro.ViewModels
         private decimal GetPromedio(List<PreguntaFormulario> preguntasOperando)
         {
             decimal promedio = default(decimal);
-            // Answers of "0", "0.0" and "0.00" are left out of the average, so zeros do not pull
-            // it down. If every answer is zero, the result is 0.
-            preguntasOperando = preguntasOperando.Where(x => x.Respuesta.Equals("0.00") == false && x.Respuesta.Equals("0"
+            // Unanswered operands and answers of "0", "0.0" and "0.00" are left out of the
+            // average, so they do not pull it down. If every answer is zero, the result is 0.
+            preguntasOperando = preguntasOperando.Where(x => !string.IsNullOrEmpty(x.Respuesta) && x.Respuesta.Equals("0.00") == false && x.Respuesta.Equals("0"
                 ) == false && x.Respuesta.Equals("0.0") == false).ToList();
             if (preguntasOperando.Count != 0)
                 promedio = preguntasOperando.Average(x => decimal.Parse(x.Respuesta.Trim(), CultureInfo.CreateSpecificCulture("en-US")));
@@ -600,8 +600,9 @@ namespace ValnoTro.ViewModels
         public decimal GetSumaPreguntasDecimal(List<PreguntaFormulario> PreguntasOperando)
         {
 
-            // Answers that fail TryParse are skipped instead of failing the whole sum.
-            return PreguntasOperando.Where(x => decimal.TryParse(x.Respuesta, out var dummy)).Sum(x => decimal.Parse(x.Respuesta.Trim(), CultureInfo.CreateSpecificCulture("en-US")));
+            // Answers that fail TryParse are skipped instead of failing the whole sum; both read
+            // the same culture.
+            return PreguntasOperando.Where(x => decimal.TryParse(x.Respuesta, NumberStyles.Number, CultureInfo.CreateSpecificCulture("en-US"), out var dummy)).Sum(x => decimal.Parse(x.Respuesta.Trim(), CultureInfo.CreateSpecificCulture("en-US")));
 
         }
 

@@ -208,14 +208,14 @@ namespace ValnoTro.ViewModels
                 // its dependent questions empty.
                 if(Flag == false && x.NombreGrupo.Equals("DATOS DE CALIDAD") && !x.PreguntaBloqueada){
                     if ( !x.TipoPregunta.Equals("texto")) {
-                        // Only these three spellings count as zero. Something like "0.000" falls
-                        // through to decimal.Parse, is not below zero, and so passes.
-                        if (x.Respuesta.Equals("0") || x.Respuesta.Equals("0.00")|| x.Respuesta.Equals("0.0")) {
+                        // Any spelling of zero fails. An empty or non-numeric answer is neither
+                        // zero nor negative, and so passes.
+                        if (decimal.TryParse(x.Respuesta, out var Valor) && Valor == 0.0M) {
                             Flag = true;
                             Message = $"{x.Pregunta}, debe ser un valor distinto de {x.Respuesta}";
                             IsValid = false;
                         }
-                        else if( decimal.Parse(x.Respuesta) < 0.0M) {
+                        else if( Valor < 0.0M) {
                             Flag = true;
                             IsValid= false;
                             Message = $"{x.Pregunta}, no puede ser negativa";
@@ -239,9 +239,8 @@ namespace ValnoTro.ViewModels
 
                 if(Flag == false && !x.PreguntaBloqueada){
                     // Only negative counts are rejected, so zero passes. The group is matched by
-                    // substring, and decimal.Parse throws on an empty, null or non-numeric answer
-                    // in any matching unlocked question.
-                    if (x.NombreGrupo.Contains("DISTRIBUCIÓN CAJAS EN MANOS") && decimal.Parse(x.Respuesta) < 0.0M) {
+                    // substring, and an empty, null or non-numeric answer is not negative.
+                    if (x.NombreGrupo.Contains("DISTRIBUCIÓN CAJAS EN MANOS") && decimal.TryParse(x.Respuesta, out var Cantidad) && Cantidad < 0.0M) {
                         Flag = true;
                         IsValid = false;
                     }

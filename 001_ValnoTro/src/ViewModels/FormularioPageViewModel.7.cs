@@ -60,7 +60,7 @@ namespace ValnoTro.ViewModels
                     // For an inspection being edited, the saved answer decides. This check is
                     // case-sensitive, unlike the lower-cased group checks.
                     var respuesta = inspeccionVM.GetPreguntasByName("CLASE DE CONTENEDOR");
-                    if(respuesta != null && respuesta.Respuesta.Contains("FINCA"))
+                    if(respuesta?.Respuesta?.Contains("FINCA") ?? false)
                     {
                         inspeccionVM.RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("acopio") || x.NombreGrupo.ToLower().Contains("productor"));
                     }
@@ -152,7 +152,7 @@ namespace ValnoTro.ViewModels
                     // comparisons below.
                     var ArchivoLocal = await pageDialogService.DisplayActionSheetAsync("Seleccionar foto", "Cancelar", "", "Tomar foto", "De galería");
 
-                    if (ArchivoLocal != "Cancelar")
+                    if (!string.IsNullOrEmpty(ArchivoLocal) && ArchivoLocal != "Cancelar")
                     {
                         if (ArchivoLocal == "Tomar foto")
                         {

@@ -65,9 +65,9 @@ namespace ValnoTro.ViewModels
             }
             else if (pregQ.TipoPregunta.ToLower().Equals("si-no"))
             {
-                // Any answer other than exactly "NO", including an empty one, becomes "NO"; only
-                // "NO" flips to "SI". A null answer throws here.
-                var newVal = pregQ.Respuesta.Equals("NO") ? "SI" : "NO";
+                // Any answer other than exactly "NO", including an empty or null one, becomes
+                // "NO"; only "NO" flips to "SI".
+                var newVal = "NO".Equals(pregQ.Respuesta) ? "SI" : "NO";
                 pregQ.Respuesta = newVal;
                 await wd.ContestaPreguntaYActualizaAsync(pregQ,false,false);
             }

@@ -214,7 +214,7 @@ namespace ValnoTro.ViewModels
 
         public async Task<double> GetImageSize(FileResult photo)
         {
-            var stream = await photo.OpenReadAsync();
+            using var stream = await photo.OpenReadAsync();
             byte[] bytes = new byte[stream.Length];
             await stream.ReadAsync(bytes, 0, (int)stream.Length);
             // This divides the byte count by 1,048,576, so the result is in megabytes. For
@@ -243,7 +243,7 @@ namespace ValnoTro.ViewModels
                 // Photos is null when the picker is cancelled, and nothing is added in that case.
                 if (photos != null)
                 {
-                    photos.ForEach(async photo =>
+                    foreach (var photo in photos)
                     {
                         double Kilobytes = await GetImageSize(photo);
                         // GetImageSize returns megabytes, not kilobytes, so this limit is 6 MB.
@@ -252,7 +252,7 @@ namespace ValnoTro.ViewModels
                         if (Kilobytes > 6)
                         {
                             await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Imagen", $"El peso de la imagen debe ser menor a 6mb para subirla\n Peso actual de la imagen: {Kilobytes}mb", "Ok");
-                            return;
+                            continue;
                         }
                         var fotoEntity = NuevaFoto(Pregunta, photo.FullPath);
 
@@ -274,7 +274,7 @@ namespace ValnoTro.ViewModels
                                 }
                             }
                         }
-                    });
+                    }
                     
                 }
 

@@ -222,18 +222,18 @@ namespace ValnoTro.ViewModels
                             if (pesoNeto != null && pesoBruto != null && exportadora != null && TipoCaja != null && pesoNetoOrdenCorte != null && pesoBrutoOrdenCorte != null)
                             {
                                 // The null test here can never be true because the outer condition
-                                // already excludes null; only the empty answer matters, and it
-                                // becomes "0" so the server always receives a value.
-                                if (pesoNeto == null || pesoNeto.Respuesta.Equals(""))
+                                // already excludes null; only the empty or missing answer matters,
+                                // and it becomes "0" so the server always receives a value.
+                                if (pesoNeto == null || string.IsNullOrEmpty(pesoNeto.Respuesta))
                                     pesoNeto.Respuesta = "0";
 
-                                if (pesoBruto == null || pesoBruto.Respuesta.Equals(""))
+                                if (pesoBruto == null || string.IsNullOrEmpty(pesoBruto.Respuesta))
                                     pesoBruto.Respuesta = "0";
 
-                                if (pesoNetoOrdenCorte == null || pesoNetoOrdenCorte.Respuesta.Equals(""))
+                                if (pesoNetoOrdenCorte == null || string.IsNullOrEmpty(pesoNetoOrdenCorte.Respuesta))
                                     pesoNetoOrdenCorte.Respuesta = "0";
 
-                                if (pesoBrutoOrdenCorte == null || pesoBrutoOrdenCorte.Respuesta.Equals(""))
+                                if (pesoBrutoOrdenCorte == null || string.IsNullOrEmpty(pesoBrutoOrdenCorte.Respuesta))
                                     pesoBrutoOrdenCorte.Respuesta = "0";
 
                                 // Net and gross weight go to PostValidarCampoPesoNeto, while the

@@ -37,6 +37,8 @@ namespace ValnoTro.Droid
             }
 
             // Recycling frees native pixel memory now rather than waiting for finalization.
+            resizedBitmap.Recycle();
+            resizedBitmap.Dispose();
             bmp.Recycle();
             bmp.Dispose();
             GC.Collect();           

@@ -121,9 +121,10 @@ namespace ValnoTro.Droid
         /// </summary>
         public string GetRealPathFromURI(Android.Net.Uri contentURI)
         {
+            ICursor cursor = null;
+            ICursor image_cursor = null;
             try
             {
-                ICursor cursor = null;
                 string path = "";
                 cursor = ContentResolver.Query(contentURI, null, null, null, null);
                 cursor.MoveToFirst();
@@ -136,7 +137,6 @@ namespace ValnoTro.Droid
                 }
                 else
                 {
-                    ICursor image_cursor = null;
                     var documentId = Android.Provider.DocumentsContract.GetDocumentId(contentURI);
                     // Document ids have the form "type:id"; an id without ':' throws here and ends
                     // in the catch.
@@ -147,6 +147,7 @@ namespace ValnoTro.Droid
                     // Look in internal media first, then external, for the image with that id.
                     if (image_cursor.Count == 0)
                     {
+                        image_cursor.Close();
                         image_cursor = ContentResolver.Query(Android.Provider.MediaStore.Images.Media.ExternalContentUri, projection, where, new[] { id }, null);
                     }
                     int column_index = image_cursor.GetColumnIndexOrThrow(Android.Provider.MediaStore.Images.ImageColumns.Data);
@@ -158,6 +159,11 @@ namespace ValnoTro.Droid
             catch (Exception ex)
             {
                 Toast.MakeText(Android.App.Application.Context, "Unable to get path", ToastLength.Long).Show();
+            }
+            finally
+            {
+                cursor?.Close();
+                image_cursor?.Close();
             }
             return null;
         }

@@ -37,8 +37,13 @@ namespace ValnoTro.Droid
         [return: GeneratedEnum]
         public override StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId)
         {
-            // A null intent or action throws here; a sticky restart redelivers with a null intent.
-            if (intent.Action.Equals(START_ENVIO_INSPECCION_SERVICE))
+            // A sticky restart after the system killed the service delivers a null intent: the
+            // upload it ran is gone with it, so the service stops.
+            if (intent == null)
+            {
+                StopSelfResult(startId);
+            }
+            else if (intent.Action.Equals(START_ENVIO_INSPECCION_SERVICE))
             {
                 // Foreground must start promptly after StartForegroundService, so it precedes the
                 // upload work.
@@ -141,13 +146,23 @@ namespace ValnoTro.Droid
         void RegisterNotificationService()
         {
             var name = "EVDARIA Inspectores";
-            // Creating an existing channel id again has no effect, so calling this per upload is
-            // fine.
-            var channel = new NotificationChannel("EVDARIA", name, NotificationImportance.Max);
-            NotificationManager manager = (NotificationManager)MainActivity.ActivityCurrent.GetSystemService(Context.NotificationService);
-            manager.CreateNotificationChannel(channel);
+            Notification.Builder builder;
+            // Channels exist from Android O on, and below it the builder takes no channel.
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
+            {
+                // Creating an existing channel id again has no effect, so calling this per upload is
+                // fine.
+                var channel = new NotificationChannel("EVDARIA", name, NotificationImportance.Max);
+                NotificationManager manager = (NotificationManager)MainActivity.ActivityCurrent.GetSystemService(Context.NotificationService);
+                manager.CreateNotificationChannel(channel);
+                builder = new Notification.Builder(this, "EVDARIA");
+            }
+            else
+            {
+                builder = new Notification.Builder(this);
+            }
 
-            var notification = new Notification.Builder(this, "EVDARIA")
+            var notification = builder
                     .SetContentTitle("Enviando Inspeccion..")
                     .SetOngoing(true)
                     .SetProgress(100, 50, true)

@@ -134,6 +134,7 @@ namespace Android.App
         static readonly ConcurrentDictionary<Type, Service> _running = new ConcurrentDictionary<Type, Service>();
         int _lastStartId;
         int? _foregroundId;
+        StartCommandResult _lastResult;
 
         public abstract IBinder OnBind(Intent intent);
         public virtual void OnCreate() { }
@@ -167,12 +168,33 @@ namespace Android.App
 
         internal static ComponentName Start(Intent intent)
         {
+            Start(intent.Component.Type, intent);
+            return intent.Component;
+        }
+
+        static void Start(Type type, Intent intent)
+        {
             var created = false;
-            var service = _running.GetOrAdd(intent.Component.Type, type => { created = true; return (Service)Activator.CreateInstance(type); });
+            var service = _running.GetOrAdd(type, t => { created = true; return (Service)Activator.CreateInstance(t); });
             if (created) service.OnCreate();
             var startId = System.Threading.Interlocked.Increment(ref service._lastStartId);
-            service.OnStartCommand(intent, 0, startId);
-            return intent.Component;
+            service._lastResult = service.OnStartCommand(intent, 0, startId);
+        }
+
+        /// <summary>
+        /// The system kills the running services with no OnDestroy, as it does to free memory, their
+        /// foreground notices going with them, and creates again each whose last start returned
+        /// Sticky, starting it with a null intent.
+        /// </summary>
+        internal static void Matar()
+        {
+            foreach (var type in _running.Keys.ToList())
+            {
+                if (!_running.TryRemove(type, out var service)) continue;
+                service.StopForeground(true);
+                if (service._lastResult == StartCommandResult.Sticky || service._lastResult == StartCommandResult.StickyCompatibility)
+                    Start(type, null);
+            }
         }
 
         internal static void Detener()
@@ -232,7 +254,14 @@ namespace Android.App
         {
             readonly Notification _notification = new Notification();
 
-            public Builder(Context context, string channelId) { _notification.ChannelId = channelId; }
+            public Builder(Context context) { }
+
+            /// <summary>The constructor with a channel exists from Android O on.</summary>
+            public Builder(Context context, string channelId)
+            {
+                if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O) throw new Java.Lang.NoSuchMethodError("android/app/Notification$Builder.<init>(Landroid/content/Context;Ljava/lang/String;)V");
+                _notification.ChannelId = channelId;
+            }
 
             public Builder SetContentTitle(string title) { _notification.ContentTitle = title; return this; }
             public Builder SetContentText(string text) { _notification.ContentText = text; return this; }
@@ -248,7 +277,12 @@ namespace Android.App
 
     public class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        /// <summary>The class exists from Android O on.</summary>
+        public NotificationChannel(string id, string name, NotificationImportance importance)
+        {
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O) throw new Java.Lang.NoClassDefFoundError("android/app/NotificationChannel");
+            Id = id; Name = name; Importance = importance;
+        }
 
         public string Id { get; }
         public string Name { get; }

@@ -10,6 +10,7 @@ namespace Android.Database
         int GetColumnIndex(string columnName);
         int GetColumnIndexOrThrow(string columnName);
         string GetString(int columnIndex);
+        void Close();
     }
 
     public class MatrixCursor : Java.Lang.Object, ICursor
@@ -37,5 +38,8 @@ namespace Android.Database
             if (_position < 0 || _position >= _rows.Length) throw new IndexOutOfRangeException($"Index {_position} requested, with a size of {_rows.Length}");
             return _rows[_position][columnIndex];
         }
+
+        /// <summary>Its rows are plain arrays, so there is nothing to release.</summary>
+        public void Close() { }
     }
 }

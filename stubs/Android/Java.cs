@@ -12,6 +12,18 @@ namespace Java.Lang
         protected virtual void Dispose(bool disposing) { }
     }
 
+    /// <summary>Thrown when code names a class this Android version lacks.</summary>
+    public class NoClassDefFoundError : Exception
+    {
+        public NoClassDefFoundError(string message) : base(message) { }
+    }
+
+    /// <summary>Thrown when code calls a method or constructor this Android version lacks.</summary>
+    public class NoSuchMethodError : Exception
+    {
+        public NoSuchMethodError(string message) : base(message) { }
+    }
+
     public sealed class Class
     {
         public Type Type { get; }

@@ -68,6 +68,9 @@ namespace Emulador
         public static void EntregarResultado(Activity actividad, int codigo, Result resultado, Android.Content.Intent datos) =>
             actividad.DeliverResult(codigo, resultado, datos);
 
+        /// <summary>The system kills the app's services to free memory and restarts the sticky ones.</summary>
+        public static void MatarServicios() => Service.Matar();
+
         /// <summary>
         /// The phone as it is switched on: no activity, dialog, notification, answer, file or
         /// stored value of an earlier run, every permission granted.

@@ -32,7 +32,10 @@ namespace Plugin.LocalNotification
         {
             public Task<bool> Show(NotificationRequest request)
             {
-                var builder = new Android.App.Notification.Builder(Android.App.Application.Context, DefaultChannelId)
+                // Like NotificationCompat, it gives the channel only where Android has channels.
+                var builder = (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O
+                        ? new Android.App.Notification.Builder(Android.App.Application.Context, DefaultChannelId)
+                        : new Android.App.Notification.Builder(Android.App.Application.Context))
                     .SetContentTitle(request.Title)
                     .SetContentText(request.Description);
                 if (request.Android.ProgressBarMax.HasValue || request.Android.IsProgressBarIndeterminate == true)

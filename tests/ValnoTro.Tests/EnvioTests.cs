@@ -1,10 +1,12 @@
 using System.Linq;
+using System.Threading;
 using Android.App;
 using Emulador;
 using Newtonsoft.Json.Linq;
 using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
 using ValnoTro.Droid;
+using ValnoTro.Service;
 using ValnoTro.Views;
 using Xunit;
 
@@ -68,6 +70,43 @@ namespace ValnoTro.Tests
             Assert.Equal("La inspección de CHECKPOINT LLENO (CSQU3054383), ha terminado de sincronizarse", aviso.ContentText);
             Esperar(() => !Android.App.Service.EstaCorriendo(typeof(UploadDataService)));
             Assert.False(Telefono.Notificaciones.ContainsKey(UploadDataService.SERVICE_RUNNING_NOTIFICATION_ID));
+        }
+
+        [Fact]
+        public void PreliminarEnUnAndroidSinCanalesDeNotificacionSubeElFormulario()
+        {
+            Telefono.VersionAndroid = Android.OS.BuildVersionCodes.NMr1;
+            var formulario = AbrirFormulario();
+            LlenarDatosGenerales(formulario);
+            Enviar(formulario, "ENVIAR - PRELIMINAR");
+
+            var id = Guardada().Id;
+            Esperar(() => Recargada(id).Estado == "ENVIADA");
+            Assert.Single(Almacen.Inspecciones);
+            Esperar(() => !Android.App.Service.EstaCorriendo(typeof(UploadDataService)));
+        }
+
+        [Fact]
+        public void ElServicioQueElSistemaMataYReiniciaSinIntentSeDetiene()
+        {
+            var formulario = AbrirFormulario();
+            LlenarDatosGenerales(formulario);
+            // The upload waits once the form is sent, while the system kills the service.
+            var subiendo = new SemaphoreSlim(0);
+            var seguir = new SemaphoreSlim(0);
+            Xamarin.Forms.MessagingCenter.Subscribe<HttpTransferHelper, Inspeccion>(this, "SuccessUploadInspeccion", (s, i) => { subiendo.Release(); seguir.Wait(); });
+            Enviar(formulario, "ENVIAR - PRELIMINAR");
+
+            Assert.True(subiendo.Wait(20000));
+            try
+            {
+                Telefono.MatarServicios();
+                Assert.False(Android.App.Service.EstaCorriendo(typeof(UploadDataService)));
+            }
+            finally
+            {
+                seguir.Release();
+            }
         }
 
         [Fact]

@@ -164,6 +164,8 @@ namespace ValnoTro
                     InspeccionFoundAux?.FotosInspeccion.ForEach(x => x.InspeccionSincronizada = true);
                     await DBServiceInspecciones.Update(inspeccionFound);
                 }
+                else
+                    inspeccionFound = Item;
                 var description = "";
                 var title = "";
                 if (string.IsNullOrEmpty(inspeccionFound.DescripcionInspeccion))
@@ -218,6 +220,8 @@ namespace ValnoTro
                         InspeccionSearched.NumFotosEnviadas = Item.Inspeccion.NumFotosEnviadas;
                         await DBServiceInspecciones.Update(InspeccionSearched);
                     }
+                    else
+                        InspeccionSearched = Item.Inspeccion;
 
                     if (FotoSearched != null)
                     {

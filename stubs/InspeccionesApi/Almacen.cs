@@ -39,6 +39,9 @@ namespace InspeccionesApi
         /// <summary>path → tipoPregunta de la imagen.</summary>
         public ConcurrentDictionary<string, string> TiposImagen { get; } = new ConcurrentDictionary<string, string>();
 
+        /// <summary>path → nombre de archivo con que llegó la imagen.</summary>
+        public ConcurrentDictionary<string, string> NombresImagen { get; } = new ConcurrentDictionary<string, string>();
+
         /// <summary>Busca un usuario por nombre (sin distinguir mayúsculas) y clave (exacta).</summary>
         public Usuario BuscarUsuario(string nombreUsuario, string clave)
         {

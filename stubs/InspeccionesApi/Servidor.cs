@@ -72,6 +72,7 @@ namespace InspeccionesApi
             app.MapGet("/api/Catalogs/catalogoGeneral", (Func<HttpContext, IResult>)CatalogoGeneral);
             app.MapPost("/api/forms/registroformulariov5", (Func<HttpContext, Task<IResult>>)RegistroFormulario);
             app.MapPost("/api/forms/ValidarCampoPeso", (Func<HttpContext, Task<IResult>>)ValidarCampoPeso);
+            app.MapPost("/api/forms/ValidarCampoPesoNeto", (Func<HttpContext, Task<IResult>>)ValidarCampoPeso);
             app.MapPost("/api/forms/ImagenesFormularioIndividualV2", (Func<HttpContext, Task<IResult>>)ImagenFormulario);
 
             return app;
@@ -221,6 +222,19 @@ namespace InspeccionesApi
             if (!almacen.Datos.Formularios.Any(f => f.TipoFormularioID == formularioId))
                 return Error("El formulario " + formularioId.ToString(CultureInfo.InvariantCulture) + " no existe.");
 
+            // Una orden que ya no existe en el servidor no se registra: la respuesta dice que no fue exitoso.
+            var ordenToken = Propiedad(json, "OrdenID");
+            long ordenId = ordenToken == null || ordenToken.Type != JTokenType.Integer ? 0 : ordenToken.Value<long>();
+            if (!almacen.Datos.Ordenes.Any(o => o.OrdenId == ordenId))
+                return Json(new
+                {
+                    Exitoso = false,
+                    Resultado = "La orden " + ordenId.ToString(CultureInfo.InvariantCulture) + " no existe.",
+                    TiempoProcesamiento = reloj.ElapsedMilliseconds,
+                    Errores = 1,
+                    Correctos = 0,
+                });
+
             almacen.Inspecciones[syncId] = cuerpo;
 
             int correctos = Propiedad(json, "preguntas") is JArray preguntas ? preguntas.Count : 0;
@@ -234,6 +248,7 @@ namespace InspeccionesApi
             });
         }
 
+        /// <summary>Valida un peso (neto, bruto o de la orden de corte) contra el rango de la exportadora y el tipo de caja.</summary>
         private static async Task<IResult> ValidarCampoPeso(HttpContext ctx)
         {
             var json = ParsearObjeto(await LeerCuerpo(ctx));
@@ -280,6 +295,7 @@ namespace InspeccionesApi
             var almacen = AlmacenDe(ctx);
             almacen.Imagenes[path] = archivo.Value.Bytes;
             almacen.TiposImagen[path] = tipoPregunta ?? "";
+            almacen.NombresImagen[path] = archivo.Value.Nombre ?? "";
             return Json(true);
         }
 
@@ -322,10 +338,10 @@ namespace InspeccionesApi
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
         /// <summary>
-        /// Lee el cuerpo multipart a mano con MultipartReader: la app envía una parte sin "name=" y con un
-        /// Content-Type inválido ("image / png"), y su nombre de archivo va codificado para URL sin comillas
-        /// (lo que puede no ser un token válido para el parser de Content-Disposition). Devuelve la primera
-        /// parte que tenga filename o, si ninguna lo tiene, la primera parte sin "name=".
+        /// Lee el cuerpo multipart a mano con MultipartReader: la app envía una parte sin "name=", y su
+        /// nombre de archivo va codificado para URL sin comillas (lo que puede no ser un token válido
+        /// para el parser de Content-Disposition). Devuelve la primera parte que tenga filename o, si
+        /// ninguna lo tiene, la primera parte sin "name=".
         /// </summary>
         private static async Task<(byte[] Bytes, string Nombre)?> LeerArchivoMultipart(HttpRequest request)
         {

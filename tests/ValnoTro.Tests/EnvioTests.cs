@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Android.App;
 using Emulador;
@@ -5,7 +6,9 @@ using Newtonsoft.Json.Linq;
 using ValnoTro.Data.Entities;
 using ValnoTro.Data.Services;
 using ValnoTro.Droid;
+using ValnoTro.ViewModels;
 using ValnoTro.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace ValnoTro.Tests
@@ -126,6 +129,81 @@ namespace ValnoTro.Tests
             Esperar(() => !Android.App.Service.EstaCorriendo(typeof(UploadDataService)));
             Assert.Equal("Ocurrio un error al enviar la inspeccion. Verifique que cuenta con conexion a internet.", Telefono.Notificaciones[100].ContentText);
             Assert.False(Recargada(Guardada().Id).InspeccionSincronizada);
+        }
+
+        [Fact]
+        public void UnaOrdenQueYaNoEstaEnElServidorDejaElAvisoDeError()
+        {
+            var formulario = AbrirFormulario();
+            LlenarDatosGenerales(formulario);
+            Almacen.Datos.Ordenes.RemoveAll(o => o.OrdenId == 502);
+            Enviar(formulario, "ENVIAR - PRELIMINAR");
+
+            var id = Guardada().Id;
+            Esperar(() => Telefono.Notificaciones.TryGetValue(100, out var n) && n.ContentTitle == "Vigía Campo");
+            Assert.Equal("Ocurrio un error al enviar la inspeccion. Verifique que cuenta con conexion a internet.", Telefono.Notificaciones[100].ContentText);
+            Esperar(() => !Android.App.Service.EstaCorriendo(typeof(UploadDataService)));
+            Assert.False(Recargada(id).InspeccionSincronizada);
+            Assert.Empty(Almacen.Inspecciones);
+        }
+
+        [Fact]
+        public void AlTerminarDeSubirLasFotosSusArchivosQuedanLibres()
+        {
+            var formulario = AbrirFormulario();
+            LlenarDatosGenerales(formulario);
+            AgregarFotosDeGaleria(formulario, "uno.jpg", "dos.jpg");
+            Enviar(formulario, "ENVIAR - PRELIMINAR");
+
+            var id = Guardada().Id;
+            Esperar(() => Recargada(id).NumFotosEnviadas == 2);
+            Esperar(() => !Android.App.Service.EstaCorriendo(typeof(UploadDataService)));
+            Assert.All(Recargada(id).FotosInspeccion, f => Assert.True(ArchivoLibre(f.NombreImagen)));
+        }
+
+        [Fact]
+        public void CadaFotoLlegaConSuIdAntesDeLaExtensionSeaCualSea()
+        {
+            var formulario = AbrirFormulario();
+            LlenarDatosGenerales(formulario);
+            AgregarFotosDeGaleria(formulario, "UNO.JPG", "dos.jfif");
+            Enviar(formulario, "ENVIAR - PRELIMINAR");
+
+            var id = Guardada().Id;
+            Esperar(() => Almacen.NombresImagen.Count == 2);
+            foreach (var foto in Recargada(id).FotosInspeccion)
+            {
+                var nombre = Path.GetFileName(foto.NombreImagen);
+                Assert.Equal(Path.GetFileNameWithoutExtension(nombre) + foto.FotoId + Path.GetExtension(nombre), Almacen.NombresImagen[foto.NombreImagen], ignoreCase: true);
+            }
+        }
+
+        [Fact]
+        public void BorrarLaInspeccionMientrasSubenSusFotosNoImpideElAvisoFinal()
+        {
+            var formulario = AbrirFormulario();
+            var inicio = (MainPageViewModel)((NavigationPage)Xamarin.Forms.Application.Current.MainPage).RootPage.BindingContext;
+            LlenarDatosGenerales(formulario);
+            Telefono.Galeria.Enqueue(Enumerable.Range(1, 4).Select(i => Imagen($"foto{i}.jpg", 4000, 3000)).ToList());
+            Telefono.Respuestas.Enqueue("Galeria");
+            Tocar(formulario, "Agregar fotos desde la Galeria Contenedor");
+            Esperar(() => formulario.Photos.Count == 4);
+            Enviar(formulario, "ENVIAR - PRELIMINAR");
+
+            Esperar(() => Pantalla is MainPage);
+            inicio.MisInspeccionesCommand.Execute(null);
+            var mis = PaginaConVM<MisInspeccionesPageViewModel>();
+            var enviandose = Esperar(() => mis.MisInspecciones?.SingleOrDefault());
+            Esperar(() => new DBDataAccess<Foto>().GetAll().Result.Any(f => f.FotoSincronizada));
+            Telefono.Respuestas.Enqueue("SI");
+            mis.EliminarInspeccionCommand.Execute(enviandose);
+            Esperar(() => new DBDataAccess<Inspeccion>().Count().Result == 0);
+            Assert.True(Almacen.Imagenes.Count < 4);
+
+            var aviso = Esperar(() => Telefono.Notificaciones.TryGetValue(102, out var n) ? n : null, 60);
+            Assert.Equal("Inspección Sincronizada - Version: PRELIMINAR - Vigía Campo", aviso.ContentTitle);
+            Assert.Equal("La inspección de CHECKPOINT LLENO (CSQU3054383), ha terminado de sincronizarse", aviso.ContentText);
+            Assert.Equal(4, Almacen.Imagenes.Count);
         }
     }
 }

@@ -181,6 +181,19 @@ namespace ValnoTro.Tests
             return ruta;
         }
 
+        /// <summary>Whether another app could open the file for itself alone now.</summary>
+        protected static bool ArchivoLibre(string ruta)
+        {
+            try
+            {
+                using (File.Open(ruta, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
+
         protected static IEnumerable<Element> Descendientes(Element elemento) =>
             ((IElementController)elemento).LogicalChildren.SelectMany(h => new[] { h }.Concat(Descendientes(h)));
 

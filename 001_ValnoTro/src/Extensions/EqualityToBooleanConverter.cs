@@ -16,7 +16,7 @@ namespace ValnoTro.Extensions
 		}
 		public object ConvertBack(object value, System.Type targetType, object parameter, CultureInfo culture)
 		{
-			if (((bool)value) == false)
+			if (((bool)value) == true)
 				return parameter;
 			else
 				throw new Exception ("EqualityToBooleanConverter: It's false, I won't bind back.");

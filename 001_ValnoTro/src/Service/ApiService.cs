@@ -123,9 +123,9 @@ namespace ValnoTro.Service
         /// <returns></returns>
         public async Task<bool> EnviarFotosIndividualInspeccionAsync(Foto Foto)
         {
-            // Placeholders are filled in the order syncID, path, tipoPregunta; the values are
-            // inserted without URL encoding.
-            string url = string.Format(POST_IMAGENES_INSPECCION_INDIVIDUAL, Foto.ReferencialRemoto, Foto.NombreImagen, Foto.NombreGrupo);
+            // Placeholders are filled in the order syncID, path, tipoPregunta; path and group are
+            // URL-encoded so characters such as &, + or # reach the server as written.
+            string url = string.Format(POST_IMAGENES_INSPECCION_INDIVIDUAL, Foto.ReferencialRemoto, HttpUtility.UrlEncode(Foto.NombreImagen), HttpUtility.UrlEncode(Foto.NombreGrupo));
 
             var uri = new Uri(url);
 
@@ -151,8 +151,8 @@ namespace ValnoTro.Service
                 form.Headers.ContentType.MediaType = "multipart/form-data";
 
                 // The file is opened only to read its name and length; the body actually sent is
-                // the compressed bytes below, and this FileStream is never disposed here.
-                FileStream stream = new FileStream(Foto.NombreImagen, FileMode.Open);
+                // the compressed bytes below, and this FileStream is disposed when the try ends.
+                using FileStream stream = new FileStream(Foto.NombreImagen, FileMode.Open);
 
                 string filename = Path.GetFileName(stream.Name);
 
@@ -166,9 +166,7 @@ namespace ValnoTro.Service
                 // The file name is URL-encoded so spaces and special characters survive inside the
                 // header value.
                 StreamItem.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; filename=" + HttpUtility.UrlEncode(filename));
-                StreamItem.Headers.TryAddWithoutValidation("Content-Type", "image / png");
-                StreamItem.Headers.TryAddWithoutValidation("Content-Type", "image / jpg");
-                StreamItem.Headers.TryAddWithoutValidation("Content-Type", "image / JPG");
+                StreamItem.Headers.TryAddWithoutValidation("Content-Type", "image/jpeg");
                 form.Add(StreamItem);
 
                 streamContents.Add(StreamItem);
@@ -223,7 +221,7 @@ namespace ValnoTro.Service
 
                 // Uses the inspection's ReferencialRemoto for every photo, not the photo's own
                 // value.
-                string url = string.Format(POST_IMAGENES_INSPECCION_INDIVIDUAL, MiInspeccion.ReferencialRemoto, Foto.NombreImagen, Foto.NombreGrupo);
+                string url = string.Format(POST_IMAGENES_INSPECCION_INDIVIDUAL, MiInspeccion.ReferencialRemoto, HttpUtility.UrlEncode(Foto.NombreImagen), HttpUtility.UrlEncode(Foto.NombreGrupo));
 
                 try
                 {
@@ -232,31 +230,30 @@ namespace ValnoTro.Service
 
                     var uri = new Uri(url);
 
-                    FileStream stream = new FileStream(Foto.NombreImagen, FileMode.Open);
+                    using FileStream stream = new FileStream(Foto.NombreImagen, FileMode.Open);
 
                     string filename = Path.GetFileName(stream.Name);
 
 
 
                     // Inserts FotoId before the extension, e.g. "img.jpg" with FotoId 7 becomes
-                    // "img7.jpg". Replace is case-sensitive, so "IMG.JPG" matches the check but is
-                    // not changed, and any other extension leaves the name empty.
-                    string NewFilename = "";
+                    // "img7.jpg", "IMG.JPG" becomes "IMG7.jpg" and "img.heic" becomes "img7.heic".
+                    string NewFilename = Path.GetFileNameWithoutExtension(filename) + Foto.FotoId + Path.GetExtension(filename);
                     var extJPG = ".jpg";
                     var extJPEG = ".jpeg";
                     var extPNG = ".png";
 
                     if (filename.ToLower().EndsWith(extJPG.ToLower()))
                     {
-                        NewFilename = filename.Replace(extJPG, String.Format("{0}{1}", Foto.FotoId, extJPG));
+                        NewFilename = filename.Replace(extJPG, String.Format("{0}{1}", Foto.FotoId, extJPG), StringComparison.OrdinalIgnoreCase);
                     }
                     if (filename.ToLower().EndsWith(extJPEG.ToLower()))
                     {
-                        NewFilename = filename.Replace(extJPEG, String.Format("{0}{1}", Foto.FotoId, extJPEG));
+                        NewFilename = filename.Replace(extJPEG, String.Format("{0}{1}", Foto.FotoId, extJPEG), StringComparison.OrdinalIgnoreCase);
                     }
                     if (filename.ToLower().EndsWith(extPNG.ToLower()))
                     {
-                        NewFilename = filename.Replace(extPNG, String.Format("{0}{1}", Foto.FotoId, extPNG));
+                        NewFilename = filename.Replace(extPNG, String.Format("{0}{1}", Foto.FotoId, extPNG), StringComparison.OrdinalIgnoreCase);
                     }
 
                     filename = NewFilename;
@@ -266,9 +263,7 @@ namespace ValnoTro.Service
 
                     StreamItem = new StreamContent(new MemoryStream(ImageBytes), ImageBytes.Length);
                     StreamItem.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; filename=" + HttpUtility.UrlEncode(filename));
-                    StreamItem.Headers.TryAddWithoutValidation("Content-Type", "image / png");
-                    StreamItem.Headers.TryAddWithoutValidation("Content-Type", "image / jpg");
-                    StreamItem.Headers.TryAddWithoutValidation("Content-Type", "image / JPG");
+                    StreamItem.Headers.TryAddWithoutValidation("Content-Type", "image/jpeg");
                     form.Add(StreamItem);
 
                     var response = await Client.PostAsync(url, form);
@@ -314,11 +309,11 @@ namespace ValnoTro.Service
         #endregion
         #region Servicios Validacion
         /// <summary>
-        /// Posts to the same endpoint as PostValidarCampoPeso.
+        /// Posts to the net-weight endpoint; PostValidarCampoPeso posts to the plain weight one.
         /// </summary>
         public Task<string> PostValidarCampoPesoNeto(ValidacionCampoPeso ValidacionCampoPeso)
         {
-            return PostAsync<ValidacionCampoPeso, string>(ValidacionCampoPeso, POST_VALIDAR_CAMPO_PESO);
+            return PostAsync<ValidacionCampoPeso, string>(ValidacionCampoPeso, POST_VALIDACION_CAMPO_PESO);
         }
         public Task<string> PostValidarCampoPeso(ValidacionCampoPeso ValidacionCampoPeso)
         {

@@ -47,6 +47,8 @@ namespace ValnoTro.Service
                             await ApiSincronizar.EnviarFotosInspeccionAsyncV2(Inspeccion);
                         }
                     }
+                    else
+                        MessagingCenter.Send(this, "ErrorUploadInspeccion", "Error");
                 }
                 catch (Exception e)
                 {

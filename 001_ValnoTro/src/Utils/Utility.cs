@@ -1332,8 +1332,9 @@ namespace ValnoTro.Utils
         }
 
         /// <summary>
-        /// Only the first question whose id matches gets the new answer. The Find flag stops later
-        /// duplicates in the list from being overwritten.
+        /// Only the first question whose id matches gets the new answer, and the lock flag and
+        /// background colour when given. The Find flag stops later duplicates in the list from being
+        /// overwritten.
         /// </summary>
         public static void SetPreguntaProperties(List<PreguntaFormulario> Preguntas, PreguntaFormulario SearchPregunta, String Response, bool? BloquearPregunta = null, String ColorPregunta = null)
         {
@@ -1346,6 +1347,10 @@ namespace ValnoTro.Utils
                     Find = true;
 
                     x.Respuesta = Response;
+                    if (BloquearPregunta != null)
+                        x.PreguntaBloqueada = (bool)BloquearPregunta;
+                    if (ColorPregunta != null)
+                        x.BackgroundColorState = ColorPregunta;
                 }
             });
 

@@ -194,12 +194,6 @@ namespace ValnoTro.ViewModels
             {
                 await Loader.Show("Obteniendo Catálogos. Este proceso puede tomar unos minutos...");
 
-                // Local catalogs are cleared before the downloads start. If any request below
-                // fails, the tables stay empty until the next successful sync.
-                await DBAccessPreguntaFormulario.DeleteAll();
-                await DBDataAccessFormulario.DeleteAll();
-                await DBCatalogoGeneral.DeleteAll();
-
                 var Tasks = new List<Task>();
                 var formulariosTask = api.GetFormularios(VersionNumber);
                 var preguntasFormulariosTask = api.GetPreguntaFormularios(VersionNumber);
@@ -210,8 +204,14 @@ namespace ValnoTro.ViewModels
                 Tasks.Add(catalogoGeneralTask);
 
                 // The three downloads run at the same time. If any one faults, WhenAll rethrows,
-                // nothing is inserted and the catch shows the message.
+                // nothing is deleted or inserted and the catch shows the message.
                 await Task.WhenAll(Tasks);
+
+                // Local catalogs are cleared only once all three downloads have arrived, so a
+                // failed request leaves the stored ones in place.
+                await DBAccessPreguntaFormulario.DeleteAll();
+                await DBDataAccessFormulario.DeleteAll();
+                await DBCatalogoGeneral.DeleteAll();
 
                 var formularios = formulariosTask.Result;
                 var preguntasFormularios = preguntasFormulariosTask.Result;

@@ -270,6 +270,7 @@ namespace ValnoTro.ViewModels
             }
             catch (Exception ex)
             {
+                await PageDialogService.DisplayAlertAsync("Inspecciones", "Ocurrio un error, al cargar las inspecciones", "OK");
             }
         }
         #endregion

@@ -58,6 +58,8 @@ namespace ValnoTro.Data.Services
         public virtual async Task<bool> Delete(long id)
         {
             var item = await GetByID(id);
+            if (item == null)
+                return false;
             _context.Set<T>().Remove(item);
 
             await _context.SaveChangesAsync();

@@ -275,21 +275,7 @@ namespace ValnoTro.Tests
         }
 
         [Fact]
-        public void AlTerminarDeSubirLasFotosSusArchivosQuedanLibres()
-        {
-            var formulario = AbrirFormulario();
-            LlenarDatosGenerales(formulario);
-            AgregarFotosDeGaleria(formulario, "uno.jpg", "dos.jpg");
-            Enviar(formulario, "ENVIAR - PRELIMINAR");
-
-            var id = Guardada().Id;
-            Esperar(() => Recargada(id).NumFotosEnviadas == 2);
-            Esperar(() => !Android.App.Service.EstaCorriendo(typeof(UploadDataService)));
-            Assert.All(Recargada(id).FotosInspeccion, f => Assert.True(ArchivoLibre(f.NombreImagen)));
-        }
-
-        [Fact]
-        public void CadaFotoLlegaConSuIdAntesDeLaExtensionSeaCualSea()
+        public void CadaFotoLlegaConSuIdAntesDeLaExtensionYSuArchivoQuedaLibre()
         {
             var formulario = AbrirFormulario();
             LlenarDatosGenerales(formulario);
@@ -297,11 +283,13 @@ namespace ValnoTro.Tests
             Enviar(formulario, "ENVIAR - PRELIMINAR");
 
             var id = Guardada().Id;
-            Esperar(() => Almacen.NombresImagen.Count == 2);
+            Esperar(() => Recargada(id).NumFotosEnviadas == 2);
+            Esperar(() => !Android.App.Service.EstaCorriendo(typeof(UploadDataService)));
             foreach (var foto in Recargada(id).FotosInspeccion)
             {
                 var nombre = Path.GetFileName(foto.NombreImagen);
                 Assert.Equal(Path.GetFileNameWithoutExtension(nombre) + foto.FotoId + Path.GetExtension(nombre), Almacen.NombresImagen[foto.NombreImagen], ignoreCase: true);
+                Assert.True(ArchivoLibre(foto.NombreImagen));
             }
         }
 

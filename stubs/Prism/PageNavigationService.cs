@@ -4,6 +4,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Prism.AppModel;
 using Prism.Ioc;
@@ -76,26 +77,34 @@ namespace Prism.Navigation
         /// </summary>
         async Task NavigateAbsoluteAsync(string[] segments, INavigationParameters parameters)
         {
-            var previousPage = GetCurrentPage();
-            var oldPages = GetAllPages();
-            var root = CreatePage(segments[0]);
-            PageUtilities.OnInitialized(root, parameters);
-            var pages = new List<Page> { root };
-            foreach (var segment in segments.Skip(1))
+            var busy = new NavigationInProgressContext();
+            try
             {
-                var page = CreatePage(segment);
-                PageUtilities.OnInitialized(page, parameters);
-                if (root is NavigationPage navigationPage)
-                    await navigationPage.PushAsync(page, false);
-                pages.Add(page);
+                var previousPage = GetCurrentPage();
+                var oldPages = GetAllPages();
+                var root = CreatePage(segments[0]);
+                busy.Initialize(root, parameters);
+                var pages = new List<Page> { root };
+                foreach (var segment in segments.Skip(1))
+                {
+                    var page = CreatePage(segment);
+                    busy.Initialize(page, parameters);
+                    if (root is NavigationPage navigationPage)
+                        await navigationPage.PushAsync(page, false);
+                    pages.Add(page);
+                }
+                await ClearPopupsAsync();
+                Application.Current.MainPage = root;
+                PageUtilities.OnNavigatedFrom(previousPage, parameters);
+                foreach (var page in pages)
+                    PageUtilities.OnNavigatedTo(page, parameters);
+                foreach (var page in oldPages)
+                    PageUtilities.DestroyPage(page);
             }
-            await ClearPopupsAsync();
-            Application.Current.MainPage = root;
-            PageUtilities.OnNavigatedFrom(previousPage, parameters);
-            foreach (var page in pages)
-                PageUtilities.OnNavigatedTo(page, parameters);
-            foreach (var page in oldPages)
-                PageUtilities.DestroyPage(page);
+            finally
+            {
+                busy.Release();
+            }
         }
 
         /// <summary>
@@ -103,23 +112,31 @@ namespace Prism.Navigation
         /// </summary>
         async Task NavigateRelativeAsync(string[] segments, INavigationParameters parameters)
         {
-            var replace = segments[0] == "..";
-            var fromPage = GetCurrentPage();
-            var page = CreatePage(segments.Last());
-            PageUtilities.OnInitialized(page, parameters);
-            Page replaced = null;
-            if (replace)
+            var busy = new NavigationInProgressContext();
+            try
             {
-                var stack = NavigationRoot?.Navigation.NavigationStack;
-                replaced = Page != null && stack != null && stack.Contains(Page) ? Page : NavigationRoot?.CurrentPage;
+                var replace = segments[0] == "..";
+                var fromPage = GetCurrentPage();
+                var page = CreatePage(segments.Last());
+                busy.Initialize(page, parameters);
+                Page replaced = null;
+                if (replace)
+                {
+                    var stack = NavigationRoot?.Navigation.NavigationStack;
+                    replaced = Page != null && stack != null && stack.Contains(Page) ? Page : NavigationRoot?.CurrentPage;
+                }
+                await PushAsync(page);
+                if (replaced != null)
+                    NavigationRoot.Navigation.RemovePage(replaced);
+                PageUtilities.OnNavigatedFrom(fromPage, parameters);
+                PageUtilities.OnNavigatedTo(page, parameters);
+                if (replaced != null)
+                    PageUtilities.DestroyPage(replaced);
             }
-            await PushAsync(page);
-            if (replaced != null)
-                NavigationRoot.Navigation.RemovePage(replaced);
-            PageUtilities.OnNavigatedFrom(fromPage, parameters);
-            PageUtilities.OnNavigatedTo(page, parameters);
-            if (replaced != null)
-                PageUtilities.DestroyPage(replaced);
+            finally
+            {
+                busy.Release();
+            }
         }
 
         protected virtual async Task PushAsync(Page page)
@@ -190,6 +207,49 @@ namespace Prism.Navigation
             PageUtilities.OnNavigatedFrom(e.Page, parameters);
             PageUtilities.OnNavigatedTo(((NavigationPage)sender).CurrentPage, parameters);
             PageUtilities.DestroyPage(e.Page);
+        }
+    }
+
+    /// <summary>
+    /// On the phone a page's initialization and its navigation share the UI thread, so whatever
+    /// the initialization awaits goes on only once the page is in place. The work it posts here
+    /// waits for Release and then runs on the thread pool.
+    /// </summary>
+    sealed class NavigationInProgressContext : SynchronizationContext
+    {
+        readonly List<(SendOrPostCallback Callback, object State)> _pending = new List<(SendOrPostCallback, object)>();
+        bool _released;
+
+        public void Initialize(Page page, INavigationParameters parameters)
+        {
+            var previous = Current;
+            SetSynchronizationContext(this);
+            try
+            {
+                PageUtilities.OnInitialized(page, parameters);
+            }
+            finally
+            {
+                SetSynchronizationContext(previous);
+            }
+        }
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            lock (_pending)
+                if (!_released)
+                {
+                    _pending.Add((d, state));
+                    return;
+                }
+            ThreadPool.QueueUserWorkItem(_ => d(state));
+        }
+
+        public void Release()
+        {
+            lock (_pending) _released = true;
+            foreach (var (callback, state) in _pending)
+                ThreadPool.QueueUserWorkItem(_ => callback(state));
         }
     }
 

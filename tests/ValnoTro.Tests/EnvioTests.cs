@@ -20,6 +20,10 @@ namespace ValnoTro.Tests
         static Inspeccion Guardada() =>
             Esperar(() => new DBDataAccess<Inspeccion>().GetInspeccionSinSincronizar().Result.Concat(new DBDataAccess<Inspeccion>().GetAll().Result).FirstOrDefault());
 
+        /// <summary>The inspection once it and its photos are on the server, so no upload outlives the test.</summary>
+        static Inspeccion Enviada() =>
+            Esperar(() => new DBDataAccess<Inspeccion>().GetAll().Result.FirstOrDefault(i => i.Estado == "ENVIADA" && new DBDataAccess<Foto>().GetAll().Result.All(f => f.FotoSincronizada)));
+
         static Inspeccion Recargada(long id) => new DBDataAccess<Inspeccion>().GetInspeccion(new Inspeccion { Id = id }).Result;
 
         [Fact]
@@ -164,7 +168,7 @@ namespace ValnoTro.Tests
 
             AgregarFotosDeGaleria(formulario, "dos.jpg");
             Enviar(formulario, "ENVIAR - FINAL");
-            Assert.Equal("FINAL", Guardada().Etapa);
+            Assert.Equal("FINAL", Enviada().Etapa);
         }
 
         [Fact]
@@ -193,7 +197,7 @@ namespace ValnoTro.Tests
             Contestar(formulario, "Productor", "FINCA LA ESPERANZA");
             Enviar(formulario, "ENVIAR - FINAL");
 
-            Assert.Equal("FINAL", Guardada().Etapa);
+            Assert.Equal("FINAL", Enviada().Etapa);
         }
 
         [Fact]
@@ -211,7 +215,7 @@ namespace ValnoTro.Tests
             Contestar(formulario, "Nro. Contenedor", "CSQU3054383");
             Enviar(formulario, "ENVIAR - FINAL");
 
-            Assert.Equal("FINAL", Guardada().Etapa);
+            Assert.Equal("FINAL", Enviada().Etapa);
         }
 
         [Fact]

@@ -140,19 +140,6 @@ namespace ValnoTro.Tests
 
             Assert.Contains("Authorization has been denied for this request.", Dialogo("Catálogos").Mensaje);
             Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
-        }
-
-        [Fact]
-        public void UnServidorQueFallaDejaLosCatalogosGuardados()
-        {
-            var vm = IniciarSesion();
-            Almacen.Tokens.Clear();
-
-            Telefono.Respuestas.Enqueue("Únicamente, actualizar catálogos");
-            vm.UpdateCatalogsManualCommand.Execute(null);
-
-            Dialogo("Catálogos");
-            Esperar(() => PopupNavigation.Instance.PopupStack.Count == 0);
             Assert.Equal(Almacen.Datos.Formularios.Count, new DBDataAccess<Formulario>().Count().Result);
             Assert.Equal(Almacen.Datos.Preguntas.Count, new DBDataAccess<PreguntaFormulario>().Count().Result);
             Assert.Equal(Almacen.Datos.Catalogos.Count, new DBDataAccess<CatalogoGeneral>().Count().Result);

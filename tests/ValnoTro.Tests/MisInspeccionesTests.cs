@@ -206,24 +206,6 @@ namespace ValnoTro.Tests
             Assert.True(fotos.Fotos[1].FotoSincronizada);
             Assert.Single(Almacen.Imagenes);
             Esperar(() => !new DBDataAccess<Foto>().GetFoto(foto).IsBusyUploading);
-        }
-
-        [Fact]
-        public void EnviarUnaFotoDeNuevoDejaSuArchivoLibre()
-        {
-            var inicio = Guardar("ENVIAR - PRELIMINAR", fotos: 1);
-            Esperar(() => new DBDataAccess<Foto>().GetAll().Result.All(f => f.FotoSincronizada));
-            Esperar(() => !Android.App.Service.EstaCorriendo(typeof(ValnoTro.Droid.UploadDataService)));
-            var mis = Abrir(inicio);
-            mis.VerFotosSincronizadasCommand.Execute(mis.MisInspecciones.Single());
-            var fotos = PaginaConVM<FotosInspeccionPageViewModel>();
-
-            Almacen.Imagenes.Clear();
-            var foto = fotos.Fotos.Single();
-            fotos.EnviarIndividualFotoCommand.Execute(foto);
-
-            Esperar(() => Almacen.Imagenes.ContainsKey(foto.NombreImagen));
-            Esperar(() => !new DBDataAccess<Foto>().GetFoto(foto).IsBusyUploading);
             Assert.True(ArchivoLibre(foto.NombreImagen));
         }
     }

@@ -19,13 +19,13 @@ namespace ValnoTro.ViewModels
         {
             try
             {
-                await loaderService.Show($"Obteniendo preguntas de {inspeccionVM.FormSelected.NombreFormulario}..");
-                inspeccionVM.RawPreguntas = new List<PreguntaFormulario>(await inspeccionVM.DBAccessFormulario.GetByIDFormulario(inspeccionVM.FormSelected.TipoFormularioID));
+                await Loader.Show($"Obteniendo preguntas de {FormSelected.NombreFormulario}..");
+                RawPreguntas = new List<PreguntaFormulario>(await DBAccessFormulario.GetByIDFormulario(FormSelected.TipoFormularioID));
                 
                 // Every producer and collection-centre question is hidden and made optional before
                 // the container rules run. Questions that survive those rules are shown again
                 // further down but stay optional.
-                inspeccionVM.RawPreguntas.ForEach(x =>
+                RawPreguntas.ForEach(x =>
                 {
                     if (x.NombreGrupo.ToLower().Contains("productor") || x.NombreGrupo.ToLower().Contains("acopio"))
                     {
@@ -37,38 +37,38 @@ namespace ValnoTro.ViewModels
                 // When producers are loaded, an "acopio" container keeps the collection-centre
                 // questions and drops the producer ones. Any other container type drops both
                 // groups.
-                if (!string.IsNullOrEmpty(inspeccionVM.ClaseDeContenedor) && inspeccionVM.Productores != null)
+                if (!string.IsNullOrEmpty(ClaseDeContenedor) && Productores != null)
                 {
-                    if (inspeccionVM.ClaseDeContenedor.ToLower().Contains("acopio"))
+                    if (ClaseDeContenedor.ToLower().Contains("acopio"))
                     {
-                        inspeccionVM.RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("productor"));
+                        RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("productor"));
                     }
                     else
                     {
-                        inspeccionVM.RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("acopio") || x.NombreGrupo.ToLower().Contains("productor"));
+                        RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("acopio") || x.NombreGrupo.ToLower().Contains("productor"));
                     }
                 }
-                else if(inspeccionVM.InspeccionCargada is null && inspeccionVM.ClaseDeContenedor != null)
+                else if(InspeccionCargada is null && ClaseDeContenedor != null)
                 {
-                    if (inspeccionVM.ClaseDeContenedor.ToLower().Contains("finca"))
+                    if (ClaseDeContenedor.ToLower().Contains("finca"))
                     {
-                        inspeccionVM.RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("acopio") || x.NombreGrupo.ToLower().Contains("productor"));
+                        RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("acopio") || x.NombreGrupo.ToLower().Contains("productor"));
                     }
                 }
-                else if(inspeccionVM.InspeccionCargada != null && inspeccionVM.ClaseDeContenedor != null)
+                else if(InspeccionCargada != null && ClaseDeContenedor != null)
                 {
                     // For an inspection being edited, the saved answer decides. This check is
                     // case-sensitive, unlike the lower-cased group checks.
-                    var respuesta = inspeccionVM.GetPreguntasByName("CLASE DE CONTENEDOR");
+                    var respuesta = GetPreguntasByName("CLASE DE CONTENEDOR");
                     if(respuesta?.Respuesta?.Contains("FINCA") ?? false)
                     {
-                        inspeccionVM.RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("acopio") || x.NombreGrupo.ToLower().Contains("productor"));
+                        RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("acopio") || x.NombreGrupo.ToLower().Contains("productor"));
                     }
                 }
 
                 // Groups that were not removed are shown again. Requerido stays false, so they
                 // never block validation.
-                inspeccionVM.RawPreguntas.ForEach(x =>
+                RawPreguntas.ForEach(x =>
                 {
                     if (x.NombreGrupo.ToLower().Contains("productor") || x.NombreGrupo.ToLower().Contains("acopio"))
                     {
@@ -78,16 +78,16 @@ namespace ValnoTro.ViewModels
 
                 // Preloading runs on the filtered list, so removed questions receive no preloaded
                 // values.
-                inspeccionVM.PrecargarInformacionFormulario();
+                PrecargarInformacionFormulario();
 
-                inspeccionVM.GroupedForm = new ObservableCollection<Grouping<Grupo, PreguntaFormulario>>(inspeccionVM.GetGroupedForm(inspeccionVM.RawPreguntas));
+                GroupedForm = new ObservableCollection<Grouping<Grupo, PreguntaFormulario>>(GetGroupedForm(RawPreguntas));
                 // OpenGroup gets one collapsed flag per group. It is appended to, not cleared, so
                 // another appearance adds flags after the existing ones.
-                foreach (var form in inspeccionVM.GroupedForm)
-                    inspeccionVM.OpenGroup.Add(false);
+                foreach (var form in GroupedForm)
+                    OpenGroup.Add(false);
                 // The edited inspection loads only after GroupedForm exists, so its answers land
                 // on the grouped questions.
-                inspeccionVM.LoadInspeccionAEditarCommand.Execute(null);
+                LoadInspeccionAEditarCommand.Execute(null);
 
             }
             catch (Exception ex)
@@ -95,14 +95,14 @@ namespace ValnoTro.ViewModels
                 var Method = System.Reflection.MethodBase.GetCurrentMethod().Name;
                 var Class = System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name;
                 new FenratoException(ex, $"{Method} - {Class}");
-                await pageDialogService.DisplayAlertAsync(inspeccionVM.FormSelected.NombreFormulario, "Ocurrio un error al obtener preguntas. Asegure de sincronizar catalogos.", "OK");
+                await PageDialogService.DisplayAlertAsync(FormSelected.NombreFormulario, "Ocurrio un error al obtener preguntas. Asegure de sincronizar catalogos.", "OK");
             }
             finally
             {
                 // Validation and hiding the loader run even when loading fails, so the page never
                 // keeps a stuck loader.
-                inspeccionVM.MetodoValidaFenrato();
-                await loaderService.Hide();
+                MetodoValidaFenrato();
+                await Loader.Hide();
             }
 
 
@@ -110,19 +110,19 @@ namespace ValnoTro.ViewModels
 
         async void LoadInspeccionAEditar()
         {
-            if (inspeccionVM.InspeccionCargada != null)
+            if (InspeccionCargada != null)
             {
                 // A new form gets a reference built from local date and time to the millisecond.
                 // An edited one keeps its stored reference. The date part follows the device
                 // culture.
-                inspeccionVM.ReferencialRemoto = inspeccionVM.NuevoFormulario ? $"{DateTime.Now.ToShortDateString()}{DateTime.Now.ToString("HH:mm:ss.fff").ToString()}" : inspeccionVM.InspeccionCargada.ReferencialRemoto;
-                inspeccionVM.ProductoSelected = inspeccionVM.InspeccionCargada.Producto;
-                inspeccionVM.CargarPreguntasContestadasInspeccion();
+                ReferencialRemoto = NuevoFormulario ? $"{DateTime.Now.ToShortDateString()}{DateTime.Now.ToString("HH:mm:ss.fff").ToString()}" : InspeccionCargada.ReferencialRemoto;
+                ProductoSelected = InspeccionCargada.Producto;
+                CargarPreguntasContestadasInspeccion();
             }
             else
             {
                 // Without a loaded inspection the reference is always generated fresh.
-                inspeccionVM.ReferencialRemoto = $"{DateTime.Now.ToShortDateString()}{DateTime.Now.ToString("HH:mm:ss.fff").ToString()}";
+                ReferencialRemoto = $"{DateTime.Now.ToShortDateString()}{DateTime.Now.ToString("HH:mm:ss.fff").ToString()}";
             }
         }
 
@@ -140,7 +140,7 @@ namespace ValnoTro.ViewModels
 
                 if (resultado.Contains(PermissionStatus.Denied))
                 {
-                    var op = await pageDialogService.DisplayAlertAsync("Permisos", $"App sin permisos necesarios de acceso a galeria. Favor de cambiar desde ajustes de teléfono", "Ir a ajustes", "Cancelar");
+                    var op = await PageDialogService.DisplayAlertAsync("Permisos", $"App sin permisos necesarios de acceso a galeria. Favor de cambiar desde ajustes de teléfono", "Ir a ajustes", "Cancelar");
                     if (op)
                     {
                         AppInfo.ShowSettingsUI();
@@ -150,7 +150,7 @@ namespace ValnoTro.ViewModels
                 {
                     // The choice is matched by its button text, so these strings must match the
                     // comparisons below.
-                    var ArchivoLocal = await pageDialogService.DisplayActionSheetAsync("Seleccionar foto", "Cancelar", "", "Tomar foto", "De galería");
+                    var ArchivoLocal = await PageDialogService.DisplayActionSheetAsync("Seleccionar foto", "Cancelar", "", "Tomar foto", "De galería");
 
                     if (!string.IsNullOrEmpty(ArchivoLocal) && ArchivoLocal != "Cancelar")
                     {

@@ -248,7 +248,7 @@ namespace ValnoTro.ViewModels
 
         public async void FormView_Opened(object sender, EventArgs e)
         {
-            var navigation = navigationService;
+            var navigation = NavigationService;
             var parameters = new NavigationParameters();
             // A copy of the collection is passed, so changes on the overview page do not alter
             // Photos directly.
@@ -283,7 +283,7 @@ namespace ValnoTro.ViewModels
         {
             // The inspector name is loaded asynchronously and assigned once the user service
             // returns.
-            NombreInspector = await userService.GetNombres();
+            NombreInspector = await UserService.GetNombres();
         }
 
         #region IGestureViewModels

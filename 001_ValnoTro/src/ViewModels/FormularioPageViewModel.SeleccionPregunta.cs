@@ -27,7 +27,7 @@ namespace ValnoTro.ViewModels
             if (pregQ.PreguntaBloqueada)
             {
 
-                await wd.PageDialogService.DisplayAlertAsync(pregQ.Pregunta, $"Pregunta se encuentra bloqueada ", "OK");
+                await PageDialogService.DisplayAlertAsync(pregQ.Pregunta, $"Pregunta se encuentra bloqueada ", "OK");
                 return;
 
             }
@@ -41,27 +41,27 @@ namespace ValnoTro.ViewModels
                 pregQ.TipoPregunta.ToLower().Equals("verimagenes") || 
                 pregQ.TipoPregunta.ToLower().Contains("imagenes"))
             {
-                wd.TomarFotosGaleriaCommad.Execute(PregSelected);
+                TomarFotosGaleriaCommad.Execute(PregSelected);
             }
             else if (Utility.LISTA_PREGUNTAS_OBSERVACIONES.ToList().Contains(pregQ.IdPreguntaFormulario))
             {
                 PopUpIsVisible = false;
-                await wd.MostrarOpcionesObservacionesAsync(pregQ);
+                await MostrarOpcionesObservacionesAsync(pregQ);
             }
             else if (8451 == pregQ.IdPreguntaFormulario)
             {
                 PopUpIsVisible = false;
-                await wd.MostrarOpcionesObservacionesGanchosAsync(pregQ);
+                await MostrarOpcionesObservacionesGanchosAsync(pregQ);
             }
             else if (8418 == pregQ.IdPreguntaFormulario)
             {
                 PopUpIsVisible = false;
-                await wd.MostrarOpcionesLavadoRacimosAsync(pregQ);
+                await MostrarOpcionesLavadoRacimosAsync(pregQ);
             }
             else if (Utility.LISTA_NRO_OC.Contains(pregQ.IdPreguntaFormulario))
             {
                 PopUpIsVisible = false;
-                await wd.MostrarOpcionesOC(pregQ);
+                await MostrarOpcionesOC(pregQ);
             }
             else if (pregQ.TipoPregunta.ToLower().Equals("si-no"))
             {
@@ -69,14 +69,14 @@ namespace ValnoTro.ViewModels
                 // "NO"; only "NO" flips to "SI".
                 var newVal = "NO".Equals(pregQ.Respuesta) ? "SI" : "NO";
                 pregQ.Respuesta = newVal;
-                await wd.ContestaPreguntaYActualizaAsync(pregQ,false,false);
+                await ContestaPreguntaYActualizaAsync(pregQ,false,false);
             }
             else
             {
                 var navParams = new NavigationParameters
                 {
                     { "PreguntaSelected", pregQ },
-                    { "ProductoSelected", wd.ProductoSelected }
+                    { "ProductoSelected", ProductoSelected }
                 };
 
                 // Forms 17 and 19 pass the packaging answer to the dialog when it has one; every
@@ -85,27 +85,27 @@ namespace ValnoTro.ViewModels
                 {
                     if (pregQ.Pregunta.ToUpper().Contains("TIPO DE CONTENEDOR"))
                     {
-                        var claseDeEmpaque = wd.GetPreguntasByNameV3("TIPO DE EMPAQUE");
+                        var claseDeEmpaque = GetPreguntasByNameV3("TIPO DE EMPAQUE");
                         navParams.Add("ClaseDeEmpaque", claseDeEmpaque?.Respuesta);
-                        navParams.Add("OI", wd.OICliente);
-                        if (!(await navigationService.NavigateAsync("RespuestaModal", navParams)).Success)
+                        navParams.Add("OI", OICliente);
+                        if (!(await NavigationService.NavigateAsync("RespuestaModal", navParams)).Success)
                             Debugger.Break();
                     }
                     else
                     {
 
-                        var claseDeEmpaque = wd.GetPreguntasByNameV3("TIPO DE EMPAQUE");
+                        var claseDeEmpaque = GetPreguntasByNameV3("TIPO DE EMPAQUE");
                         if (claseDeEmpaque != null && !(claseDeEmpaque.Respuesta == null || string.IsNullOrEmpty(claseDeEmpaque.Respuesta)))
                         {
                             navParams.Add("ClaseDeEmpaque", claseDeEmpaque.Respuesta);
-                            navParams.Add("OI", wd.OICliente);
-                            if (!(await navigationService.NavigateAsync("RespuestaModal", navParams)).Success)
+                            navParams.Add("OI", OICliente);
+                            if (!(await NavigationService.NavigateAsync("RespuestaModal", navParams)).Success)
                                 Debugger.Break();
                         }
                         else if (pregQ.IdFormulario == 17 || pregQ.IdFormulario == 19)
                         {
-                            navParams.Add("OI", wd.OICliente);
-                            if (!(await navigationService.NavigateAsync("RespuestaModal", navParams)).Success)
+                            navParams.Add("OI", OICliente);
+                            if (!(await NavigationService.NavigateAsync("RespuestaModal", navParams)).Success)
                                 Debugger.Break();
                         }
 
@@ -113,8 +113,8 @@ namespace ValnoTro.ViewModels
                 }
                 else
                 {
-                    navParams.Add("OI", wd.OICliente);
-                    if (!(await navigationService.NavigateAsync("RespuestaModal", navParams)).Success)
+                    navParams.Add("OI", OICliente);
+                    if (!(await NavigationService.NavigateAsync("RespuestaModal", navParams)).Success)
                         Debugger.Break();
                 }
             }

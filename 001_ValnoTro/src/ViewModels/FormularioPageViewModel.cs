@@ -43,14 +43,6 @@ namespace ValnoTro.ViewModels
         public readonly DBDataAccess<CatalogoGeneral> DBCatalogoGeneral;
         public ApiService apiService { get; set; }
 
-        // The other pieces of this class reach its own members under these names.
-        FormularioPageViewModel inspeccionVM => this;
-        FormularioPageViewModel wd => this;
-        LoaderService loaderService => Loader;
-        IPageDialogService pageDialogService => PageDialogService;
-        INavigationService navigationService => NavigationService;
-        UserService userService => UserService;
-
         public override void Destroy()
         {
             MessagingCenter.Unsubscribe<App, List<string>>(this, "ImagesSelectedAndroid");
@@ -99,7 +91,7 @@ namespace ValnoTro.ViewModels
         public ICommand GroupFormSelectedCommand { get; set; }
         public ICommand PreguntaFormularioSelectedCommand { get; set; }
         public ICommand TomarFotosGaleriaCommad { get; set; }
-        public ICommand SendFormCommandSendFormCommand { get; set; }
+        public ICommand SendFormCommand { get; set; }
         public ICommand LoadInspeccionAEditarCommand { get; set; }
         public ICommand GoToPhotosPageCommand { get; set; }
         public ICommand LoadNombresInspector { get; set; }

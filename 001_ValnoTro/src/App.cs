@@ -158,10 +158,9 @@ namespace ValnoTro
                     // look alike in lists.
                     inspeccionFound.ColorState = "#bcf5bc";
                     inspeccionFound.Estado = "ENVIADA";
-                    Inspeccion? InspeccionFoundAux = inspeccionFound;
                     // Photos held in the inspection's own list are flagged too, so the single
                     // Update below saves the inspection together with its photos' sync flags.
-                    InspeccionFoundAux?.FotosInspeccion.ForEach(x => x.InspeccionSincronizada = true);
+                    inspeccionFound.FotosInspeccion.ForEach(x => x.InspeccionSincronizada = true);
                     await DBServiceInspecciones.Update(inspeccionFound);
                 }
                 else
@@ -179,8 +178,7 @@ namespace ValnoTro
                     title = "Inspección Sincronizada - Version: FINAL - Vigía Campo";
                 else if (inspeccionFound.IdEtapa == (long)EtapaInspeccion.Progreso)
                     title = "Inspección Sincronizada - Version: PRELIMINAR - Vigía Campo";
-                NotificationRequest? notification = null;
-                notification = new NotificationRequest
+                var notification = new NotificationRequest
                 {
                     NotificationId = 102,
                     Title = title,

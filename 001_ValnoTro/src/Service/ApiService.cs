@@ -129,8 +129,6 @@ namespace ValnoTro.Service
 
             var uri = new Uri(url);
 
-            Dictionary<bool, string> UploadResponse = new Dictionary<bool, string>();
-
             List<StreamContent> streamContents = new List<StreamContent>();
 
             bool SuccessUploadResponse = false;
@@ -175,7 +173,6 @@ namespace ValnoTro.Service
                 var response = await Client.PostAsync(url, form);
 
                 SuccessUploadResponse = response.IsSuccessStatusCode;
-                var NumeroImagen = Foto.NombreImagen;
             }
             catch (Exception e)
             {

@@ -143,12 +143,12 @@ namespace ValnoTro.Service
             List<Pregunta> PreguntasEnviar = new List<Pregunta>();
             MiInspeccion.PreguntaRespuestas.ForEach(p =>
             {
-                var Objeto = new Pregunta
+                var PreguntaEnviar = new Pregunta
                 {
                     preguntaID = p.IdPregunta,
                     respuestas = new string[] { p.Respuesta }
                 };
-                PreguntasEnviar.Add(Objeto);
+                PreguntasEnviar.Add(PreguntaEnviar);
             });
             return PreguntasEnviar;
         }

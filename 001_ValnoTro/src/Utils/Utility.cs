@@ -1368,11 +1368,11 @@ namespace ValnoTro.Utils
             {
                 var SplitResponse = Respuesta.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList().Where(x => !String.IsNullOrWhiteSpace(x)).ToList();
 
-                var ListaWithWhiteSpaces = RemoveWhiteSpaces(SplitResponse);
+                var ListaSinEspacios = RemoveWhiteSpaces(SplitResponse);
 
                 // Distinct runs after trimming, so " x" and "x" count as the same entry. It is
                 // case-sensitive, so "X" and "x" both stay.
-                Result = String.Join(", ", ListaWithWhiteSpaces.Distinct());
+                Result = String.Join(", ", ListaSinEspacios.Distinct());
             }
 
             return Result;

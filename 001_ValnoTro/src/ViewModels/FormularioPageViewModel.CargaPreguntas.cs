@@ -59,8 +59,8 @@ namespace ValnoTro.ViewModels
                 {
                     // For an inspection being edited, the saved answer decides. This check is
                     // case-sensitive, unlike the lower-cased group checks.
-                    var respuesta = GetPreguntasByName("CLASE DE CONTENEDOR");
-                    if(respuesta?.Respuesta?.Contains("FINCA") ?? false)
+                    var preguntaClaseContenedor = GetPreguntasByName("CLASE DE CONTENEDOR");
+                    if(preguntaClaseContenedor?.Respuesta?.Contains("FINCA") ?? false)
                     {
                         RawPreguntas.RemoveAll(x => x.NombreGrupo.ToLower().Contains("acopio") || x.NombreGrupo.ToLower().Contains("productor"));
                     }
@@ -115,14 +115,14 @@ namespace ValnoTro.ViewModels
                 // A new form gets a reference built from local date and time to the millisecond.
                 // An edited one keeps its stored reference. The date part follows the device
                 // culture.
-                ReferencialRemoto = NuevoFormulario ? $"{DateTime.Now.ToShortDateString()}{DateTime.Now.ToString("HH:mm:ss.fff").ToString()}" : InspeccionCargada.ReferencialRemoto;
+                ReferencialRemoto = NuevoFormulario ? $"{DateTime.Now.ToShortDateString()}{DateTime.Now.ToString("HH:mm:ss.fff")}" : InspeccionCargada.ReferencialRemoto;
                 ProductoSelected = InspeccionCargada.Producto;
                 CargarPreguntasContestadasInspeccion();
             }
             else
             {
                 // Without a loaded inspection the reference is always generated fresh.
-                ReferencialRemoto = $"{DateTime.Now.ToShortDateString()}{DateTime.Now.ToString("HH:mm:ss.fff").ToString()}";
+                ReferencialRemoto = $"{DateTime.Now.ToShortDateString()}{DateTime.Now.ToString("HH:mm:ss.fff")}";
             }
         }
 
@@ -150,11 +150,11 @@ namespace ValnoTro.ViewModels
                 {
                     // The choice is matched by its button text, so these strings must match the
                     // comparisons below.
-                    var ArchivoLocal = await PageDialogService.DisplayActionSheetAsync("Seleccionar foto", "Cancelar", "", "Tomar foto", "De galería");
+                    var opcionFoto = await PageDialogService.DisplayActionSheetAsync("Seleccionar foto", "Cancelar", "", "Tomar foto", "De galería");
 
-                    if (!string.IsNullOrEmpty(ArchivoLocal) && ArchivoLocal != "Cancelar")
+                    if (!string.IsNullOrEmpty(opcionFoto) && opcionFoto != "Cancelar")
                     {
-                        if (ArchivoLocal == "Tomar foto")
+                        if (opcionFoto == "Tomar foto")
                         {
                             if (await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted)
                             {

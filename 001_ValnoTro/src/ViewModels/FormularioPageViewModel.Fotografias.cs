@@ -157,8 +157,8 @@ namespace ValnoTro.ViewModels
 
                                 var photo = new Foto();
 
-                                string strImagen = "Agregar fotos desde la Galeria";
-                                string strImagen1 = "Agregar fotos";
+                                string textoFotoBorrar = "Agregar fotos desde la Galeria";
+                                string textoFotoBorrarCorto = "Agregar fotos";
 
                                 photo.NombreGrupo = Pregunta.TipoPregunta;
                                 
@@ -166,18 +166,18 @@ namespace ValnoTro.ViewModels
                                 // matters because the longer text also starts with the shorter
                                 // one. With the order reversed, "Agregar fotos desde la Galeria X"
                                 // would become " desde la Galeria X".
-                                if(Pregunta.Pregunta.ToUpper().StartsWith(strImagen.ToUpper()))
+                                if(Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrar.ToUpper()))
                                 {
                                     // The prefix test ignores case, but Replace is case-sensitive
                                     // and removes every occurrence, not only the leading one.
                                     // "Agregar fotos desde la Galeria Fachada" gives " Fachada",
                                     // and the leading space is kept. If the casing differs from
                                     // the literal, the text stays unchanged.
-                                    photo.PreguntaDescripcion = Pregunta.Pregunta.Replace(strImagen, "");
+                                    photo.PreguntaDescripcion = Pregunta.Pregunta.Replace(textoFotoBorrar, "");
                                 }
-                                else if (Pregunta.Pregunta.ToUpper().StartsWith(strImagen1.ToUpper()))
+                                else if (Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrarCorto.ToUpper()))
                                 {
-                                    photo.PreguntaDescripcion = Pregunta.Pregunta.Replace(strImagen1, "");
+                                    photo.PreguntaDescripcion = Pregunta.Pregunta.Replace(textoFotoBorrarCorto, "");
                                 }
                                 else
                                 {
@@ -248,12 +248,11 @@ namespace ValnoTro.ViewModels
 
         public async void FormView_Opened(object sender, EventArgs e)
         {
-            var navigation = NavigationService;
             var parameters = new NavigationParameters();
             // A copy of the collection is passed, so changes on the overview page do not alter
             // Photos directly.
             parameters.Add("Fotos", Photos.ToList());
-            await navigation.NavigateAsync("FotosInspeccionPage", parameters);
+            await NavigationService.NavigateAsync("FotosInspeccionPage", parameters);
         }
 
         #region PopUpVideoMethod
@@ -279,7 +278,7 @@ namespace ValnoTro.ViewModels
 
         
 
-        public async void UpdateCapacitacion()
+        public async void CargarNombreInspector()
         {
             // The inspector name is loaded asynchronously and assigned once the user service
             // returns.

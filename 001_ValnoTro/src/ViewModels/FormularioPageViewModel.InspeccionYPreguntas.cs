@@ -343,17 +343,17 @@ namespace ValnoTro.ViewModels
             }
         }
 
-        public void MetodoFenrato(string strNombrePrgunta, bool IsVisible)
+        public void MetodoFenrato(string strNombreGrupo, bool IsVisible)
         {
 
-            var grupo = GroupedForm.Where(a => a.Key.Name == strNombrePrgunta).FirstOrDefault();
+            var grupo = GroupedForm.Where(a => a.Key.Name == strNombreGrupo).FirstOrDefault();
             if (grupo != null)
             {
                 grupo.Key.IsVisible = IsVisible;
                 RawPreguntas.ForEach(
                                                x =>
                                                {
-                                                   if (x.NombreGrupo == strNombrePrgunta)
+                                                   if (x.NombreGrupo == strNombreGrupo)
                                                    {
                                                        // Required follows visibility, so questions in a
                                                        // hidden group are not demanded as answers.

@@ -245,13 +245,13 @@ namespace ValnoTro.ViewModels
                 {
                     foreach (var photo in photos)
                     {
-                        double Kilobytes = await GetImageSize(photo);
-                        // GetImageSize returns megabytes, not kilobytes, so this limit is 6 MB.
+                        double Megabytes = await GetImageSize(photo);
+                        // GetImageSize returns megabytes, so this limit is 6 MB.
                         // For example, a 7,340,032-byte photo gives 7.0 and is refused with an
                         // alert. Photos at or under 6 MB are accepted.
-                        if (Kilobytes > 6)
+                        if (Megabytes > 6)
                         {
-                            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Imagen", $"El peso de la imagen debe ser menor a 6mb para subirla\n Peso actual de la imagen: {Kilobytes}mb", "Ok");
+                            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Imagen", $"El peso de la imagen debe ser menor a 6mb para subirla\n Peso actual de la imagen: {Megabytes}mb", "Ok");
                             continue;
                         }
                         var fotoEntity = NuevaFoto(Pregunta, photo.FullPath);
@@ -299,12 +299,12 @@ namespace ValnoTro.ViewModels
         Foto NuevaFoto(PreguntaFormulario Pregunta, string Ruta)
         {
             string textoFotoBorrar = "Agregar fotos desde la Galeria";
-            string textoFotoBorrar2 = "Agregar fotos";
+            string textoFotoBorrarCorto = "Agregar fotos";
             return new Foto
             {
                 NombreGrupo = Pregunta.TipoPregunta,
                 NombreImagen = Ruta,                            
-                PreguntaDescripcion = (Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrar.ToUpper())) ? Pregunta.Pregunta.Replace(textoFotoBorrar,"") : (Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrar2.ToUpper())) ? Pregunta.Pregunta.Replace(textoFotoBorrar2, "") : Pregunta.Pregunta,
+                PreguntaDescripcion = (Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrar.ToUpper())) ? Pregunta.Pregunta.Replace(textoFotoBorrar,"") : (Pregunta.Pregunta.ToUpper().StartsWith(textoFotoBorrarCorto.ToUpper())) ? Pregunta.Pregunta.Replace(textoFotoBorrarCorto, "") : Pregunta.Pregunta,
                 ReferencialRemoto = ReferencialRemoto,                            
                 OrdenGrupo = Pregunta.OrdenGrupo,
                 OrdenPregunta = Pregunta.Orden

@@ -25,9 +25,7 @@ namespace ValnoTro.ViewModels
         /// </summary>
         private void PrecargarInformacionFormularioInspeccion(PreguntaFormulario x)
         {
-            long IdPregunta = x.IdPreguntaFormulario;
-
-            switch (IdPregunta)
+            switch (x.IdPreguntaFormulario)
             {
                 case 1359:
                     x.Respuesta = OICodigo;
@@ -356,8 +354,8 @@ namespace ValnoTro.ViewModels
                     // answer is dropped.
                     if (PreguntaContestada.Pregunta.ToUpper().Contains("TIPO DE EMPAQUE"))
                     {
-                        var pregEmpaque = GetPreguntasByNameV3("TIPO DE CONTENEDOR");
-                        if (pregEmpaque != null && pregEmpaque.Respuesta != null)
+                        var pregTipoContenedor = GetPreguntasByNameV3("TIPO DE CONTENEDOR");
+                        if (pregTipoContenedor != null && pregTipoContenedor.Respuesta != null)
                         {
                             ContestaPreguntaYActualizaAsync(PreguntaContestada, false);
 
@@ -424,15 +422,13 @@ namespace ValnoTro.ViewModels
                             SumaTotal = GetSumaPreguntasEntero(PreguntasOperando).ToString();
 
                         }
-                        x.Respuesta = SumaTotal.ToString();
+                        x.Respuesta = SumaTotal;
                         await ContestaPreguntaYActualizaAsync(x, true);
                     }
 
                     if (x.Operacion.ToLower().Contains("promedio"))
                     {
-                        decimal promedio = default(decimal);
-
-                        promedio = GetPromedio(PreguntasOperando);
+                        var promedio = GetPromedio(PreguntasOperando);
 
                         // The average is rounded to two decimals before it is formatted. For
                         // operands 4, 0 and 6 the result is 5.00, because zero answers are
@@ -491,10 +487,10 @@ namespace ValnoTro.ViewModels
                             }
                             else if (x.IdPreguntaFormulario == Utility.ID_PREGUNTA_EMBARQUE_CALIDAD)
                             {
-                                // The shipment quality compares question 8389 against the audited
+                                // The shipment quality compares the total defects against the audited
                                 // total. The audited total comes from the DEDOS question for
                                 // finger presentation and from 8362 otherwise.
-                                var PregAlistados = GetPreguntasByID(8389);
+                                var PregTotalDefectos = GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_TOTAL_DEFECTOS);
                                 PreguntaFormulario PregAuditados = null;
                                 if (TipoPresentacion.Equals("DEDOS"))
                                 {
@@ -505,7 +501,7 @@ namespace ValnoTro.ViewModels
                                     PregAuditados = GetPreguntasByID(8362);
 
 
-                                porcentaje = GetPorcentaje(PregAlistados.Respuesta, PregAuditados.Respuesta);
+                                porcentaje = GetPorcentaje(PregTotalDefectos.Respuesta, PregAuditados.Respuesta);
 
                                 x.Respuesta = Utility.NumberWith2Decimals(Math.Abs(Math.Round(porcentaje, 2)).ToString("F", CultureInfo.CreateSpecificCulture("en-US"))); //Siempre positivo
 

@@ -361,16 +361,16 @@ namespace ValnoTro.ViewModels
                 if (Utility.LISTA_PREGUNTAS_1ENTERO_2DECIMALES.ToList().Contains(PreguntaGrupoBuscada.IdPreguntaFormulario) &&
                     Utility.LISTA_PREGUNTAS_2ENTEROS_2DECIMALES.ToList().Contains(PreguntaGrupoBuscada.IdPreguntaFormulario))
                 {
-                    var noEs1_2 = !Utility.ValidarDecimales(PreguntaGrupoBuscada.Respuesta, 2, 2);
-                    var noEs2_2 = !Utility.ValidarDecimales(PreguntaGrupoBuscada.Respuesta, 1, 2);
-                    if (noEs1_2 && noEs2_2)
+                    var noEs2_2 = !Utility.ValidarDecimales(PreguntaGrupoBuscada.Respuesta, 2, 2);
+                    var noEs1_2 = !Utility.ValidarDecimales(PreguntaGrupoBuscada.Respuesta, 1, 2);
+                    if (noEs2_2 && noEs1_2)
                     {
                         IsValid = false;
-                        if (noEs1_2)
+                        if (noEs2_2)
                         {
                             Message = "Debe estar formado por: 2 enteros y 2 decimales.";
                         }
-                        else if (noEs2_2)
+                        else if (noEs1_2)
                         {
                             Message = "Debe estar formado por: 1 enteros y 2 decimales.";
                         }

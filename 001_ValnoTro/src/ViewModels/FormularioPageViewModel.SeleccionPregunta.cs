@@ -157,11 +157,7 @@ namespace ValnoTro.ViewModels
             {
                 foreach (var file in files)
                 {
-                    var fn = file.NameWithoutExtension;
-                    var ext = file.Extension;
-                    var ct = file.ContentType;
-                    // Each file is opened and then disposed inside the using block; the read name,
-                    // extension and type are not kept.
+                    // Each file is opened and then disposed inside the using block.
                     using (var stream = await file.OpenReadAsync())
                     {
                         file.Dispose();

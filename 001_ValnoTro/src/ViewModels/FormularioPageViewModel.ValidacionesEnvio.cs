@@ -33,14 +33,13 @@ namespace ValnoTro.ViewModels
 				bool PuedeGuardar = true;
 				string Mensaje = "";
 				int i = 0;
-				PreguntaFormulario preguntaBase = new PreguntaFormulario();
 				// Groups whose name contains "SEMANA" are taken here only to set how many passes
 				// the weekly loop makes. The loop itself looks groups up by exact name "SEMANA 0",
 				// "SEMANA 1" and so on, counting from i.
 				var PreguntasSemanasV = RawPreguntas.Where(x => x.NombreGrupo.ToUpper().Contains("SEMANA")).ToList();
 				List<PreguntaFormulario> prguntasSemanas = new List<PreguntaFormulario>();
-				bool b = false;
-				int aux = 0;
+				bool semanaIncompleta = false;
+				int requeridasVacias = 0;
 				// SinO starts true and becomes false once an "O/C" answer of "NO" has been seen.
 				// It never goes back to true. Only DESTINO rows that come after that answer in
 				// RawPreguntas are affected.
@@ -87,9 +86,9 @@ namespace ValnoTro.ViewModels
 					}
 					if (item.Requerido && string.IsNullOrEmpty(item.Respuesta) && !item.Pregunta.ToUpper().Contains("AGREGAR FOTOS") && !item.Pregunta.ToUpper().Contains("AGREGAR FOTOGRAFIAS"))
 					{
-						// aux counts only required answers that are empty. Photo rows are counted
-						// separately below and do not add to aux.
-						aux++;
+						// requeridasVacias counts only required answers that are empty. Photo rows are counted
+						// separately below and do not add to requeridasVacias.
+						requeridasVacias++;
 						item.BackgroundColorState = "#ffe2e1";
 						item.BorderColorState = "Red";
 						PuedeGuardar = false;
@@ -129,7 +128,7 @@ namespace ValnoTro.ViewModels
 				
 				// Any empty required answer stops the method here, before the group, filter,
 				// weekly and per-type checks run.
-				if (aux > 0)
+				if (requeridasVacias > 0)
 				{
 					Response.Clear();
 					Response.Add(false, Mensaje);
@@ -210,9 +209,9 @@ namespace ValnoTro.ViewModels
 					if (prguntasSemanas.Count > 0 )
 					{
 						// The inner foreach always runs its body once and then breaks, or repeats
-						// the same whole-group work for every member. key2 only supplies the group
+						// the same whole-group work for every member. preguntaSemana only supplies the group
 						// name used in the message.
-						foreach (var key2 in prguntasSemanas)
+						foreach (var preguntaSemana in prguntasSemanas)
 						{
 							prguntasSemanas.ForEach(x =>
 							{
@@ -245,27 +244,27 @@ namespace ValnoTro.ViewModels
 									} else if(string.IsNullOrEmpty(x.Respuesta) || (x.Respuesta.StartsWith("0") && !x.PreguntaBloqueada)) {
 										x.BackgroundColorState = "#ffe2e1";
 										x.BorderColorState = "Red";
-										b = true;
+										semanaIncompleta = true;
 										PuedeGuardar = false;
 									}
 								}
-								Mensaje = "Debe llenar los campos de la "+key2.NombreGrupo;
+								Mensaje = "Debe llenar los campos de la "+preguntaSemana.NombreGrupo;
 								break;
 							}
 						}
 					}
 					//Si encuentra alguna pregunta sin respuesta, sale del ciclo y deja la pregunta resaltada en rojo.
-					if (b) {
+					if (semanaIncompleta) {
 						break;
 					}
 					i++;
 				}
 				// If any "acopio" group answers the container class with "acopio", all per-type
 				// numeric checks are skipped. Only PuedeGuardar then decides the result.
-				var findQuestions2 = RawPreguntas.Any(x => x.NombreGrupo.ToLower().Contains("acopio") 
+				var esAcopio = RawPreguntas.Any(x => x.NombreGrupo.ToLower().Contains("acopio") 
 				&& x.Pregunta.ToLower().Contains("clase de contenedor") && x.Respuesta?.ToLower().Contains("acopio") == true
 				);
-				if(!findQuestions2)
+				if(!esAcopio)
 				{
 					if(!PuedeGuardar)
 					{
@@ -290,8 +289,8 @@ namespace ValnoTro.ViewModels
 							double Calibracion_Promedio = double.Parse(GetPreguntasByID(8155).Respuesta); //Hasta Calibración Promedio
 							int Cajas_auditadas_Banano = int.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_AUDITADAS).Respuesta);
 							int Unids_Inspac_Cajas_Auditadas_Banano = int.Parse(GetPreguntasByID(8126).Respuesta); //Unids. Inspecc. de Cajas Auditadas
-							double Calidad_Platano = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CALIDAD).Respuesta);
-							double Calidad_Platano_Manual = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CALIDAD_MANUAL).Respuesta);
+							double Calidad_Banano = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CALIDAD).Respuesta);
+							double Calidad_Banano_Manual = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CALIDAD_MANUAL).Respuesta);
 							
 							// The checks form a single else-if chain, so only the first failing
 							// rule is reported. When all of them pass, Response stays empty and
@@ -371,7 +370,7 @@ namespace ValnoTro.ViewModels
 								Response.Clear();
 								Response.Add(false, "Los valores de la(s) preguntas de la seccion DISTRIBUCIÓN CAJAS EN MANOS, deben ser todos > de 0.");
 							}
-							else if(Calidad_Platano != Calidad_Platano_Manual)
+							else if(Calidad_Banano != Calidad_Banano_Manual)
 							{
 								Response.Clear();
 								Response.Add(false, "Los valores de calidad % y calidad % (Manual) , deben ser iguales");
@@ -518,8 +517,8 @@ namespace ValnoTro.ViewModels
 							double PH_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_PH_PROM).Respuesta);
 							double Calibracion_Promedio = double.Parse(GetPreguntasByID(8391).Respuesta); //Hasta Calibración Promedio
 							PreguntaFormulario Dedos_Totales_Cajas_Auditadas = GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_DEDOS_TOTALES_CAJAS_AUDITADAS);
-							double Calidad_Platano = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CALIDAD).Respuesta);
-							double Calidad_Platano_Manual = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CALIDAD_MANUAL).Respuesta);
+							double Calidad_Embarque = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CALIDAD).Respuesta);
+							double Calidad_Embarque_Manual = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CALIDAD_MANUAL).Respuesta);
 					
 							if(Caja_Procesadas__Despachadas_Embarque <= 0)
 							{
@@ -596,7 +595,7 @@ namespace ValnoTro.ViewModels
 								Response.Clear();
 								Response.Add(false, "Los valores de la(s) preguntas de la seccion DISTRIBUCIÓN CAJAS EN MANOS, deben ser todos > de 0.");
 							}
-							else if(Calidad_Platano != Calidad_Platano_Manual)
+							else if(Calidad_Embarque != Calidad_Embarque_Manual)
 							{
 								Response.Clear();
 								Response.Add(false, "Los valores de calidad % y calidad % (Manual) , deben ser iguales");
@@ -636,7 +635,6 @@ namespace ValnoTro.ViewModels
 		{
 			Dictionary<bool, string> Response = new Dictionary<bool, string>();
 			bool PuedeGuardar = true;
-			PreguntaFormulario preguntaBase = new PreguntaFormulario();
 			RawPreguntas.ForEach(x =>
 			{
 				if (x.NombreGrupo.Equals("DATOS GENERALES") && x.Requerido && !x.Pregunta.ToUpper().Contains("AGREGAR FOTOS") && !x.Pregunta.ToUpper().Contains("AGREGAR FOTOGRAFIAS"))

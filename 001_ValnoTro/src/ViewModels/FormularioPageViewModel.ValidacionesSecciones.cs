@@ -263,22 +263,22 @@ namespace ValnoTro.ViewModels
                 if(Flag == false){
                     if (x.IdPreguntaFormulario == 8077  || x.IdPreguntaFormulario == 8219) {
 
-                        PreguntaFormulario FiltroPreguntaBanano = GetPreguntasByID(8228);
-                        PreguntaFormulario FiltroPreguntaPlatano = GetPreguntasByID(8086);
+                        PreguntaFormulario FiltroPreguntaPlatano = GetPreguntasByID(8228);
+                        PreguntaFormulario FiltroPreguntaBanano = GetPreguntasByID(8086);
 
                         // A null answer, or one containing "SIN FILTRO" in any letter case, needs
                         // no filter detail. Such an answer leaves the result unchanged.
                         if(x.Respuesta != null  &&  !x.Respuesta.ToUpper().Contains("SIN FILTRO")){
 
                             // If neither filter question is found on the form, the check passes.
-                            if(FiltroPreguntaBanano != null || FiltroPreguntaPlatano != null){             
+                            if(FiltroPreguntaPlatano != null || FiltroPreguntaBanano != null){             
                                 Flag = true;
                                 IsValid = false;
 
-                                // When both filter questions are found, only the banana one (8228)
-                                // is checked, and the plantain one is ignored.
-                                if (FiltroPreguntaBanano != null) {
-                                    if (string.IsNullOrEmpty(FiltroPreguntaBanano.Respuesta)) {
+                                // When both filter questions are found, only the plantain one (8228)
+                                // is checked, and the banana one is ignored.
+                                if (FiltroPreguntaPlatano != null) {
+                                    if (string.IsNullOrEmpty(FiltroPreguntaPlatano.Respuesta)) {
                                         Flag = true;
                                         IsValid = false;
                                     }
@@ -290,8 +290,8 @@ namespace ValnoTro.ViewModels
                                         IsValid = true;
                                     }
                                 }
-                                else if(FiltroPreguntaPlatano != null ) {
-                                    if (string.IsNullOrEmpty(FiltroPreguntaPlatano.Respuesta)) {
+                                else if(FiltroPreguntaBanano != null ) {
+                                    if (string.IsNullOrEmpty(FiltroPreguntaBanano.Respuesta)) {
                                         Flag = true;
                                         IsValid = false;
                                     }

@@ -58,7 +58,7 @@ namespace ValnoTro.ViewModels
             Photos = new ObservableCollection<Foto>();
             OpenGroup = new List<bool>();
 
-            LoadNombresInspector = new Command(UpdateCapacitacion);
+            LoadNombresInspector = new Command(CargarNombreInspector);
             GetPreguntasFormCommand = new Command(LoadPreguntasForm);
             LoadInspeccionAEditarCommand = new Command(LoadInspeccionAEditar);
             PreguntaFormularioSelectedCommand = new Command<PreguntaFormulario>(ItemTapped);
@@ -203,10 +203,10 @@ namespace ValnoTro.ViewModels
                         // rebuilt from RawPreguntas so the view shows the updated field states.
                         var expValidacionFinal = await ValidarFormularioPrevioEnvioVersionFinalAsync();
 
-                        var bct = expValidacionFinal.Keys.Count > 0 ? expValidacionFinal.Keys.First() : true;
+                        var esValido = expValidacionFinal.Keys.Count > 0 ? expValidacionFinal.Keys.First() : true;
                         mensajeValidacion = expValidacionFinal.Values.Count > 0 ? expValidacionFinal.Values.First() : "";
 
-                        if (bct)
+                        if (esValido)
                         {
                             // The server weight checks run only when all six questions exist in
                             // this form; forms lacking any of them skip straight to the same
@@ -378,18 +378,18 @@ namespace ValnoTro.ViewModels
             {
                 // The lookup is limited to datoGrupo6, so questions with the same text in other
                 // groups are not affected.
-                var pregunta7 = GetPreguntasByNameV2("TERMOGRAFO PROPORCIONADO POR", datoGrupo6);
-                var pregunta9 = GetPreguntasByNameV2("FILTRO PROPORCIONADO POR", datoGrupo6);
-                var pregunta10 = GetPreguntasByNameV2("AGREGAR FOTOS DESDE LA GALERIA TERMOGRAFO", datoGrupo6);
+                var preguntaTermografo = GetPreguntasByNameV2("TERMOGRAFO PROPORCIONADO POR", datoGrupo6);
+                var preguntaFiltro = GetPreguntasByNameV2("FILTRO PROPORCIONADO POR", datoGrupo6);
+                var preguntaFotosTermografo = GetPreguntasByNameV2("AGREGAR FOTOS DESDE LA GALERIA TERMOGRAFO", datoGrupo6);
 
-                if (pregunta7 != null)
+                if (preguntaTermografo != null)
                 {
                     // When both answers are "SIN TERMOGRAFO" and "SIN FILTRO", every question in
                     // the group becomes optional and locked. The two deciding questions and the
                     // gallery photo question are then unlocked again and shown green, so the user
                     // can still change the choice. The comparisons assume non-null answers, and
-                    // pregunta9 and pregunta10 must exist whenever pregunta7 does.
-                    if (pregunta7.Respuesta.Equals("SIN TERMOGRAFO") && pregunta9.Respuesta.Equals("SIN FILTRO"))
+                    // preguntaFiltro and preguntaFotosTermografo must exist whenever preguntaTermografo does.
+                    if (preguntaTermografo.Respuesta.Equals("SIN TERMOGRAFO") && preguntaFiltro.Respuesta.Equals("SIN FILTRO"))
                     {
                         datoGrupo6.ForEach(x =>
                         {
@@ -397,17 +397,17 @@ namespace ValnoTro.ViewModels
                             x.PreguntaBloqueada = true;
                         });
 
-                        pregunta7.BackgroundColorState = "#f6fef6";
-                        pregunta7.BorderColorState = "Green";
-                        pregunta7.PreguntaBloqueada = false;
+                        preguntaTermografo.BackgroundColorState = "#f6fef6";
+                        preguntaTermografo.BorderColorState = "Green";
+                        preguntaTermografo.PreguntaBloqueada = false;
 
-                        pregunta9.BackgroundColorState = "#f6fef6";
-                        pregunta9.BorderColorState = "Green";
-                        pregunta9.PreguntaBloqueada = false;
+                        preguntaFiltro.BackgroundColorState = "#f6fef6";
+                        preguntaFiltro.BorderColorState = "Green";
+                        preguntaFiltro.PreguntaBloqueada = false;
 
-                        pregunta10.BackgroundColorState = "#f6fef6";
-                        pregunta10.BorderColorState = "Green";
-                        pregunta10.PreguntaBloqueada = false;
+                        preguntaFotosTermografo.BackgroundColorState = "#f6fef6";
+                        preguntaFotosTermografo.BorderColorState = "Green";
+                        preguntaFotosTermografo.PreguntaBloqueada = false;
                     }
                 }
             }
@@ -415,16 +415,16 @@ namespace ValnoTro.ViewModels
             //grupo 5 CONTROL DEL PESO
             if (datoGrupo5 != null)
             {
-                var pregunta1111 = GetPreguntasByNameV2("BALANZA", datoGrupo5);
-                var pregunta222 = GetPreguntasByNameV2("BALANZA DE REPESA", datoGrupo5);
-                var pregunta123 = GetPreguntasByNameV2("AGREGAR FOTOS DESDE LA GALERIA AUDITORIA DE PESOS", datoGrupo5);
+                var preguntaBalanza = GetPreguntasByNameV2("BALANZA", datoGrupo5);
+                var preguntaBalanzaRepesa = GetPreguntasByNameV2("BALANZA DE REPESA", datoGrupo5);
+                var preguntaFotosPesos = GetPreguntasByNameV2("AGREGAR FOTOS DESDE LA GALERIA AUDITORIA DE PESOS", datoGrupo5);
 
-                if (pregunta1111 != null)
+                if (preguntaBalanza != null)
                 {
                     // The same rule applies to weight control: when both scales are answered "NO",
                     // the group is released and only the two scale questions and the photo
                     // question remain editable.
-                    if (pregunta1111.Respuesta.Equals("NO") && pregunta222.Respuesta.Equals("NO"))
+                    if (preguntaBalanza.Respuesta.Equals("NO") && preguntaBalanzaRepesa.Respuesta.Equals("NO"))
                     {
                         datoGrupo5.ForEach(x =>
                         {
@@ -432,17 +432,17 @@ namespace ValnoTro.ViewModels
                             x.PreguntaBloqueada = true;
                         });
 
-                        pregunta1111.BackgroundColorState = "#f6fef6";
-                        pregunta1111.BorderColorState = "Green";
-                        pregunta1111.PreguntaBloqueada = false;
+                        preguntaBalanza.BackgroundColorState = "#f6fef6";
+                        preguntaBalanza.BorderColorState = "Green";
+                        preguntaBalanza.PreguntaBloqueada = false;
 
-                        pregunta222.PreguntaBloqueada = false;
-                        pregunta222.BackgroundColorState = "#f6fef6";
-                        pregunta222.BorderColorState = "Green";
+                        preguntaBalanzaRepesa.PreguntaBloqueada = false;
+                        preguntaBalanzaRepesa.BackgroundColorState = "#f6fef6";
+                        preguntaBalanzaRepesa.BorderColorState = "Green";
 
-                        pregunta123.PreguntaBloqueada = false;
-                        pregunta123.BackgroundColorState = "#f6fef6";
-                        pregunta123.BorderColorState = "Green";
+                        preguntaFotosPesos.PreguntaBloqueada = false;
+                        preguntaFotosPesos.BackgroundColorState = "#f6fef6";
+                        preguntaFotosPesos.BorderColorState = "Green";
                     }
                 }
             }

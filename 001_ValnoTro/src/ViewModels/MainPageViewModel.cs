@@ -61,11 +61,11 @@ namespace ValnoTro.ViewModels
                 try
                 {
                     loaderService.setNavigationService(navigationService);
-                    List<Formulario> List = await DBDataAccessFormulario.GetAll();
+                    List<Formulario> Formularios = await DBDataAccessFormulario.GetAll();
 
                     // Forms are listed in ascending TipoFormularioID order, the same order used
                     // after a sync.
-                    Forms = new ObservableCollection<Formulario>(List.ToList().OrderBy(c => c.TipoFormularioID));
+                    Forms = new ObservableCollection<Formulario>(Formularios.ToList().OrderBy(c => c.TipoFormularioID));
                 }
                 catch (Exception ex)
                 {
@@ -102,10 +102,8 @@ namespace ValnoTro.ViewModels
 
             GetUserNameCommand = new Command(async () =>
             {
-                string UserNameText = await UserService.GetUserName();
-                UserName = UserNameText;
-                string UltimaFechaSyncText = await UserService.GetFechaAsync();
-                UltimaFechaSync = UltimaFechaSyncText;
+                UserName = await UserService.GetUserName();
+                UltimaFechaSync = await UserService.GetFechaAsync();
             });
 
             LogoutCommand = new Command(async () => { await userService.CerrarSession(); });
@@ -273,9 +271,9 @@ namespace ValnoTro.ViewModels
         /// 22 and 24 share one, and any other ID gets the default. Returns a new list ordered by
         /// TipoFormularioID, for example 24, 17, 20 becomes 17, 20, 24.
         /// </summary>
-        public List<Formulario> SetImagesForm(List<Formulario> List)
+        public List<Formulario> SetImagesForm(List<Formulario> Formularios)
         {
-            List.ForEach(c =>
+            Formularios.ForEach(c =>
             {
                 if(c.TipoFormularioID == 17 || c.TipoFormularioID == 19)
                 {
@@ -296,7 +294,7 @@ namespace ValnoTro.ViewModels
                 }
             });
 
-            return List.OrderBy(c => c.TipoFormularioID).ToList();
+            return Formularios.OrderBy(c => c.TipoFormularioID).ToList();
         }
     }
 }

@@ -159,10 +159,10 @@ namespace ValnoTro.ViewModels
         {
             var ListaTemp = new List<ItemPicker>();
             // Id 1 means pending sending and Id 2 means synchronized; filters read these Ids.
-            ItemPicker TipoEnviadas = new ItemPicker(1, "PENDIENTES DE ENVIO", "PENDIENTES DE ENVIO");
-            ItemPicker TipoInspecciones = new ItemPicker(2, "SINCRONIZADAS EN EL SISTEMA", "SINCRONIZADAS EN EL SISTEMA");
-            ListaTemp.Add(TipoEnviadas);
-            ListaTemp.Add(TipoInspecciones);
+            ItemPicker TipoPendientes = new ItemPicker(1, "PENDIENTES DE ENVIO", "PENDIENTES DE ENVIO");
+            ItemPicker TipoSincronizadas = new ItemPicker(2, "SINCRONIZADAS EN EL SISTEMA", "SINCRONIZADAS EN EL SISTEMA");
+            ListaTemp.Add(TipoPendientes);
+            ListaTemp.Add(TipoSincronizadas);
             TiposEstadosEnvio = new PickerData(ListaTemp);
 
         }
@@ -253,7 +253,6 @@ namespace ValnoTro.ViewModels
                     .Where(x => TipoFormularioSelected == null || x.IdFormulario == TipoFormularioSelected.Id)
                     .Where(x => TipoEstadoEnvioSelected == null || x.InspeccionSincronizada == (TipoEstadoEnvioSelected.Id == 2))
                     .OrderByDescending(x => x.Fecha); 
-                var CurrentDate = DateTime.Now;
                 // Any inspection whose ColorState is not "#ffff61" is treated as synchronized and
                 // loses its send button; items with that exact color keep their stored isNotSync
                 // value. The comparison is case-sensitive.

@@ -230,13 +230,9 @@ namespace ValnoTro.ViewModels
         {
             base.Initialize(parameters);
 
-            var questionSelected = parameters.GetValue<PreguntaFormulario>("PreguntaSelected");
-            var concat = parameters.GetValue<bool>("Concat");
-            var TextToConcat = parameters.GetValue<string>("TextToConcat");
-
-            PreguntaSelected = questionSelected;
-            Concat = concat;
-            this.TextToConcat = TextToConcat;
+            PreguntaSelected = parameters.GetValue<PreguntaFormulario>("PreguntaSelected");
+            Concat = parameters.GetValue<bool>("Concat");
+            TextToConcat = parameters.GetValue<string>("TextToConcat");
             ProductoSelected = parameters.GetValue<string>("ProductoSelected");
             NombreClienteOI = parameters.GetValue<string>("OI");
             ListOpciones = parameters.GetValue<List<string>>("ListOpciones");
@@ -325,12 +321,12 @@ namespace ValnoTro.ViewModels
                     // Where(...).ToList() never returns null, so this branch always joins; no
                     // selection gives an empty string. Codes are joined with "-", for example "A",
                     // "B" -> "A-B".
-                    var a = ListMultipleSelect
+                    var codigosSeleccionados = ListMultipleSelect
                         .Where(x => x.IsSelected)
                         .Select(x => x.OpcionCodigo).ToList();
-                    if (a != null)
+                    if (codigosSeleccionados != null)
                     {
-                        resultado = String.Join("-", a);
+                        resultado = String.Join("-", codigosSeleccionados);
                     }
                     else
                     {
@@ -339,23 +335,23 @@ namespace ValnoTro.ViewModels
                 }
                 else if (PreguntaSelected.Pregunta.Equals("Tipo Filtro"))
                 {
-                    var a = ListMultipleSelect
+                    var codigosSeleccionados = ListMultipleSelect
                         .Where(x => x.IsSelected)
                         .Select(x => x.OpcionCodigo).ToList();
 
-                    var ListaTemp = new List<string>();
-                    var ListaTempV2 = new List<string>();
+                    var OpcionesTubo = new List<string>();
+                    var OtrasOpciones = new List<string>();
                     // Options containing "TUBO" and all other options are counted apart, so at
                     // most one of each kind may be picked.
-                    a.ForEach(x =>
+                    codigosSeleccionados.ForEach(x =>
                     {
                         if (x.Contains("TUBO"))
                         {
-                            ListaTemp.Add(x);
+                            OpcionesTubo.Add(x);
                         }
                         else
                         {
-                            ListaTempV2.Add(x);
+                            OtrasOpciones.Add(x);
                         }
                     });
 
@@ -364,19 +360,19 @@ namespace ValnoTro.ViewModels
                     // When a limit is broken the alert is shown without being awaited and
                     // resultado stays "" (or "TextToConcat - " when Concat is set), so the caller
                     // gets back an empty answer rather than an error.
-                    if (ListaTemp.Count > 1)
+                    if (OpcionesTubo.Count > 1)
                     {
                         Page.DisplayAlertAsync("Alerta", "No se puede escoger mas de un TUBO ", "OK");
                     }
-                    else if (ListaTempV2.Count > 1)
+                    else if (OtrasOpciones.Count > 1)
                     {
                         Page.DisplayAlertAsync("Alerta", "Solo se puede escoger una opción", "OK");
                     }
-                    else if (a != null)
+                    else if (codigosSeleccionados != null)
                     {
                         // Here the join uses " - " with spaces, unlike the "-" used for the
                         // abbreviation list, for example "TUBO X - Y".
-                        resultado = String.Join(" - ", a);
+                        resultado = String.Join(" - ", codigosSeleccionados);
                     }
                     else
                     {
@@ -416,8 +412,8 @@ namespace ValnoTro.ViewModels
 
             for (int i = minValue; i <= maxValue; i++)
             {
-                ItemPicker itemPickerUba = new ItemPicker(i, i.ToString(), i.ToString());
-                RangoValores.Add(itemPickerUba);
+                ItemPicker itemPicker = new ItemPicker(i, i.ToString(), i.ToString());
+                RangoValores.Add(itemPicker);
             }
 
             return RangoValores;

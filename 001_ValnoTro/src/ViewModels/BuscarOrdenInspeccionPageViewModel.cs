@@ -13,6 +13,7 @@ using ValnoTro.Infrastructure.Services;
 using ValnoTro.Infrastructure.ViewModels;
 using ValnoTro.Popups;
 using ValnoTro.Service;
+using ValnoTro.Utils;
 using Xamarin.Forms;
 
 namespace ValnoTro.ViewModels
@@ -95,19 +96,19 @@ namespace ValnoTro.ViewModels
                     { "NuevoFormulario", true }
                 };
                 var Tipo = FormSelected.TipoFormularioID;
-                if (Tipo == 17 || Tipo == 19 || Tipo == 20)
+                if (Tipo == Utility.ID_FORMULARIO_CONTENEDORES_BANANO || Tipo == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO || Tipo == Utility.ID_FORMULARIO_EMBARQUE_BANANO)
                 {
                     var Presentacion = await Elegir("Tipo de Presentación", "MANOS", "CLUSTERS", "DEDOS");
                     if (Presentacion == null)
                         return;
                     Parametros.Add("TipoPresentacion", Presentacion);
                 }
-                if (Tipo == 17 || Tipo == 20 || Tipo == 21)
+                if (Tipo == Utility.ID_FORMULARIO_CONTENEDORES_BANANO || Tipo == Utility.ID_FORMULARIO_EMBARQUE_BANANO || Tipo == Utility.ID_FORMULARIO_GANCHOS)
                 {
                     var Producto = await Elegir("Producto", "BANANO", "PLATANO");
                     if (Producto == null)
                         return;
-                    Parametros.Add(Tipo == 17 ? "ProductoContenedorBanano" : Tipo == 20 ? "ProductoEmbarque" : "ProductoGanchos", Producto);
+                    Parametros.Add(Tipo == Utility.ID_FORMULARIO_CONTENEDORES_BANANO ? "ProductoContenedorBanano" : Tipo == Utility.ID_FORMULARIO_EMBARQUE_BANANO ? "ProductoEmbarque" : "ProductoGanchos", Producto);
                 }
                 await NavigationService.NavigateAsync("../FormularioPage", Parametros);
             }

@@ -21,6 +21,7 @@ using ValnoTro.Infrastructure.ViewModels;
 using static ValnoTro.Models.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using ValnoTro.Utils;
 
 namespace ValnoTro.ViewModels
 {
@@ -34,37 +35,37 @@ namespace ValnoTro.ViewModels
 
             // Form types other than the eight listed return 0, so GetPreguntasByID finds no
             // question and the saved description ends up null.
-            if(FormSelected.TipoFormularioID == 17)
+            if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_BANANO)
             {
-                IdPregunta = 8051;
+                IdPregunta = Utility.ID_PREGUNTA_CONTENEDOR_BANANO_NUMCONTENEDOR;
             }
-            else if(FormSelected.TipoFormularioID == 19)
+            else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO)
             {
-                IdPregunta = 8193;
+                IdPregunta = Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_NUMCONTENEDOR;
             }
-            else if(FormSelected.TipoFormularioID == 20)
+            else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_EMBARQUE_BANANO)
             {
-                IdPregunta = 8310;
+                IdPregunta = Utility.ID_PREGUNTA_EMBARQUE_PRODUCTOR;
             }
-            else if(FormSelected.TipoFormularioID == 21)
+            else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_GANCHOS)
             {
-                IdPregunta = 8409;
+                IdPregunta = Utility.ID_PREGUNTA_GANCHOS_PRODUCTOR;
             }
-            else if(FormSelected.TipoFormularioID == 22)
+            else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_VACIOS)
             {
-                IdPregunta = 8482;
+                IdPregunta = Utility.ID_PREGUNTA_VACIOS_NUMCONTENEDOR;
             }
-            else if(FormSelected.TipoFormularioID == 23)
+            else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CHECKPOINT_VACIOS)
             {
-                IdPregunta = 8562;
+                IdPregunta = Utility.ID_PREGUNTA_CHECKPOINT_VACIOS_NRO_CONTENEDOR;
             }
-            else if(FormSelected.TipoFormularioID == 24)
+            else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CHECKPOINT_FULL)
             {
-                IdPregunta = 8585;
+                IdPregunta = Utility.ID_PREGUNTA_CHECKPOINT_FULL_NRO_CONTENEDOR;
             }
-            else if(FormSelected.TipoFormularioID == 25)
+            else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CHECKPOINT_CAMPO)
             {
-                IdPregunta = 8606;
+                IdPregunta = Utility.ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_CONTENEDOR;
             }
 
             return IdPregunta;
@@ -286,7 +287,7 @@ namespace ValnoTro.ViewModels
                         BloquearPreguntasFormulario(P);
                         ValidationOpcionesOC(P);
                         // The quantity-measure requirement applies only to form type 22.
-                        if (FormSelected.TipoFormularioID == 22)
+                        if (FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_VACIOS)
                         {
                             SetRequeridaPreguntaMedidasCantidad(P);
                         }

@@ -372,7 +372,7 @@ namespace ValnoTro.ViewModels
             if (Utility.ID_PREGUNTA_CONTENEDOR_BANANO_TERMOGRAFO1_PROPORCIONADO_POR == PreguntaEscogida.IdPreguntaFormulario
             || Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_TERMOGRAFO_PROPORCIONADO_POR == PreguntaEscogida.IdPreguntaFormulario
             || Utility.ID_PREGUNTA_CHECKPOINT_CAMPO_TERMOGRAFO_PROPORCIONADO_POR == PreguntaEscogida.IdPreguntaFormulario
-            || 8664 == PreguntaEscogida.IdPreguntaFormulario)
+            || Utility.ID_PREGUNTA_VACIOS_TERMOGRAFO_PROPORCIONADO_POR == PreguntaEscogida.IdPreguntaFormulario)
             {
                 if (PreguntaEscogida.Respuesta.Equals("SIN TERMOGRAFO"))
                 {
@@ -408,16 +408,16 @@ namespace ValnoTro.ViewModels
                                 P.PreguntaBloqueada = false;
                                 ContestaPreguntaYActualizaAsync(P, false, false);
                             }
-                            if (8081 != P.IdPreguntaFormulario &&
-                                8082 != P.IdPreguntaFormulario &&
-                                8083 != P.IdPreguntaFormulario &&
-                                8223 != P.IdPreguntaFormulario &&
-                                8224 != P.IdPreguntaFormulario &&
-                                8225 != P.IdPreguntaFormulario &&
-                                8658 != P.IdPreguntaFormulario &&
-                                8659 != P.IdPreguntaFormulario &&
-                                8660 != P.IdPreguntaFormulario &&
-                                8666 != P.IdPreguntaFormulario)
+                            if (Utility.ID_PREGUNTA_CONTENEDOR_BANANO_NRO_TERMOGRAFO_2 != P.IdPreguntaFormulario &&
+                                Utility.ID_PREGUNTA_CONTENEDOR_BANANO_HORA_ENCENDIDO_TERMOGRAFO2 != P.IdPreguntaFormulario &&
+                                Utility.ID_PREGUNTA_CONTENEDOR_BANANO_UBICACION_TERMOGRAFO_2 != P.IdPreguntaFormulario &&
+                                Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_TERMOGRAFO_2 != P.IdPreguntaFormulario &&
+                                Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_HORA_ENCENDIDO_TERMOGRAFO2 != P.IdPreguntaFormulario &&
+                                Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_UBICACION_TERMOGRAFO_2 != P.IdPreguntaFormulario &&
+                                Utility.ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_TERMOGRAFO_2 != P.IdPreguntaFormulario &&
+                                Utility.ID_PREGUNTA_CHECKPOINT_CAMPO_HORA_ENCENDIDO_TERMOGRAFO2 != P.IdPreguntaFormulario &&
+                                Utility.ID_PREGUNTA_CHECKPOINT_CAMPO_UBICACION_TERMOGRAFO_2 != P.IdPreguntaFormulario &&
+                                Utility.ID_PREGUNTA_VACIOS_NRO_TERMOGRAFO_2 != P.IdPreguntaFormulario)
                             {
                                 P.PreguntaBloqueada = false;
                                 ContestaPreguntaYActualizaAsync(P, false, false);
@@ -431,7 +431,7 @@ namespace ValnoTro.ViewModels
                 // The answer to 8081, 8223 or 8658 controls whether the second-recorder questions
                 // are required. Any non-empty answer makes them required. An empty or null answer
                 // makes them optional. Their locked state is left unchanged.
-                if (8081 == PreguntaEscogida.IdPreguntaFormulario || 8223 == PreguntaEscogida.IdPreguntaFormulario || 8658 == PreguntaEscogida.IdPreguntaFormulario)
+                if (Utility.ID_PREGUNTA_CONTENEDOR_BANANO_NRO_TERMOGRAFO_2 == PreguntaEscogida.IdPreguntaFormulario || Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_NRO_TERMOGRAFO_2 == PreguntaEscogida.IdPreguntaFormulario || Utility.ID_PREGUNTA_CHECKPOINT_CAMPO_NRO_TERMOGRAFO_2 == PreguntaEscogida.IdPreguntaFormulario)
                 {
                     bool Requerido = false;
                     if (string.IsNullOrEmpty(PreguntaEscogida.Respuesta))
@@ -452,7 +452,7 @@ namespace ValnoTro.ViewModels
                         }
                     });
                 }
-                else if (8084 == PreguntaEscogida.IdPreguntaFormulario || 8226 == PreguntaEscogida.IdPreguntaFormulario || 8661 == PreguntaEscogida.IdPreguntaFormulario)
+                else if (Utility.ID_PREGUNTA_CONTENEDOR_BANANO_FILTRO_PROPORCIONADO_POR == PreguntaEscogida.IdPreguntaFormulario || Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_FILTRO_PROPORCIONADO_POR == PreguntaEscogida.IdPreguntaFormulario || Utility.ID_PREGUNTA_CHECKPOINT_CAMPO_FILTRO_PROPORCIONADO_POR == PreguntaEscogida.IdPreguntaFormulario)
                 {
                     bool Requerido = false;
                     bool Bloqueado = false;

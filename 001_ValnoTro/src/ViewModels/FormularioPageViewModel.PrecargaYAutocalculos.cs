@@ -34,8 +34,8 @@ namespace ValnoTro.ViewModels
                     x.BorderColorState = "LightGray";
                     break;
 
-                case 8737:
-                case 8738:
+                case Utility.ID_PREGUNTA_BANANO_CLASE_CONTENEDOR:
+                case Utility.ID_PREGUNTA_PLATANO_CLASE_CONTENEDOR:
                     x.Respuesta = ClaseDeContenedor;
                     x.PreguntaBloqueada = true;
                     x.BackgroundColorState = "#F0F0F0";
@@ -43,13 +43,13 @@ namespace ValnoTro.ViewModels
 
                     break;
 
-                case 8029:
-                case 8171:
-                case 8308:
-                case 8407:
-                case 8723:
-                case 8743:
-                case 8752:
+                case Utility.ID_PREGUNTA_CONTENEDOR_BANANO_EXPORTADORA_SOLICITANTE:
+                case Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_EXPORTADORA_SOLICITANTE:
+                case Utility.ID_PREGUNTA_EMBARQUE_EXPORTADORA_SOLICITANTE:
+                case Utility.ID_PREGUNTA_GANCHOS_EXPORTADORA_SOLICITANTE:
+                case Utility.ID_PREGUNTA_CONSTANCIA_EXPORTADORA_SOLICITANTE:
+                case Utility.ID_PREGUNTA_CONTENEDOR_BANANO_ACOPIO_EXPORTADOR_SOLICITANTE:
+                case Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_ACOPIO_EXPORTADOR_SOLICITANTE:
                     x.Respuesta = OICliente;
                     x.PreguntaBloqueada = true;
                     x.BackgroundColorState = "#F0F0F0";
@@ -57,13 +57,13 @@ namespace ValnoTro.ViewModels
 
                     break;
 
-                case 8030:
-                case 8172:
-                case 8309:
-                case 8408:
-                case 8724:
-                case 8744:
-                case 8753:
+                case Utility.ID_PREGUNTA_CONTENEDOR_BANANO_EXPORTADORA_PROCESADA:
+                case Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_EXPORTADORA_PROCESADA:
+                case Utility.ID_PREGUNTA_EMBARQUE_EXPORTADORA_PROCESADA:
+                case Utility.ID_PREGUNTA_GANCHOS_EXPORTADORA_PROCESADA:
+                case Utility.ID_PREGUNTA_CONSTANCIA_EXPORTADORA_PROCESADA:
+                case Utility.ID_PREGUNTA_CONTENEDOR_BANANO_ACOPIO_EXPORTADOR_PROCESADOR:
+                case Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_ACOPIO_EXPORTADOR_PROCESADOR:
                     x.Respuesta = ExportadoraSolicitante;
                     x.PreguntaBloqueada = true;
                     x.BackgroundColorState = "#F0F0F0";
@@ -71,13 +71,13 @@ namespace ValnoTro.ViewModels
 
                     break;
 
-                case 8028:
-                case 8170:
-                case 8307:
-                case 8406:
-                case 8722:
-                case 8742:
-                case 8751:
+                case Utility.ID_PREGUNTA_CONTENEDOR_BANANO_INSPECTOR:
+                case Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_INSPECTOR:
+                case Utility.ID_PREGUNTA_EMBARQUE_INSPECTOR:
+                case Utility.ID_PREGUNTA_GANCHOS_INSPECTOR:
+                case Utility.ID_PREGUNTA_CONSTANCIA_INSPECTOR:
+                case Utility.ID_PREGUNTA_CONTENEDOR_ACOPIO_INSPECTOR_BANANO:
+                case Utility.ID_PREGUNTA_CONTENEDOR_ACOPIO_INSPECTOR_PLATANO:
                     x.Respuesta = NombreInspector?.ToUpper();
 
                     x.PreguntaBloqueada = true;
@@ -86,13 +86,13 @@ namespace ValnoTro.ViewModels
 
                     break;
 
-                case 8040:
-                case 8182:
-                case 8318:
-                case 8416:
-                case 8730:
-                case 8745:
-                case 8754:
+                case Utility.ID_PREGUNTA_CONTENEDOR_BANANO_FECHA:
+                case Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_FECHA:
+                case Utility.ID_PREGUNTA_EMBARQUE_FECHA:
+                case Utility.ID_PREGUNTA_GANCHOS_FECHA:
+                case Utility.ID_PREGUNTA_CONSTANCIA_FECHA:
+                case Utility.ID_PREGUNTA_FECHA_ACOPIO_BANANO:
+                case Utility.ID_PREGUNTA_FECHA_ACOPIO_PLATANO:
                     // The month has no leading zero and the day always has two digits, so the text
                     // length varies from month to month.
                     x.Respuesta = DateTime.Now.Date.ToString("yyyy/M/dd");
@@ -102,15 +102,15 @@ namespace ValnoTro.ViewModels
 
                     break;
 
-                case 8041:
-                case 8183:
-                case 8319:
-                case 8417:
-                case 8481:
-                case 8559:
-                case 8582:
-                case 8603:
-                case 8731:
+                case Utility.ID_PREGUNTA_CONTENEDOR_BANANO_SEMANA:
+                case Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_SEMANA:
+                case Utility.ID_PREGUNTA_EMBARQUE_SEMANA:
+                case Utility.ID_PREGUNTA_GANCHOS_SEMANA:
+                case Utility.ID_PREGUNTA_VACIOS_SEMANA:
+                case Utility.ID_PREGUNTA_CHECKPOINT_VACIOS_SEMANA:
+                case Utility.ID_PREGUNTA_CHECKPOINT_FULL_SEMANA:
+                case Utility.ID_PREGUNTA_CHECKPOINT_CAMPO_SEMANA:
+                case Utility.ID_PREGUNTA_CONSTANCIA_SEMANA:
 
                     // The week number comes from Utility.GetWeekOfYear, so any week rule lives
                     // there and not here.
@@ -122,12 +122,12 @@ namespace ValnoTro.ViewModels
 
                     break;
 
-                case 8031:
-                case 8173:
-                case 8339:
+                case Utility.ID_PREGUNTA_CONTENEDOR_BANANO_TIPO_PRESENTACION:
+                case Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_PRESENTACION:
+                case Utility.ID_PREGUNTA_EMBARQUE_TIPO_PRESENTACION:
                     // Of the three presentation ids, 8173 always gets "DEDOS" instead of the
                     // presentation chosen for the inspection.
-                    if (8173 == x.IdPreguntaFormulario)
+                    if (Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_TIPO_PRESENTACION == x.IdPreguntaFormulario)
                     {
                         x.Respuesta = "DEDOS";
                     }
@@ -140,32 +140,32 @@ namespace ValnoTro.ViewModels
 
                     break;
 
-                case 8167:
-                case 8305:
-                case 8404:
-                case 8452:
+                case Utility.ID_PREGUNTA_CONTENEDOR_BANANO_PRODUCTO:
+                case Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_PRODUCTO:
+                case Utility.ID_PREGUNTA_EMBARQUE_PRODUCTO:
+                case Utility.ID_PREGUNTA_GANCHOS_PRODUCTO:
                     // The product source depends on the form type. For any type other than 17, 19,
                     // 20 or 21 the answer is left as it was, yet the question is still locked.
                     // ProductoSelected is kept equal to the answer written here.
-                    if (FormSelected.TipoFormularioID == 17)
+                    if (FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_BANANO)
                     {
                         x.Respuesta = ProductoContenedorBanano;
                         ProductoSelected = ProductoContenedorBanano;
 
                     }
-                    else if (FormSelected.TipoFormularioID == 19)
+                    else if (FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO)
                     {
                         x.Respuesta = "PLATANO";
                         ProductoSelected = "PLATANO";
 
                     }
-                    else if (FormSelected.TipoFormularioID == 20)
+                    else if (FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_EMBARQUE_BANANO)
                     {
                         x.Respuesta = ProductoEmbarque;
                         ProductoSelected = ProductoEmbarque;
 
                     }
-                    else if (FormSelected.TipoFormularioID == 21)
+                    else if (FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_GANCHOS)
                     {
                         x.Respuesta = ProductoGanchos;
                         ProductoSelected = ProductoGanchos;
@@ -181,7 +181,7 @@ namespace ValnoTro.ViewModels
                     break;
 
                 // This date is filled in but stays editable, unlike the other date ids.
-                case 8483:
+                case Utility.ID_PREGUNTA_VACIOS_FECHA_INSPECCION:
                     x.Respuesta = DateTime.Now.Date.ToString("yyyy/M/dd");
 
                     break;
@@ -203,7 +203,7 @@ namespace ValnoTro.ViewModels
         /// </summary>
         public void BloquearPreguntasFormulario(PreguntaFormulario x)
         {
-            if (17 == x.IdFormulario) //Bloqueo de preguntas para BANANO
+            if (Utility.ID_FORMULARIO_CONTENEDORES_BANANO == x.IdFormulario) //Bloqueo de preguntas para BANANO
             {
                 if (TipoPresentacion.Equals("CLUSTERS")) //CLUSTERS
                 {
@@ -226,13 +226,13 @@ namespace ValnoTro.ViewModels
 
                 }
             }
-            else if (20 == x.IdFormulario) //Bloqueo de preguntas para EMBARQUE
+            else if (Utility.ID_FORMULARIO_EMBARQUE_BANANO == x.IdFormulario) //Bloqueo de preguntas para EMBARQUE
             {
                 if (TipoPresentacion.Equals("CLUSTERS")) //CLUSTERS
                 {
                     // Both cluster and hand shipments also lock the DEDOS audited-boxes total and
                     // 8670, since these only apply to the finger presentation.
-                    if (Utility.LIST_BLOQUEO_CLUSTER_EMBARQUE.ToList().Contains(x.IdPreguntaFormulario) || Utility.ID_PREGUNTA_EMBARQUE_DEDOS_TOTALES_CAJAS_AUDITADAS == x.IdPreguntaFormulario || 8670 == x.IdPreguntaFormulario)
+                    if (Utility.LIST_BLOQUEO_CLUSTER_EMBARQUE.ToList().Contains(x.IdPreguntaFormulario) || Utility.ID_PREGUNTA_EMBARQUE_DEDOS_TOTALES_CAJAS_AUDITADAS == x.IdPreguntaFormulario || Utility.ID_PREGUNTA_NUMERO_DEDOS_POR_CAJA == x.IdPreguntaFormulario)
                     {
                         x.PreguntaBloqueada = true;
                         x.BackgroundColorState = "#F0F0F0";
@@ -241,7 +241,7 @@ namespace ValnoTro.ViewModels
                 }
                 else if (TipoPresentacion.Equals("MANOS")) //MANOS
                 {
-                    if (Utility.LIST_BLOQUEO_MANO_EMBARQUE.ToList().Contains(x.IdPreguntaFormulario) || Utility.ID_PREGUNTA_EMBARQUE_DEDOS_TOTALES_CAJAS_AUDITADAS == x.IdPreguntaFormulario || 8670 == x.IdPreguntaFormulario)
+                    if (Utility.LIST_BLOQUEO_MANO_EMBARQUE.ToList().Contains(x.IdPreguntaFormulario) || Utility.ID_PREGUNTA_EMBARQUE_DEDOS_TOTALES_CAJAS_AUDITADAS == x.IdPreguntaFormulario || Utility.ID_PREGUNTA_NUMERO_DEDOS_POR_CAJA == x.IdPreguntaFormulario)
                     {
                         x.PreguntaBloqueada = true;
                         x.BackgroundColorState = "#F0F0F0";
@@ -253,7 +253,7 @@ namespace ValnoTro.ViewModels
                     // This branch is reached for any presentation other than CLUSTERS or MANOS. A
                     // product of PLATANO applies the plantain locks even when the presentation is
                     // not DEDOS.
-                    if ((TipoPresentacion.Equals("DEDOS") || ProductoEmbarque.Equals("PLATANO")) && (Utility.LIST_BLOQUEO_PLATANO_EMBARQUE.ToList().Contains(x.IdPreguntaFormulario) || x.IdPreguntaFormulario == 8362))
+                    if ((TipoPresentacion.Equals("DEDOS") || ProductoEmbarque.Equals("PLATANO")) && (Utility.LIST_BLOQUEO_PLATANO_EMBARQUE.ToList().Contains(x.IdPreguntaFormulario) || x.IdPreguntaFormulario == Utility.ID_PREGUNTA_EMBARQUE_UNIDADES_INSPECCIONADAS))
                     {
                         x.PreguntaBloqueada = true;
                         x.BackgroundColorState = "#F0F0F0";
@@ -346,7 +346,7 @@ namespace ValnoTro.ViewModels
             if (PreguntaContestada != null)
             {
                 //Tipo de banano 
-                if (PreguntaContestada.IdFormulario == 17 || PreguntaContestada.IdFormulario == 19)
+                if (PreguntaContestada.IdFormulario == Utility.ID_FORMULARIO_CONTENEDORES_BANANO || PreguntaContestada.IdFormulario == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO)
                 {
 
                     // For forms 17 and 19, an answer to the packaging type is only applied once
@@ -450,7 +450,7 @@ namespace ValnoTro.ViewModels
                             // numerator depends on the ids and not on the order of the operand
                             // list. Descending order puts the higher id first. The result is the
                             // plain ratio, e.g. 30 and 120 give 0.25.
-                            if (x.IdPreguntaFormulario == 8445)
+                            if (x.IdPreguntaFormulario == Utility.ID_PREGUNTA_GANCHOS_RATIO)
                             {
                                 PreguntasOperando = PreguntasOperando.OrderByDescending(e => e.IdPreguntaFormulario).ToList();
                                 Valor1 = PreguntasOperando[0].Respuesta;
@@ -460,7 +460,7 @@ namespace ValnoTro.ViewModels
 
 
                             }
-                            else if (x.IdPreguntaFormulario == 8450)
+                            else if (x.IdPreguntaFormulario == Utility.ID_PREGUNTA_GANCHOS_PORCENTAJE_RECHAZO)
                             {
                                 PreguntasOperando = PreguntasOperando.OrderBy(e => e.IdPreguntaFormulario).ToList();
                                 Valor1 = PreguntasOperando[0].Respuesta;
@@ -498,7 +498,7 @@ namespace ValnoTro.ViewModels
 
                                 }
                                 else
-                                    PregAuditados = GetPreguntasByID(8362);
+                                    PregAuditados = GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_UNIDADES_INSPECCIONADAS);
 
 
                                 porcentaje = GetPorcentaje(PregTotalDefectos.Respuesta, PregAuditados.Respuesta);

@@ -51,7 +51,7 @@ namespace ValnoTro.ViewModels
 
             // Form type 22 recomputes which questions in the answered question's group are
             // required before the answer itself is stored.
-            if (FormSelected.TipoFormularioID == 22)
+            if (FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_VACIOS)
             {
                 SetRequeridaPreguntaMedidasCantidad(PreguntaSelected);
             }
@@ -105,7 +105,7 @@ namespace ValnoTro.ViewModels
                                     // and 19. Any question whose text contains "Peso Bruto" or
                                     // "Peso Neto" matches, including the "Orden de Corte" question
                                     // itself, which is then compared against itself.
-                                    if (19 == PreguntaEscogida.IdFormulario || 17 == PreguntaEscogida.IdFormulario)
+                                    if (Utility.ID_FORMULARIO_CONTENEDORES_PLATANO == PreguntaEscogida.IdFormulario || Utility.ID_FORMULARIO_CONTENEDORES_BANANO == PreguntaEscogida.IdFormulario)
                                     {
                                         if (PreguntaEscogida.Pregunta.Contains("Peso Bruto"))
                                         {
@@ -185,9 +185,9 @@ namespace ValnoTro.ViewModels
                                         // is stored as 60. A value of 61 or more is kept as
                                         // entered. int.Parse throws if the answer is not an
                                         // integer.
-                                        if (PreguntaEscogida.IdPreguntaFormulario == 8126 ||
-                                            PreguntaEscogida.IdPreguntaFormulario == 8268 ||
-                                            PreguntaEscogida.IdPreguntaFormulario == 8362)
+                                        if (PreguntaEscogida.IdPreguntaFormulario == Utility.ID_PREGUNTA_CONTENEDOR_BANANO_UNIDADES_INSPECCIONADAS ||
+                                            PreguntaEscogida.IdPreguntaFormulario == Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_UNIDADES_INSPECCIONADAS ||
+                                            PreguntaEscogida.IdPreguntaFormulario == Utility.ID_PREGUNTA_EMBARQUE_UNIDADES_INSPECCIONADAS)
                                         {
                                             if (TipoPresentacion.Equals("MANOS") && int.Parse(PreguntaEscogida.Respuesta) <= 60)
                                             {
@@ -430,7 +430,7 @@ namespace ValnoTro.ViewModels
                             Message = "Rango de valores permitidos: " + 11 + "-" + 24;
                         }
                     }
-                    else if (PreguntaGrupoBuscada.IdFormulario== 21)
+                    else if (PreguntaGrupoBuscada.IdFormulario== Utility.ID_FORMULARIO_GANCHOS)
                     {                        
                         if (ProductoGanchos.Equals("BANANO"))
                         {
@@ -526,17 +526,17 @@ namespace ValnoTro.ViewModels
                     // and reading its Respuesta then throws.
                     int respuestaCajasAuditadas = 0;
                     PreguntaFormulario preguntaCajasProcesadasDespachadas = null;
-                    if (FormSelected.TipoFormularioID == 17)
+                    if (FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_BANANO)
                     {
                         preguntaCajasProcesadasDespachadas = GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_PROCESADAS_DESPACHADAS);
 
                     }
-                    else if (FormSelected.TipoFormularioID == 19)
+                    else if (FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO)
                     {
                         preguntaCajasProcesadasDespachadas = GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_CAJAS_PROCESADAS_DESPACHADAS);
 
                     }
-                    else if (FormSelected.TipoFormularioID == 20)
+                    else if (FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_EMBARQUE_BANANO)
                     {
                         preguntaCajasProcesadasDespachadas = GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CAJAS_PROCESADAS_DESPACHADAS);
                     }

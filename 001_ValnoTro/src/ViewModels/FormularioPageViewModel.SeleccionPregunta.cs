@@ -48,12 +48,12 @@ namespace ValnoTro.ViewModels
                 PopUpIsVisible = false;
                 await MostrarOpcionesObservacionesAsync(pregQ);
             }
-            else if (8451 == pregQ.IdPreguntaFormulario)
+            else if (Utility.ID_PREGUNTA_GANCHOS_OBSERVACIONES == pregQ.IdPreguntaFormulario)
             {
                 PopUpIsVisible = false;
                 await MostrarOpcionesObservacionesGanchosAsync(pregQ);
             }
-            else if (8418 == pregQ.IdPreguntaFormulario)
+            else if (Utility.ID_PREGUNTA_GANCHOS_LAVADO_RACIMO == pregQ.IdPreguntaFormulario)
             {
                 PopUpIsVisible = false;
                 await MostrarOpcionesLavadoRacimosAsync(pregQ);
@@ -81,7 +81,7 @@ namespace ValnoTro.ViewModels
 
                 // Forms 17 and 19 pass the packaging answer to the dialog when it has one; every
                 // path still sends "OI".
-                if (pregQ.IdFormulario == 17 || pregQ.IdFormulario == 19)
+                if (pregQ.IdFormulario == Utility.ID_FORMULARIO_CONTENEDORES_BANANO || pregQ.IdFormulario == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO)
                 {
                     if (pregQ.Pregunta.ToUpper().Contains("TIPO DE CONTENEDOR"))
                     {
@@ -102,7 +102,7 @@ namespace ValnoTro.ViewModels
                             if (!(await NavigationService.NavigateAsync("RespuestaModal", navParams)).Success)
                                 Debugger.Break();
                         }
-                        else if (pregQ.IdFormulario == 17 || pregQ.IdFormulario == 19)
+                        else if (pregQ.IdFormulario == Utility.ID_FORMULARIO_CONTENEDORES_BANANO || pregQ.IdFormulario == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO)
                         {
                             navParams.Add("OI", OICliente);
                             if (!(await NavigationService.NavigateAsync("RespuestaModal", navParams)).Success)

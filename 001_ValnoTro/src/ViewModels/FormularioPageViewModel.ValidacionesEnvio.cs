@@ -276,19 +276,19 @@ namespace ValnoTro.ViewModels
 						// Forms 17 and 19 parse every number before any check runs. An empty or
 						// non-numeric answer throws, and the catch reports it instead of the
 						// specific message.
-						if(FormSelected.TipoFormularioID == 17)
+						if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_BANANO)
 						{
 							// Question IDs 8153, 8155 and 8126 are fixed for form 17. The others
 							// come from Utility constants.
-							PreguntaFormulario Total_Defectos_BananoPQ = GetPreguntasByID(8153);
+							PreguntaFormulario Total_Defectos_BananoPQ = GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_TOTAL_DEFECTOS);
 							int Caja_Procesadas__Despachadas_Banano = int.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_PROCESADAS_DESPACHADAS).Respuesta);
 							double Peso_Neto = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_PESO_NETO_FRUTA).Respuesta);
 							double Peso_Bruto = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO).Respuesta);
 							double Peso_Bruto_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_PESO_BRUTO_PROM).Respuesta);
 							double PH_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_PH_PROM).Respuesta);
-							double Calibracion_Promedio = double.Parse(GetPreguntasByID(8155).Respuesta); //Hasta Calibración Promedio
+							double Calibracion_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CALIBRACION_PROM).Respuesta); //Hasta Calibración Promedio
 							int Cajas_auditadas_Banano = int.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CAJAS_AUDITADAS).Respuesta);
-							int Unids_Inspac_Cajas_Auditadas_Banano = int.Parse(GetPreguntasByID(8126).Respuesta); //Unids. Inspecc. de Cajas Auditadas
+							int Unids_Inspac_Cajas_Auditadas_Banano = int.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_UNIDADES_INSPECCIONADAS).Respuesta); //Unids. Inspecc. de Cajas Auditadas
 							double Calidad_Banano = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CALIDAD).Respuesta);
 							double Calidad_Banano_Manual = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CALIDAD_MANUAL).Respuesta);
 							
@@ -376,17 +376,17 @@ namespace ValnoTro.ViewModels
 								Response.Add(false, "Los valores de calidad % y calidad % (Manual) , deben ser iguales");
 							}
 						}
-						else if(FormSelected.TipoFormularioID == 19)
+						else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO)
 						{
-							PreguntaFormulario Total_Defectos_PlatanoPQ = GetPreguntasByID(8295);
+							PreguntaFormulario Total_Defectos_PlatanoPQ = GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_TOTAL_DEFECTOS);
 							int Caja_Procesadas__Despachadas_Platano = int.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_CAJAS_PROCESADAS_DESPACHADAS).Respuesta);
 							double Peso_Neto = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_NETO_FRUTA).Respuesta);
 							double Peso_Bruto = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO).Respuesta);
 							double Peso_Bruto_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_PESO_BRUTO_PROM).Respuesta);
 							double PH_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_PH_PROM).Respuesta);
-							double Calibracion_Promedio = double.Parse(GetPreguntasByID(8297).Respuesta); //Hasta Calibración Promedio
+							double Calibracion_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_CALIBRACION_PROM).Respuesta); //Hasta Calibración Promedio
 							int Cajas_auditadas_Platano = int.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_CAJAS_AUDITADAS).Respuesta);
-							int Unids_Inspac_Cajas_Auditadas_Platano = int.Parse(GetPreguntasByID(8268).Respuesta); //Unids. Inspecc. de Cajas Auditadas
+							int Unids_Inspac_Cajas_Auditadas_Platano = int.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_UNIDADES_INSPECCIONADAS).Respuesta); //Unids. Inspecc. de Cajas Auditadas
 							double Calidad_Platano = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_CALIDAD).Respuesta);
 							double Calidad_Platano_Manual = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_CALIDAD_MANUAL).Respuesta);
 					
@@ -467,13 +467,13 @@ namespace ValnoTro.ViewModels
 								Response.Add(false, "Los valores de calidad % y calidad % (Manual) , deben ser iguales");
 							}
 						}
-						else if(FormSelected.TipoFormularioID == 21)
+						else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_GANCHOS)
 						{
 							// Form 21 only checks the defect total, the processed boxes, a list of
 							// totals and the sign of weekly "Procesados" rows. There are no weight
 							// or pH checks.
-							PreguntaFormulario Total_defectos_Banano_GanchovoPQ = GetPreguntasByID(8442);							
-							PreguntaFormulario Caja_Procesadas_Banano_Gancho = GetPreguntasByID(8448);
+							PreguntaFormulario Total_defectos_Banano_GanchovoPQ = GetPreguntasByID(Utility.ID_PREGUNTA_GANCHOS_TOTAL_DEFECTOS);							
+							PreguntaFormulario Caja_Procesadas_Banano_Gancho = GetPreguntasByID(Utility.ID_PREGUNTA_GANCHOS_CAJAS_PROCESADAS);
 							
 							if(int.Parse(Total_defectos_Banano_GanchovoPQ.Respuesta) == 0)
 							{
@@ -505,17 +505,17 @@ namespace ValnoTro.ViewModels
 								});
 							}
 						}
-						else if(FormSelected.TipoFormularioID == 20)
+						else if(FormSelected.TipoFormularioID == Utility.ID_FORMULARIO_EMBARQUE_BANANO)
 						{
-							PreguntaFormulario Total_defectos_EmbarquePQ = GetPreguntasByID(8389);    
+							PreguntaFormulario Total_defectos_EmbarquePQ = GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_TOTAL_DEFECTOS);    
 							PreguntaFormulario Cajas_auditadas_Embarque = GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CAJAS_AUDITADAS);
-							PreguntaFormulario Unids_Inspecc_Embarque = GetPreguntasByID(8362); //Unids. Inspecc. de Cajas Auditadas
+							PreguntaFormulario Unids_Inspecc_Embarque = GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_UNIDADES_INSPECCIONADAS); //Unids. Inspecc. de Cajas Auditadas
 							int Caja_Procesadas__Despachadas_Embarque = int.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CAJAS_PROCESADAS_DESPACHADAS).Respuesta);
 							double Peso_Neto = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_PESO_NETO_FRUTA).Respuesta);
 							double Peso_Bruto = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_PESO_BRUTO).Respuesta);
 							double Peso_Bruto_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_PESO_BRUTO_PROM).Respuesta);
 							double PH_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_PH_PROM).Respuesta);
-							double Calibracion_Promedio = double.Parse(GetPreguntasByID(8391).Respuesta); //Hasta Calibración Promedio
+							double Calibracion_Promedio = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CALIBRACION_PROM).Respuesta); //Hasta Calibración Promedio
 							PreguntaFormulario Dedos_Totales_Cajas_Auditadas = GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_DEDOS_TOTALES_CAJAS_AUDITADAS);
 							double Calidad_Embarque = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CALIDAD).Respuesta);
 							double Calidad_Embarque_Manual = double.Parse(GetPreguntasByID(Utility.ID_PREGUNTA_EMBARQUE_CALIDAD_MANUAL).Respuesta);

@@ -28,7 +28,7 @@ namespace ValnoTro.ViewModels
         /// </summary>
         public void ValidateBalanzaPreguntas(PreguntaFormulario PreguntaEscogida)
         {
-            if(17L == PreguntaEscogida.IdFormulario)
+            if(Utility.ID_FORMULARIO_CONTENEDORES_BANANO == PreguntaEscogida.IdFormulario)
             {
                 if (Utility.ID_PREGUNTA_CONTENEDOR_BANANO_BALANZA == PreguntaEscogida.IdPreguntaFormulario)
                 {
@@ -89,7 +89,7 @@ namespace ValnoTro.ViewModels
                     });
                 }
             }
-            else if(19L == PreguntaEscogida.IdFormulario)
+            else if(Utility.ID_FORMULARIO_CONTENEDORES_PLATANO == PreguntaEscogida.IdFormulario)
             {
                 if (Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_BALANZA == PreguntaEscogida.IdPreguntaFormulario)
                 {
@@ -139,7 +139,7 @@ namespace ValnoTro.ViewModels
                     });
                 }
             }
-            else if(20L == PreguntaEscogida.IdFormulario)
+            else if(Utility.ID_FORMULARIO_EMBARQUE_BANANO == PreguntaEscogida.IdFormulario)
             {
                 if (Utility.ID_PREGUNTA_EMBARQUE_BALANZA == PreguntaEscogida.IdPreguntaFormulario)
                 {
@@ -263,8 +263,8 @@ namespace ValnoTro.ViewModels
                 if(Flag == false){
                     if (x.IdPreguntaFormulario == 8077  || x.IdPreguntaFormulario == 8219) {
 
-                        PreguntaFormulario FiltroPreguntaPlatano = GetPreguntasByID(8228);
-                        PreguntaFormulario FiltroPreguntaBanano = GetPreguntasByID(8086);
+                        PreguntaFormulario FiltroPreguntaPlatano = GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_PLATANO_CANT_FILTROS);
+                        PreguntaFormulario FiltroPreguntaBanano = GetPreguntasByID(Utility.ID_PREGUNTA_CONTENEDOR_BANANO_CANT_FILTROS);
 
                         // A null answer, or one containing "SIN FILTRO" in any letter case, needs
                         // no filter detail. Such an answer leaves the result unchanged.

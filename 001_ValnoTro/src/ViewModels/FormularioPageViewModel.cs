@@ -29,6 +29,7 @@ using ValnoTro.Infrastructure.ViewModels;
 using ValnoTro.Models;
 using static ValnoTro.Models.Models;
 using ValnoTro.Service;
+using ValnoTro.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -157,7 +158,7 @@ namespace ValnoTro.ViewModels
 
                         if (esValido)
                         {
-                            MiInspeccion = GetInspeccion(GetIdDescripcionByFormulario(), "-", 3, "PRELIMINAR");
+                            MiInspeccion = GetInspeccion(GetIdDescripcionByFormulario(), "-", Utility.ID_ETAPA_PRELIMINAR, "PRELIMINAR");
 
                             await DBAccessInspecciones.Add(MiInspeccion);
 
@@ -264,10 +265,10 @@ namespace ValnoTro.ViewModels
                                     ValorCampo = pesoBrutoOrdenCorte.Respuesta
                                 });
 
-                                // Status 4 and "FINAL" mark the final version; the preliminary
-                                // branch uses 3 and "PRELIMINAR", and the offline save uses 0 with
-                                // "OFFLINE".
-                                MiInspeccion = GetInspeccion(GetIdDescripcionByFormulario(), "-", 4, "FINAL");
+                                // ID_ETAPA_FINAL and "FINAL" mark the final version; the preliminary
+                                // branch uses ID_ETAPA_PRELIMINAR and "PRELIMINAR", and the offline
+                                // save uses 0 with "OFFLINE".
+                                MiInspeccion = GetInspeccion(GetIdDescripcionByFormulario(), "-", Utility.ID_ETAPA_FINAL, "FINAL");
 
                                 await DBAccessInspecciones.Add(MiInspeccion);
 
@@ -292,7 +293,7 @@ namespace ValnoTro.ViewModels
                             }
                             else
                             {
-                                MiInspeccion = GetInspeccion(GetIdDescripcionByFormulario(), "-", 4, "FINAL");
+                                MiInspeccion = GetInspeccion(GetIdDescripcionByFormulario(), "-", Utility.ID_ETAPA_FINAL, "FINAL");
 
                                 await DBAccessInspecciones.Add(MiInspeccion);
 

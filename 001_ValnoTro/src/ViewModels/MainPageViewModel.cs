@@ -16,6 +16,7 @@ using Application = Xamarin.Forms.Application;
 using ReactiveUI.Fody.Helpers;
 using System.Threading.Tasks;
 using Prism.AppModel;
+using ValnoTro.Utils;
 
 namespace ValnoTro.ViewModels
 {
@@ -275,16 +276,16 @@ namespace ValnoTro.ViewModels
         {
             Formularios.ForEach(c =>
             {
-                if(c.TipoFormularioID == 17 || c.TipoFormularioID == 19)
+                if(c.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_BANANO || c.TipoFormularioID == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO)
                 {
                     c.Imagen = "ic_container_full.png";
-                }else if (c.TipoFormularioID == 20)
+                }else if (c.TipoFormularioID == Utility.ID_FORMULARIO_EMBARQUE_BANANO)
                 {
                     c.Imagen = "truck_icon.png";
-                }else if (c.TipoFormularioID == 21)
+                }else if (c.TipoFormularioID == Utility.ID_FORMULARIO_GANCHOS)
                 {
                     c.Imagen = "banana_icon.png";
-                }else if (c.TipoFormularioID == 22 || c.TipoFormularioID == 24)
+                }else if (c.TipoFormularioID == Utility.ID_FORMULARIO_VACIOS || c.TipoFormularioID == Utility.ID_FORMULARIO_CHECKPOINT_FULL)
                 {
                     c.Imagen = "container_icon.png";
                 }

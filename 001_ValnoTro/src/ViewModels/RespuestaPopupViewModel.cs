@@ -189,7 +189,7 @@ namespace ValnoTro.ViewModels
                     PickerCatalogoOptions = new PickerData(PopulateCatalogo(await DBAccessCatalogo.GetCatalogosByTipoPregunta(PreguntaSelected.TipoSeleccion)));
                     ShowPickerDialog = true;
                 }
-                else if (Tipo.Contains("abreviaturas") || 8418L == PreguntaSelected.IdPreguntaFormulario || PreguntaSelected.Pregunta.Equals("Tipo Filtro"))
+                else if (Tipo.Contains("abreviaturas") || Utility.ID_PREGUNTA_GANCHOS_LAVADO_RACIMO == PreguntaSelected.IdPreguntaFormulario || PreguntaSelected.Pregunta.Equals("Tipo Filtro"))
                 {
                     // The washing products come as ListOpciones; other lists from the catalogue.
                     if (ListOpciones != null)
@@ -240,7 +240,7 @@ namespace ValnoTro.ViewModels
 
             // For forms 22 to 25, Today is set to one year before now; for other forms it keeps
             // its default value.
-            if (PreguntaSelected.IdFormulario == 22 || PreguntaSelected.IdFormulario == 25 || PreguntaSelected.IdFormulario == 24 || PreguntaSelected.IdFormulario == 23)
+            if (PreguntaSelected.IdFormulario == Utility.ID_FORMULARIO_VACIOS || PreguntaSelected.IdFormulario == Utility.ID_FORMULARIO_CHECKPOINT_CAMPO || PreguntaSelected.IdFormulario == Utility.ID_FORMULARIO_CHECKPOINT_FULL || PreguntaSelected.IdFormulario == Utility.ID_FORMULARIO_CHECKPOINT_VACIOS)
             {
                 Today = DateTime.Now.AddYears(-1);
             }
@@ -316,7 +316,7 @@ namespace ValnoTro.ViewModels
                         resultado = PickerSelection.TextoLargo.Trim().ToUpper();
                     }
                 }
-                else if (PreguntaSelected.TipoPregunta.ToLower().Contains("abreviaturas") || 8418L == PreguntaSelected.IdPreguntaFormulario)
+                else if (PreguntaSelected.TipoPregunta.ToLower().Contains("abreviaturas") || Utility.ID_PREGUNTA_GANCHOS_LAVADO_RACIMO == PreguntaSelected.IdPreguntaFormulario)
                 {
                     // Where(...).ToList() never returns null, so this branch always joins; no
                     // selection gives an empty string. Codes are joined with "-", for example "A",
@@ -430,7 +430,7 @@ namespace ValnoTro.ViewModels
             List<ItemPicker> Opciones = new List<ItemPicker>();
 
 
-            if (PreguntaSelected.IdFormulario == 17 || PreguntaSelected.IdFormulario == 19)
+            if (PreguntaSelected.IdFormulario == Utility.ID_FORMULARIO_CONTENEDORES_BANANO || PreguntaSelected.IdFormulario == Utility.ID_FORMULARIO_CONTENEDORES_PLATANO)
             {
                 if (PreguntaSelected.Pregunta.ToUpper().Contains("TIPO DE CONTENEDOR"))
                 {
